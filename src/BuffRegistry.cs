@@ -1,0 +1,120 @@
+using System.Data;
+
+/// <summary>
+/// Per-owner buffs keyed by code. ApplyBuff lowercases keys, but LoadFromDatabase stores the names
+/// as read.
+/// </summary>
+internal sealed class BuffRegistry
+{
+    private uint ownerId;
+    private System.Collections.Generic.Dictionary<string, TimedBuff> buffs;
+
+    public BuffRegistry(uint pId)
+    {
+        ownerId = pId;
+        buffs = new System.Collections.Generic.Dictionary<string, TimedBuff>();
+    }
+
+    public System.Collections.Generic.List<string> GetBuffNames()
+    {
+        System.Collections.Generic.List<string> fStrings = new System.Collections.Generic.List<string>();
+
+        System.Collections.Generic.Dictionary<string, TimedBuff>.ValueCollection fCol = buffs.Values;
+        bool fLock = false;
+        try
+        {
+            // The lock is taken on the dictionary's value collection. Other locks on it must use
+            // the same object to exclude this loop.
+            System.Threading.Monitor.Enter(fCol = buffs.Values, ref fLock);
+            foreach (TimedBuff tel in buffs.Values)
+            {
+                fStrings.Add(tel.GetName());
+            }
+        }
+        finally
+        {
+            if (fLock)
+                System.Threading.Monitor.Exit(fCol);
+        }
+        return fStrings;
+    }
+
+    public void LoadFromDatabase()
+    {
+        DataTable fTable = null;
+        using (DbSession fDb = App.aqv().art())
+        {
+            fTable = fDb.atm(StringTable.Resolve(-1508934739) + ownerId + StringTable.Resolve(-1508942356));
+        }
+        if (fTable != null)
+        {
+            foreach (DataRow fRow in fTable.Rows)
+            {
+                // Dictionary.Add throws if the table holds the same name twice.
+                buffs.Add((string)fRow[StringTable.Resolve(-1508934668)], new TimedBuff((string)fRow[StringTable.Resolve(-1508934668)], (int)fRow[StringTable.Resolve(-1508934686)], (int)fRow[StringTable.Resolve(-1508934716)]));
+            }
+        }
+    }
+
+    public void ClearBuffs()
+    {
+        buffs.Clear();
+    }
+
+    public TimedBuff FindBuff(string pCode)
+    {
+        if (buffs.ContainsKey(pCode))
+            return buffs[pCode];
+
+        return null;
+    }
+
+    public bool IsBuffActive(string pCode)
+    {
+        if (!buffs.ContainsKey(pCode))
+            return false;
+
+        TimedBuff fTeleport = buffs[pCode];
+        if (fTeleport.IsActive())
+            return true;
+
+        return false;
+    }
+
+    /// <summary>
+    /// Extends an existing buff by pDays, or creates one expiring pDays after the current App.aqz()
+    /// value. Memory and database are updated together.
+    /// </summary>
+    public void ApplyBuff(string pCode, int pDays)
+    {
+        pCode = pCode.ToLower();
+        if (buffs.ContainsKey(pCode))
+        {
+            TimedBuff fTeleport = buffs[pCode];
+            fTeleport.Extend(pDays);
+
+            using (DbSession fDb = App.aqv().art())
+            {
+                fDb.zm(StringTable.Resolve(-1508934867) + fTeleport.GetExpiry() + StringTable.Resolve(-1508934796) + ownerId + StringTable.Resolve(-1508934818) + EscapeSql(pCode) + StringTable.Resolve(-1508944519));
+            }
+        }
+        else
+        {
+            int fGameMapId = (int)App.aqz();
+            int fExpireDate = (int)App.aqz() + pDays;
+            TimedBuff fTeleport = new TimedBuff(pCode, fGameMapId, fExpireDate);
+
+            using (DbSession fDb = App.aqv().art())
+            {
+                fDb.zm(StringTable.Resolve(-1508940610) + ownerId + StringTable.Resolve(-1508945590) + EscapeSql(pCode) + StringTable.Resolve(-1508945590) + fGameMapId + StringTable.Resolve(-1508945590) + fExpireDate + StringTable.Resolve(-1508945239));
+            }
+            // The key is lowercased so later lookups with lowercase codes match.
+            buffs.Add(fTeleport.GetName().ToLower(), fTeleport);
+        }
+    }
+
+    private static string EscapeSql(string pValue)
+    {
+        return pValue == null ? null : MySql.Data.MySqlClient.MySqlHelper.EscapeString(pValue);
+    }
+}

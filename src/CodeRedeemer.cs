@@ -1,0 +1,64 @@
+using System.Data;
+
+internal sealed class CodeRedeemer
+{
+	public CodeRedeemer()
+	{
+	}
+
+	public bool Exists(string text)
+	{
+		using (DbSession db = App.GetDatabaseManager().CreateSession())
+		{
+			db.AddParameter(StringTable.Resolve(-1508955011), text);
+			if (db.ReadDataRow(StringTable.Resolve(-1508955018)) != null)
+			{
+				return true;
+			}
+		}
+		return false;
+	}
+
+	public int GetCount(string text)
+	{
+		DataRow dataRow = null;
+		using (DbSession db = App.GetDatabaseManager().CreateSession())
+		{
+			db.AddParameter(StringTable.Resolve(-1508955011), text);
+			dataRow = db.ReadDataRow(StringTable.Resolve(-1508954704));
+		}
+		if (dataRow != null)
+		{
+			return (int)dataRow[0];
+		}
+		return 0;
+	}
+
+	public void Delete(string text)
+	{
+		using (DbSession db = App.GetDatabaseManager().CreateSession())
+		{
+			db.AddParameter(StringTable.Resolve(-1508955011), text);
+			db.RunQuery(StringTable.Resolve(-1508954643));
+		}
+	}
+
+	public void Redeem(Session session, string text)
+	{
+		if (!Exists(text))
+		{
+			PacketWriter packet = new PacketWriter(213u);
+			packet.WriteAsciiInt(1);
+			session.Send(packet);
+			return;
+		}
+		int num = GetCount(text);
+		Delete(text);
+		if (num > 0)
+		{
+			session.GetCharacter().Credits += num;
+			session.GetCharacter().Refresh(true);
+		}
+		session.Send(new PacketWriter(212u));
+	}
+}

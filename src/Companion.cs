@@ -1,0 +1,184 @@
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.Text;
+
+internal sealed class Companion
+{
+	public bool Enabled;
+
+	public int Tier;
+
+	public List<SkillSlot> Skills;
+
+	public uint Id;
+
+	public Companion(uint id)
+	{
+		this.Id = id;
+		DataRow dataRow = null;
+		using (DbSession db = App.GetDatabaseManager().CreateSession())
+		{
+			dataRow = db.ReadDataRow(StringTable.Resolve(-1508957680) + id.ToString() + StringTable.Resolve(-1508944519));
+		}
+		if (dataRow == null)
+		{
+			throw new ArgumentException();
+		}
+		Enabled = App.ParseBool(dataRow[StringTable.Resolve(-1508939273)].ToString());
+		Tier = (int)dataRow[StringTable.Resolve(-1508957283)];
+		Skills = new List<SkillSlot>();
+		Skills.Add(ParseSkill((string)dataRow[StringTable.Resolve(-1508957304)]));
+		Skills.Add(ParseSkill((string)dataRow[StringTable.Resolve(-1508957189)]));
+		Skills.Add(ParseSkill((string)dataRow[StringTable.Resolve(-1508957206)]));
+	}
+
+	public void Enable()
+	{
+		Enabled = true;
+		using (DbSession db = App.GetDatabaseManager().CreateSession())
+		{
+			db.RunQuery(StringTable.Resolve(-1508957225) + Id.ToString() + StringTable.Resolve(-1508944519));
+		}
+	}
+
+	public void Disable()
+	{
+		Enabled = false;
+		using (DbSession db = App.GetDatabaseManager().CreateSession())
+		{
+			db.RunQuery(StringTable.Resolve(-1508957427) + Id.ToString() + StringTable.Resolve(-1508944519));
+		}
+	}
+
+	public void SetSkill(int num, string text, int num2, bool extra)
+	{
+		if (!IsValidSkillName(text) || !IsValidLevel(num2))
+		{
+			return;
+		}
+		string column;
+		switch (num)
+		{
+		case 1:
+			column = StringTable.Resolve(-1508954959);
+			break;
+		case 2:
+			column = StringTable.Resolve(-1508954945);
+			break;
+		case 3:
+			column = StringTable.Resolve(-1508957365);
+			break;
+		default:
+			column = StringTable.Resolve(-1508954959);
+			break;
+		}
+		using (DbSession db = App.GetDatabaseManager().CreateSession())
+		{
+			db.RunQuery(StringTable.Resolve(-1508954965) + column + StringTable.Resolve(-1508942251) + text + StringTable.Resolve(-1508945256) + num2.ToString() + StringTable.Resolve(-1508945256) + App.FormatBool(extra).ToString() + StringTable.Resolve(-1508954887) + Id.ToString() + StringTable.Resolve(-1508944519));
+		}
+		this.GetSkill(num).Name = text;
+		this.GetSkill(num).Level = num2;
+		this.GetSkill(num).Visible = extra;
+	}
+
+	public SkillSlot ParseSkill(string text)
+	{
+		string text2 = text;
+		char[] separator = new char[1]
+		{
+			','
+		};
+		string[] array = text2.Split(separator);
+		if (!this.IsValidSkillName(array[0]))
+		{
+			array[0] = StringTable.Resolve(-1508954909);
+		}
+		return new SkillSlot(array[0], int.Parse(array[1]), App.ParseBool(array[2]));
+	}
+
+	public SkillSlot GetSkill(int num)
+	{
+		num--;
+		if (Skills[num] != null)
+		{
+			return Skills[num];
+		}
+		return new SkillSlot(StringTable.Resolve(-1508954909), 255, false);
+	}
+
+	public bool IsValidSkillName(string text)
+	{
+		string text2;
+		if ((text2 = text) != null)
+		{
+			if (LookupTables.ModeIndexMap == null)
+			{
+				Dictionary<string, int> dictionary = new Dictionary<string, int>(7);
+				dictionary.Add(StringTable.Resolve(-1508954909), 0);
+				dictionary.Add(StringTable.Resolve(-1508954927), 1);
+				dictionary.Add(StringTable.Resolve(-1508954937), 2);
+				dictionary.Add(StringTable.Resolve(-1508955083), 3);
+				dictionary.Add(StringTable.Resolve(-1508955093), 4);
+				dictionary.Add(StringTable.Resolve(-1508955111), 5);
+				dictionary.Add(StringTable.Resolve(-1508955121), 6);
+				LookupTables.ModeIndexMap = dictionary;
+			}
+			int value;
+			if (LookupTables.ModeIndexMap.TryGetValue(text2, out value))
+			{
+				switch (value)
+				{
+				case 0:
+				case 1:
+				case 2:
+				case 3:
+				case 4:
+				case 5:
+				case 6:
+					return true;
+				}
+			}
+		}
+		return false;
+	}
+
+	public bool IsValidLevel(int num)
+	{
+		if (num < 0 || num > 255)
+		{
+			return false;
+		}
+		return true;
+	}
+
+	public string ToStatusString()
+	{
+		SkillSlot skill = this.GetSkill(Tier);
+		StringBuilder stringBuilder = new StringBuilder();
+		if (Enabled)
+		{
+			stringBuilder.Append(2);
+		}
+		else
+		{
+			stringBuilder.Append(1);
+		}
+		stringBuilder.Append(StringTable.Resolve(-1508945256));
+		stringBuilder.Append(Tier);
+		stringBuilder.Append(StringTable.Resolve(-1508945256));
+		if (skill.Visible)
+		{
+			stringBuilder.Append(2);
+		}
+		else
+		{
+			stringBuilder.Append(1);
+		}
+		stringBuilder.Append(StringTable.Resolve(-1508945256));
+		stringBuilder.Append(skill.Name);
+		stringBuilder.Append(StringTable.Resolve(-1508945256));
+		stringBuilder.Append(skill.Level);
+		return stringBuilder.ToString();
+	}
+}

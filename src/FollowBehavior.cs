@@ -1,0 +1,56 @@
+internal sealed class FollowBehavior : StateBehavior
+{
+	public FollowBehavior()
+	{
+	}
+
+	public override void Enter(Session session, ActorContext context)
+	{
+		context.Status = StringTable.Resolve(-1508935316);
+		if (context.HeldUnitId > 0u)
+		{
+			UnitState unit = context.GetZone().GetUnit(context.HeldUnitId);
+			if (unit != null)
+			{
+				unit.CanWalk = true;
+			}
+		}
+	}
+
+	public override void Exit(Session session, ActorContext context)
+	{
+		context.Status = StringTable.Resolve(-1508935316);
+		if (context.HeldUnitId > 0u)
+		{
+			UnitState unit = context.GetZone().GetUnit(context.HeldUnitId);
+			if (unit != null)
+			{
+				unit.CanWalk = true;
+			}
+		}
+	}
+
+	public override void Update(Session session, ActorContext context, int value, bool valid)
+	{
+		if (context.Status != StringTable.Resolve(-1508944557) && context.GetDefinition().Items.Count >= 1 && context.HeldUnitId == 0u)
+		{
+			UnitState unit = context.GetZone().GetUnit(session.GetCharacter().Id);
+			if (unit == null)
+			{
+				return;
+			}
+			if (!context.GetZone().IsInRange(unit.PosX, unit.PosY, context.X, context.Y))
+			{
+				unit.WalkTo(context.GetPosition());
+				return;
+			}
+			context.HeldUnitId = session.GetCharacter().Id;
+			unit.CanWalk = false;
+			unit.ResetPath(true);
+			unit.SetRotation(DirectionHelper.GetDirection(unit.PosX, unit.PosY, context.X, context.Y));
+			context.SetTimer(2);
+			context.Status = StringTable.Resolve(-1508944557);
+			context.SetActive(false, true);
+		}
+	}
+}

@@ -1,0 +1,183 @@
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.Threading;
+
+/// <summary>
+/// Caches items, permission levels by name, and name-to-value pairs loaded from the database.
+/// </summary>
+internal sealed class ItemCatalog
+{
+	private Dictionary<uint, KeyValueEntry> items;
+
+	private Dictionary<string, uint> levels;
+
+	private Dictionary<string, string> values;
+
+	public ItemCatalog()
+	{
+		this.items = new Dictionary<uint, KeyValueEntry>();
+		this.levels = new Dictionary<string, uint>();
+		this.values = new Dictionary<string, string>();
+	}
+
+	public void LoadItems()
+	{
+		this.ClearItems();
+		DataTable dataTable = null;
+		using (DbSession dbSession = App.aqv().art())
+		{
+			dataTable = dbSession.atm(StringTable.Resolve(-1508961481));
+		}
+		if (dataTable != null)
+		{
+			foreach (DataRow dataRow in dataTable.Rows)
+			{
+				// A duplicate id in the result throws from Add and aborts the rest of the load.
+				this.items.Add((uint)dataRow[StringTable.Resolve(-1508946189)], new KeyValueEntry((uint)dataRow[StringTable.Resolve(-1508946189)], (string)dataRow[StringTable.Resolve(-1508946956)]));
+			}
+		}
+	}
+
+	public void LoadIds()
+	{
+		// Only levels are cleared, so a second LoadIds adds values again and throws on the first
+		// repeated key.
+		this.ClearIds();
+		DataTable dataTable = null;
+		DataTable dataTable2 = null;
+		using (DbSession dbSession = App.aqv().art())
+		{
+			dataTable = dbSession.atm(StringTable.Resolve(-1508961527));
+			dataTable2 = dbSession.atm(StringTable.Resolve(-1508961426));
+		}
+		if (dataTable != null)
+		{
+			foreach (DataRow dataRow in dataTable.Rows)
+			{
+				// Level names are lowercased on load, so lookups must pass lowercase names.
+				this.levels.Add(dataRow[StringTable.Resolve(-1508961462)].ToString().ToLower(), (uint)dataRow[StringTable.Resolve(-1508959041)]);
+			}
+		}
+		if (dataTable2 != null)
+		{
+			foreach (DataRow dataRow2 in dataTable2.Rows)
+			{
+				this.values.Add((string)dataRow2[StringTable.Resolve(-1508961462)], (string)dataRow2[StringTable.Resolve(-1508959056)]);
+			}
+		}
+	}
+
+	public bool IsLevelReached(uint level, string name)
+	{
+		if (!this.ContainsName(name))
+		{
+			return false;
+		}
+		uint required = this.levels[name];
+		// A name absent from the table never counts as reached.
+		return level >= required;
+	}
+
+	public bool HasValue(string value, string key)
+	{
+		return this.values.ContainsKey(key) && this.values[key] == value;
+	}
+
+	public KeyValueEntry GetItem(uint id)
+	{
+		if (!this.ContainsItem(id))
+		{
+			return null;
+		}
+		return this.items[id];
+	}
+
+	public List<string> GetNamesFor(ItemRecord record)
+	{
+		List<string> list = new List<string>();
+		// Names reached by OwnerId are listed first, then names whose value matches any entry from
+		// oz; a name can appear in both.
+		list.AddRange(this.GetNamesUpTo(record.OwnerId));
+		foreach (string value in record.GetTimer().oz())
+		{
+			list.AddRange(this.GetKeysWithValue(value));
+		}
+		return list;
+	}
+
+	public List<string> GetNamesUpTo(uint level)
+	{
+		List<string> list = new List<string>();
+		bool flag = false;
+		try
+		{
+			Monitor.Enter(this.levels, ref flag);
+			foreach (KeyValuePair<string, uint> keyValuePair in this.levels)
+			{
+				// Contains guards duplicates, though levels keys are already unique.
+				if (level >= keyValuePair.Value && !list.Contains(keyValuePair.Key))
+				{
+					list.Add(keyValuePair.Key);
+				}
+			}
+		}
+		finally
+		{
+			if (flag)
+			{
+				Monitor.Exit(this.levels);
+			}
+		}
+		return list;
+	}
+
+	public List<string> GetKeysWithValue(string value)
+	{
+		List<string> list = new List<string>();
+		bool flag = false;
+		try
+		{
+
+            // This locks levels while iterating values, so it shares one lock with GetNamesUpTo.
+            Monitor.Enter(this.levels, ref flag);
+			foreach (KeyValuePair<string, string> keyValuePair in this.values)
+			{
+				if (keyValuePair.Value == value)
+				{
+					list.Add(keyValuePair.Key);
+				}
+			}
+		}
+		finally
+		{
+			if (flag)
+			{
+				Monitor.Exit(this.levels);
+			}
+		}
+		return list;
+	}
+
+	public bool ContainsItem(uint id)
+	{
+		return this.items.ContainsKey(id);
+	}
+
+	public bool ContainsName(string name)
+	{
+		return this.levels.ContainsKey(name);
+	}
+
+	public void ClearItems()
+	{
+		this.items.Clear();
+	}
+
+	public void ClearIds()
+	{
+		this.levels.Clear();
+	}
+
+
+}

@@ -1,0 +1,53 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Data;
+
+internal sealed class ItemPool
+{
+    public List<QuotaCounter> Items;
+
+    public ItemPool()
+    {
+        Items = new List<QuotaCounter>();
+    }
+
+    /// <summary>
+    /// Replaces the whole pool from the database; if the query yields no table, the pool stays
+    /// empty.
+    /// </summary>
+    public void Reload() // rafraichir
+    {
+        Items.Clear();
+        DataTable fTable = null;
+        using (DbSession fDb = App.aqv().art())
+        {
+            fTable = fDb.atm(StringTable.Resolve(-1508947892));
+        }
+        if (fTable == null)
+            return;
+
+        foreach (DataRow fRow in fTable.Rows)
+        {
+            Items.Add(new QuotaCounter((uint)fRow[StringTable.Resolve(-1508946189)], (string)fRow[StringTable.Resolve(-1508947553)], (string)fRow[StringTable.Resolve(-1508947572)],
+                (int)fRow[StringTable.Resolve(-1508947582)], (int)fRow[StringTable.Resolve(-1508947466)]));
+        }
+    }
+
+    /// <summary>
+    /// Returns null when the pool is empty. If every entry is null or at its limit, the loop never
+    /// ends.
+    /// </summary>
+    public QuotaCounter PickRandom() // recherche aléatoire d'une room
+    {
+        if (Items.Count <= 0)
+            return null;
+
+        int fVal;
+        do
+            fVal = App.vf(0, Items.Count - 1);
+        while (Items[fVal] == null || Items[fVal].IsLimitReached());
+
+        return Items[fVal];
+    }
+}

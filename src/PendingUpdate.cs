@@ -1,0 +1,24 @@
+/// <summary>
+/// A queued interaction applied on the maintenance thread, after removals.
+/// </summary>
+sealed class PendingUpdate
+{
+    UnitState unit;
+    uint targetId;
+    uint amount;
+    public PendingUpdate(UnitState unit, uint targetId, uint amount)
+    {
+        this.unit = unit;
+        this.targetId = targetId;
+        this.amount = amount;
+    }
+    public void Apply()
+    {
+        // Skipped when the unit is gone or has no target by the time it is applied.
+        if (unit == null || unit.HasNoTarget())
+            return;
+        unit.GetOwner().GetCharacter().akx = true;
+        unit.GetOwner().GetCharacter().aky = amount;
+        unit.GetOwner().GetHandler().fm(targetId, string.Empty);
+    }
+}

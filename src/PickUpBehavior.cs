@@ -1,0 +1,64 @@
+internal sealed class PickUpBehavior : StateBehavior
+{
+	public PickUpBehavior()
+	{
+	}
+
+	public override void Enter(Session session, ActorContext context)
+	{
+		context.Status = StringTable.Resolve(-1508935316);
+		if (context.HeldUnitId != 0u)
+		{
+			UnitState unit = context.GetZone().GetUnit(context.HeldUnitId);
+			if (unit != null)
+			{
+				unit.ResetPath(true);
+				unit.ClearMoveFlags();
+			}
+			context.HeldUnitId = 0u;
+		}
+	}
+
+	public override void Exit(Session session, ActorContext context)
+	{
+		context.Status = StringTable.Resolve(-1508935316);
+		if (context.HeldUnitId != 0u)
+		{
+			UnitState unit = context.GetZone().GetUnit(context.HeldUnitId);
+			if (unit != null)
+			{
+				unit.ResetPath(true);
+				unit.ClearMoveFlags();
+			}
+			context.HeldUnitId = 0u;
+		}
+	}
+
+	public override void Update(Session session, ActorContext context, int value, bool valid)
+	{
+		UnitState unit = context.GetZone().GetUnit(session.GetCharacter().Id);
+		if (unit == null)
+		{
+			return;
+		}
+		if (unit.GetPosition() != context.GetPosition() && unit.CanWalk)
+		{
+			unit.WalkTo(context.GetPosition());
+		}
+		else if (context.GetZone().IsInRange(context.GetTarget().X, context.GetTarget().Y, context.Range, true))
+		{
+			if (context.HeldUnitId == 0u)
+			{
+				context.HeldUnitId = unit.UnitId;
+				unit.CanWalk = false;
+				if (unit.IsWalking && (unit.GoalX != context.GetPosition().X || unit.GoalY != context.GetPosition().Y))
+				{
+					unit.ResetPath(true);
+				}
+				unit.IsCarried = true;
+				unit.WalkTo(context.GetHoldPosition());
+				context.SetTimer(3);
+			}
+		}
+	}
+}

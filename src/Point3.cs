@@ -1,0 +1,31 @@
+/// <summary>
+/// Holds three plain integers; the constructor takes them in x, y, z order.
+/// </summary>
+public sealed class Point3
+{
+    private int x;
+    private int y;
+    private int z;
+
+    public Point3(int pFight, int pLose, int pWin)
+    {
+        x = pFight;
+        y = pLose;
+        z = pWin;
+    }
+
+    public int GetX()
+    {
+        return x;
+    }
+
+    public int GetY()
+    {
+        return y;
+    }
+
+    public int GetZ()
+    {
+        return z;
+    }
+}

@@ -1,0 +1,79 @@
+internal sealed class ReleaseBehavior : StateBehavior
+{
+	public ReleaseBehavior()
+	{
+	}
+
+	public override void Enter(Session session, ActorContext context)
+	{
+		context.Status = StringTable.Resolve(-1508935316);
+		if (context.HeldUnitId != 0u)
+		{
+			UnitState unit = context.GetZone().GetUnit(context.HeldUnitId);
+			if (unit != null)
+			{
+				unit.ResetPath(true);
+				unit.IsCarried = false;
+				unit.CanWalk = true;
+			}
+			context.HeldUnitId = 0u;
+		}
+		if (context.TargetUnitId != 0u)
+		{
+			UnitState unit2 = context.GetZone().GetUnit(context.TargetUnitId);
+			if (unit2 != null)
+			{
+				unit2.ResetPath(true);
+				unit2.IsCarried = false;
+				unit2.CanWalk = true;
+			}
+			context.TargetUnitId = 0u;
+		}
+		context.GetZone().UpdateUnits();
+	}
+
+	public override void Exit(Session session, ActorContext context)
+	{
+		context.Status = StringTable.Resolve(-1508935316);
+		if (context.HeldUnitId != 0u)
+		{
+			UnitState unit = context.GetZone().GetUnit(context.HeldUnitId);
+			if (unit != null)
+			{
+				unit.ClearMoveFlags();
+			}
+			context.HeldUnitId = 0u;
+		}
+		if (context.TargetUnitId != 0u)
+		{
+			UnitState unit2 = context.GetZone().GetUnit(context.TargetUnitId);
+			if (unit2 != null)
+			{
+				unit2.ClearMoveFlags();
+			}
+			context.TargetUnitId = 0u;
+		}
+		context.GetZone().UpdateUnits();
+	}
+
+	public override void Update(Session session, ActorContext context, int value, bool valid)
+	{
+		UnitState unit = context.GetZone().GetUnit(session.GetCharacter().Id);
+		if (unit != null)
+		{
+			if (unit.GetPosition() == context.GetHoldPosition() || unit.GetPosition() == context.GetPosition())
+			{
+				if (context.HeldUnitId != 0u)
+				{
+					return;
+				}
+				unit.Action = -1;
+				context.HeldUnitId = unit.GetOwner().GetCharacter().Id;
+			}
+			else if (unit.CanWalk)
+			{
+				unit.WalkTo(context.GetPosition());
+			}
+		}
+	}
+}

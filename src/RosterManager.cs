@@ -1,0 +1,273 @@
+using System.Data;
+
+/// <summary>
+/// Buddy entries for one owner. SelectedSlot of -1 means nothing is selected.
+/// </summary>
+internal sealed class RosterManager
+{
+    private System.Collections.Generic.List<bb> entries;
+    private uint ownerId;
+    public int SelectedSlot;
+
+    public RosterManager(uint pId)
+    {
+        entries = new System.Collections.Generic.List<bb>();
+        ownerId = pId;
+        SelectedSlot = -1;
+    }
+    
+    public int EntryCount()
+    {
+        return entries.Count;
+    }
+
+    /// <summary>
+    /// Entries for which arp() is true are deleted from the database while loading and never enter
+    /// the list.
+    /// </summary>
+    public void Load()
+    {
+        entries.Clear();
+        DataTable fTable = null;
+        using (DbSession fDb = App.aqv().art())
+            fTable = fDb.atm(StringTable.Resolve(-1508940596) + ownerId + StringTable.Resolve(-1508942356));
+
+        if (fTable == null)
+            return;
+
+        foreach (DataRow fRow in fTable.Rows)
+        {
+            bb fBuddy = new bb((int)fRow[StringTable.Resolve(-1508940775)], (int)fRow[StringTable.Resolve(-1508940791)],
+                App.vf(fRow[StringTable.Resolve(-1508940684)].ToString()), (double)fRow[StringTable.Resolve(-1508940703)]);
+            if (fBuddy.arp())
+            {
+                using (DbSession fDb = App.aqv().art())
+                    fDb.zm(StringTable.Resolve(-1508940721) + ownerId + StringTable.Resolve(-1508940386) + fBuddy.vt + StringTable.Resolve(-1508944519));
+                continue;
+            }
+            entries.Add(fBuddy);
+        }
+    }
+
+    /// <summary>
+    /// Writes the database row first, then memory, then notifies the owner's client with packet
+    /// 461.
+    /// </summary>
+    public void AddEntry(int pId, int pUserId)
+    {
+        using (DbSession fDb = App.aqv().art())
+            fDb.zm(StringTable.Resolve(-1508940416) + ownerId + StringTable.Resolve(-1508945590) + pId + StringTable.Resolve(-1508945590) + pUserId + StringTable.Resolve(-1508940517));
+
+        entries.Add(new bb(pId, pUserId, false, 0d));
+
+        // aon() is reset and filled in place before kd() sends it, so these four calls must stay
+        // in this order.
+        GetOwnerSession().GetHandler().aon().Reset(461u);
+        GetOwnerSession().GetHandler().aon().WriteInt(pId);
+        GetOwnerSession().GetHandler().aon().WriteInt(pUserId);
+        GetOwnerSession().GetHandler().kd();
+    }
+
+    /// <summary>
+    /// Only online entries for which arp() is true are removed. Any other entry returns without a
+    /// change.
+    /// </summary>
+    public void RemoveEntry(int pUserId)
+    {
+        bb fBuddy = FindEntry(pUserId, true);
+        if (fBuddy == null || !fBuddy.arp())
+            return;
+
+        using (DbSession fDb = App.aqv().art())
+            fDb.zm(StringTable.Resolve(-1508940721) + ownerId + StringTable.Resolve(-1508940386) + pUserId + StringTable.Resolve(-1508940534));
+
+        entries.Remove(fBuddy);
+
+        GetOwnerSession().GetHandler().aon().Reset(463u);
+        GetOwnerSession().GetHandler().aon().WriteInt(pUserId);
+        GetOwnerSession().GetHandler().kd();
+
+        // Any active selection is cleared afterwards; SelectEntry(-1) passes HasEntry because -1
+        // always returns true.
+        if (SelectedSlot >= 0)
+            SelectEntry(-1);
+    }
+
+    /// <summary>
+    /// The selection changes only when the entry qualifies, the zone exists and the owner's unit is
+    /// in it. Packet 485 then goes to the whole zone.
+    /// </summary>
+    public void SelectEntry(int pUserId)
+    {
+        if (!HasEntry(pUserId, true))
+            return;
+
+        Zone fBuddyList = GetZone();
+        if (fBuddyList == null)
+            return;
+
+        UnitState fBattleSession = fBuddyList.ob(GetOwnerSession().GetCharacter().ake);
+        if (fBattleSession == null)
+            return;
+
+        SelectedSlot = pUserId;
+
+        PacketWriter fBuddy = new PacketWriter(485);
+        fBuddy.WriteInt(fBattleSession.Slot);
+        fBuddy.WriteInt(pUserId);
+        fBuddyList.oa(fBuddy);
+    }
+
+    /// <summary>
+    /// Skips missing entries, entries for which arp() is true, and entries with vv set. It stamps
+    /// the current App.aqz() value, calls arq() and sends packet 462.
+    /// </summary>
+    public void ReleaseEntry(int pUserId)
+    {
+        bb fBuddy = FindEntry(pUserId, false);
+        if (fBuddy == null || fBuddy.arp() || fBuddy.vv)
+            return;
+
+        using (DbSession fDb = App.aqv().art())
+            fDb.zm(StringTable.Resolve(-1508940445) + App.aqz() + StringTable.Resolve(-1508934796) + ownerId + StringTable.Resolve(-1508940386) + pUserId + StringTable.Resolve(-1508944519));
+
+        fBuddy.arq();
+
+        GetOwnerSession().GetHandler().aon().Reset(462u);
+        GetOwnerSession().GetHandler().aon().WriteInt(fBuddy.vt);
+        GetOwnerSession().GetHandler().aon().WriteInt(fBuddy.vu);
+        GetOwnerSession().GetHandler().kd();
+    }
+
+    /// <summary>
+    /// -1 always counts as present. With pOnline set, only entries with vv set are considered.
+    /// </summary>
+    public bool HasEntry(int pUserId, bool pOnline)
+    {
+        if (pUserId == -1)
+            return true;
+
+        bool fLock = false;
+        System.Collections.Generic.List<bb> fPending = entries;
+        try
+        {
+            System.Threading.Monitor.Enter(fPending = entries, ref fLock);
+            foreach (bb fBuddies in entries)
+            {
+                if (pOnline && !fBuddies.vv)
+                    continue;
+
+                if (!fBuddies.arp() && fBuddies.vt == pUserId)
+                {
+                    return true;
+                }
+            }
+        }
+        finally
+        {
+            if (fLock)
+                System.Threading.Monitor.Exit(fPending);
+        }
+        return false;
+    }
+
+    /// <summary>
+    /// Unlike HasEntry, this does not exclude entries for which arp() is true, and -1 gets no
+    /// special case.
+    /// </summary>
+    public bb FindEntry(int pUserId, bool pOnline)
+    {
+        bool fLock = false;
+        System.Collections.Generic.List<bb> fPending = entries;
+        try
+        {
+            System.Threading.Monitor.Enter(fPending = entries, ref fLock);
+            foreach (bb fBuddies in entries)
+            {
+                if (pOnline && !fBuddies.vv)
+                    continue;
+
+                if (fBuddies.vt == pUserId)
+                {
+                    return fBuddies;
+                }
+            }
+        }
+        finally
+        {
+            if (fLock)
+                System.Threading.Monitor.Exit(fPending);
+        }
+        return null;
+    }
+
+    public PacketWriter BuildSnapshotPacket()
+    {
+        PacketWriter fBuddyList = new PacketWriter(460);
+        // The count is written before the lock is taken, so it reflects the list at that moment.
+        fBuddyList.WriteInt(EntryCount());
+
+        bool fLock = false;
+        System.Collections.Generic.List<bb> fPending = entries;
+        try
+        {
+            System.Threading.Monitor.Enter(fPending = entries, ref fLock);
+            foreach (bb fBuddy in entries)
+            {
+                fBuddyList.WriteInt(fBuddy.vt);
+                fBuddyList.WriteInt(fBuddy.vu);
+                // The wire flag is the inverse of vv.
+                fBuddyList.WriteBool(!fBuddy.vv);
+                fBuddyList.WriteInt(fBuddy.vx());
+            }
+        }
+        finally
+        {
+            if (fLock)
+                System.Threading.Monitor.Exit(fPending);
+        }
+        return fBuddyList;
+    }
+
+    /// <summary>
+    /// IDs are collected first because RemoveEntry changes the list, and changing it during the
+    /// foreach would throw.
+    /// </summary>
+    public void RemoveActiveEntries()
+    {
+        bool fLock = false;
+        System.Collections.Generic.List<int> fExpireUsers;
+        System.Collections.Generic.List<bb> fPending = entries;
+        try
+        {
+            System.Threading.Monitor.Enter(fPending = entries, ref fLock);
+
+            fExpireUsers = new System.Collections.Generic.List<int>();
+            foreach (bb fBuddy in entries)
+            {
+                if (fBuddy.arp())
+                    fExpireUsers.Add(fBuddy.vt);
+            }
+
+            // Monitor locks can be re-entered, so the nested locks in RemoveEntry succeed on this
+            // same thread.
+            foreach (int fUserId in fExpireUsers)
+                RemoveEntry(fUserId);
+        }
+        finally
+        {
+            if (fLock)
+                System.Threading.Monitor.Exit(fPending);
+        }
+    }
+
+    private Session GetOwnerSession()
+    {
+        return App.aqx().asa().ass(ownerId);
+    }
+
+    private Zone GetZone()
+    {
+        return App.aqx().ash().axf(GetOwnerSession().GetCharacter().akv);
+    }
+}

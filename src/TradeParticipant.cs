@@ -1,0 +1,45 @@
+using System.Collections.Generic;
+
+internal sealed class TradeParticipant
+{
+	public uint Id;
+
+	private uint zoneId;
+
+	private bool ready;
+
+	public List<SpawnedEntity> offers;
+
+	public TradeParticipant(uint id, uint zoneId)
+	{
+		this.Id = id;
+		this.zoneId = zoneId;
+		this.ready = false;
+		this.offers = new List<SpawnedEntity>();
+	}
+
+	public bool IsReady()
+	{
+		return this.ready;
+	}
+
+	public void IsReady(bool value)
+	{
+		this.ready = value;
+	}
+
+	public UnitState GetObject()
+	{
+		Zone zone = App.GetGame().GetZoneManager().GetZone(this.zoneId);
+		if (zone == null)
+		{
+			return null;
+		}
+		return zone.GetUnit(this.Id);
+	}
+
+	public Session GetPlayer()
+	{
+		return App.GetGame().GetSessionManager().GetSession(this.Id);
+	}
+}

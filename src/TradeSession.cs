@@ -1,0 +1,289 @@
+using System;
+using System.Collections.Generic;
+
+internal sealed class TradeSession
+{
+	private List<TradeParticipant> participants;
+
+	private int stage;
+
+	private uint zoneId;
+
+	private uint firstId;
+
+	private uint secondId;
+
+	public TradeSession(uint firstId, uint secondId, uint zoneId)
+	{
+		this.firstId = firstId;
+		this.secondId = secondId;
+		this.participants = new List<TradeParticipant>(2);
+		this.participants.Add(new TradeParticipant(firstId, zoneId));
+		this.participants.Add(new TradeParticipant(secondId, zoneId));
+		stage = 1;
+		this.zoneId = zoneId;
+		foreach (TradeParticipant participant in this.participants)
+		{
+			if (!participant.GetObject().Properties.ContainsKey(StringTable.Resolve(-1508961604)))
+			{
+				participant.GetObject().SetProperty(StringTable.Resolve(-1508961604), string.Empty);
+				participant.GetObject().PropertiesChanged = true;
+			}
+		}
+		PacketWriter packet = new PacketWriter(104u);
+		packet.WriteUInt(firstId);
+		packet.WriteBool(true);
+		packet.WriteUInt(secondId);
+		packet.WriteBool(true);
+		Broadcast(packet);
+	}
+
+	public bool AllReady()
+	{
+		lock (participants)
+		{
+			foreach (TradeParticipant participant in participants)
+			{
+				if (!participant.IsReady())
+				{
+					return false;
+				}
+			}
+		}
+		return true;
+	}
+
+	public bool IsParticipant(uint id)
+	{
+		lock (participants)
+		{
+			foreach (TradeParticipant participant in participants)
+			{
+				if (participant.Id == id)
+				{
+					return true;
+				}
+			}
+		}
+		return false;
+	}
+
+	public TradeParticipant FindParticipant(uint id)
+	{
+		lock (participants)
+		{
+			foreach (TradeParticipant participant in participants)
+			{
+				if (participant.Id == id)
+				{
+					return participant;
+				}
+			}
+		}
+		return null;
+	}
+
+	public void AddOffer(uint id, SpawnedEntity item)
+	{
+		TradeParticipant participant = FindParticipant(id);
+		if (participant != null && item != null && item.GetTemplate().IsTradeable && !participant.IsReady() && stage == 1)
+		{
+			ClearAccepts();
+			participant.offers.Add(item);
+			this.SendOffers();
+		}
+	}
+
+	public void RemoveOffer(uint id, SpawnedEntity item)
+	{
+		TradeParticipant participant = FindParticipant(id);
+		if (participant != null && item != null && !participant.IsReady() && stage == 1)
+		{
+			ClearAccepts();
+			participant.offers.Remove(item);
+			this.SendOffers();
+		}
+	}
+
+	public void Accept(uint id)
+	{
+		TradeParticipant participant = FindParticipant(id);
+		if (participant == null || stage != 1)
+		{
+			return;
+		}
+		participant.IsReady(true);
+		PacketWriter packet = new PacketWriter(109u);
+		packet.WriteUInt(id);
+		packet.WriteBool(true);
+		Broadcast(packet);
+		if (AllReady())
+		{
+			Broadcast(new PacketWriter(111u));
+			stage++;
+			ClearAccepts();
+		}
+	}
+
+	public void CancelAccept(uint id)
+	{
+		TradeParticipant participant = FindParticipant(id);
+		if (participant != null && stage == 1 && !AllReady())
+		{
+			participant.IsReady(false);
+			PacketWriter packet = new PacketWriter(109u);
+			packet.WriteUInt(id);
+			packet.WriteBool(false);
+			Broadcast(packet);
+		}
+	}
+
+	public void Confirm(uint id)
+	{
+		TradeParticipant participant = FindParticipant(id);
+		if (participant == null || stage != 2)
+		{
+			return;
+		}
+		participant.IsReady(true);
+		PacketWriter packet = new PacketWriter(109u);
+		packet.WriteUInt(id);
+		packet.WriteBool(true);
+		Broadcast(packet);
+		if (AllReady())
+		{
+			stage = 999;
+			this.ExchangeItems();
+			this.Close();
+		}
+	}
+
+	public void ClearAccepts()
+	{
+		lock (participants)
+		{
+			foreach (TradeParticipant participant in participants)
+			{
+				participant.IsReady(false);
+			}
+		}
+	}
+
+	public void SendOffers()
+	{
+		PacketWriter packet = new PacketWriter(108u);
+		lock (participants)
+		{
+			foreach (TradeParticipant participant in participants)
+			{
+				packet.WriteUInt(participant.Id);
+				packet.WriteInt(participant.offers.Count);
+				lock (participant.offers)
+				{
+					foreach (SpawnedEntity item in participant.offers)
+					{
+						packet.WriteUInt(item.InstanceId);
+						packet.WriteSeparatedString(item.GetTemplate().Name.ToLower());
+						packet.WriteUInt(item.InstanceId);
+						packet.WriteInt(item.GetTemplate().TypeId);
+						packet.WriteBool(true);
+						packet.WriteBool(true);
+						packet.WriteSeparatedString(string.Empty);
+						packet.WriteBool(false);
+						packet.WriteBool(false);
+						packet.WriteBool(false);
+						if (item.GetTemplate().Name.ToLower() == StringTable.Resolve(-1508946571))
+						{
+							packet.WriteInt(-1);
+						}
+					}
+				}
+			}
+		}
+		this.Broadcast(packet);
+	}
+
+	public void ExchangeItems()
+	{
+		List<SpawnedEntity> list = this.FindParticipant(this.firstId).offers;
+		List<SpawnedEntity> list2 = this.FindParticipant(this.secondId).offers;
+		foreach (SpawnedEntity item in list)
+		{
+			if (this.FindParticipant(this.firstId).GetPlayer().GetCharacter().GetInventory().GetItem(item.InstanceId) == null)
+			{
+				this.FindParticipant(this.firstId).GetPlayer().SendNotice(StringTable.Resolve(-1508961610));
+				this.FindParticipant(this.secondId).GetPlayer().SendNotice(StringTable.Resolve(-1508961610));
+				return;
+			}
+		}
+		foreach (SpawnedEntity item in list2)
+		{
+			if (this.FindParticipant(this.secondId).GetPlayer().GetCharacter().GetInventory().GetItem(item.InstanceId) == null)
+			{
+				this.FindParticipant(this.firstId).GetPlayer().SendNotice(StringTable.Resolve(-1508961610));
+				this.FindParticipant(this.secondId).GetPlayer().SendNotice(StringTable.Resolve(-1508961610));
+				return;
+			}
+		}
+		foreach (SpawnedEntity item in list)
+		{
+			this.FindParticipant(this.firstId).GetPlayer().GetCharacter().GetInventory().RemoveItem(item.InstanceId);
+			this.FindParticipant(this.secondId).GetPlayer().GetCharacter().GetInventory().AddItem(item.InstanceId, item.TemplateId, item.DisplayName);
+		}
+		foreach (SpawnedEntity item in list2)
+		{
+			this.FindParticipant(this.secondId).GetPlayer().GetCharacter().GetInventory().RemoveItem(item.InstanceId);
+			this.FindParticipant(this.firstId).GetPlayer().GetCharacter().GetInventory().AddItem(item.InstanceId, item.TemplateId, item.DisplayName);
+		}
+		this.FindParticipant(this.firstId).GetPlayer().GetCharacter().GetInventory().Sync(false);
+		this.FindParticipant(this.secondId).GetPlayer().GetCharacter().GetInventory().Sync(false);
+	}
+
+	public void Close()
+	{
+		lock (participants)
+		{
+			foreach (TradeParticipant participant in participants)
+			{
+				participant.GetObject().RemoveProperty(StringTable.Resolve(-1508961604));
+				participant.GetObject().PropertiesChanged = true;
+			}
+		}
+		Broadcast(new PacketWriter(112u));
+		this.GetZone().Trades.Remove(this);
+	}
+
+	public void Cancel(uint id)
+	{
+		lock (participants)
+		{
+			foreach (TradeParticipant participant in participants)
+			{
+				if (participant.GetObject() != null)
+				{
+					participant.GetObject().RemoveProperty(StringTable.Resolve(-1508961604));
+					participant.GetObject().PropertiesChanged = true;
+				}
+			}
+		}
+		PacketWriter packet = new PacketWriter(110u);
+		packet.WriteUInt(id);
+		Broadcast(packet);
+	}
+
+	public void Broadcast(PacketWriter packet)
+	{
+		lock (participants)
+		{
+			foreach (TradeParticipant participant in participants)
+			{
+				participant.GetPlayer().Send(packet);
+			}
+		}
+	}
+
+	private Zone GetZone()
+	{
+		return App.GetGame().GetZoneManager().GetZone(zoneId);
+	}
+}
