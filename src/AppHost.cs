@@ -84,10 +84,10 @@ sealed class AppHost
     {
         using (DbSession conn = App.GetDbPoolService().Acquire())
         {
-            conn.Execute(StringTable.Resolve(-1508953235));
-            conn.Execute(StringTable.Resolve(-1508950853));
-            conn.Execute(StringTable.Resolve(-1508963879) + App.GetTimestamp() + StringTable.Resolve(-1508950896));
-            conn.Execute(StringTable.Resolve(-1508950798) + i + StringTable.Resolve(-1508950844) + App.GetPoint() + StringTable.Resolve(-1508951036) + App.GetTimestamp() + StringTable.Resolve(-1508944519));
+            conn.ExecuteQuery(StringTable.Resolve(-1508953235));
+            conn.ExecuteQuery(StringTable.Resolve(-1508950853));
+            conn.ExecuteQuery(StringTable.Resolve(-1508963879) + App.GetTimestamp() + StringTable.Resolve(-1508950896));
+            conn.ExecuteQuery(StringTable.Resolve(-1508950798) + i + StringTable.Resolve(-1508950844) + App.GetPoint() + StringTable.Resolve(-1508951036) + App.GetTimestamp() + StringTable.Resolve(-1508944519));
         }
 
         // Logged at Emergency level so every start and stop shows up whatever the configured

@@ -14,7 +14,7 @@ internal sealed class ApproachBehavior : StateBehavior
 
 	public override void Update(Session session, ActorContext context, int value, bool valid)
 	{
-		UnitState unit = context.GetZone().GetUnit(session.GetCharacter().Id);
+		UnitState unit = context.GetZone().GetUnit(session.GetCharacter().ItemId);
 		if (unit != null)
 		{
 			if (context.GetZone().IsInRange(context.X, context.Y, unit.PosX, unit.PosY))
@@ -34,7 +34,7 @@ internal sealed class ApproachBehavior : StateBehavior
 			}
 			else
 			{
-				unit.WalkTo(context.GetPosition());
+				unit.MoveTo(context.GetPosition());
 			}
 		}
 	}

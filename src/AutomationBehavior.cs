@@ -44,11 +44,11 @@ internal sealed class AutomationBehavior : at
         string fType = fBotTemplate.un.ToLower();
         if (fType == StringTable.Resolve(-1508933654))
         {
-            aqp().ani(null, fBotTemplate.um, false);
+            aqp().Speak(null, fBotTemplate.um, false);
         }
         else if (fType == StringTable.Resolve(-1508934565))
         {
-            aqp().ani(null, fBotTemplate.um, true);
+            aqp().Speak(null, fBotTemplate.um, true);
         }
         else if (fType == StringTable.Resolve(-1508933668))
         {
@@ -68,7 +68,7 @@ internal sealed class AutomationBehavior : at
     {
         // Replies to chat about half the time: vf(0, 10) >= 5.
         if (App.vf(0, 10) >= 5)
-            aqp().ani(null, StringTable.Resolve(-1508935053), true);
+            aqp().Speak(null, StringTable.Resolve(-1508935053), true);
     }
 
     public override void __n838894fd93bbee7ab5098e45()
@@ -78,7 +78,7 @@ internal sealed class AutomationBehavior : at
             if (aqq().ua.Count > 0)
             {
                 an fAction = aqq().aqo();
-                aqp().ani(null, fAction.tj, fAction.tk);
+                aqp().Speak(null, fAction.tj, fAction.tk);
             }
             // After firing, the action timer is reset, even when there were no actions to run.
             actionTimer = App.vf(10, 300);
@@ -97,14 +97,14 @@ internal sealed class AutomationBehavior : at
                 fX = App.vf(0, ut().aor().td);
                 fY = App.vf(0, ut().aor().te);
 
-                aqp().ani(fX, fY);
+                aqp().MoveTo(fX, fY);
             }
             else if (fMode == StringTable.Resolve(-1508935097))
             {
                 fX = App.vf(aqq().tw, aqq().tx);
                 fY = App.vf(aqq().ty, aqq().tz);
 
-                aqp().ani(fX, fY);
+                aqp().MoveTo(fX, fY);
             }
 
             // The next move comes 1 to 30 ticks later, a shorter minimum than the constructor's

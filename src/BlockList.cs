@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Data;
 
 /// <summary>
-/// Ban entries loaded from the database. The query concatenates the current App.aqz() value.
+/// Ban entries loaded from the database. The query concatenates the current App.GetTimestamp() value.
 /// </summary>
 internal sealed class BlockList
 {
@@ -19,9 +19,9 @@ internal sealed class BlockList
         Entries.Clear();
 
         DataTable fBans = null;
-        using (DbSession fDb = App.aqv().art())
+        using (DbSession fDb = App.GetDbPoolService().Acquire())
         {
-            fBans = fDb.atm(StringTable.Resolve(-1508953974) + App.aqz() + StringTable.Resolve(-1508942356));
+            fBans = fDb.ReadTable(StringTable.Resolve(-1508953974) + App.GetTimestamp() + StringTable.Resolve(-1508942356));
         }
         if (fBans == null)
             return;
@@ -39,7 +39,7 @@ internal sealed class BlockList
     }
 
     /// <summary>
-    /// Throws AppException2 with the entry's rs for the first matching ban; entries for which ru()
+    /// Throws AppException with the entry's rs for the first matching ban; entries for which ru()
     /// is true are skipped. Returns normally when nothing matches.
     /// </summary>
     public void ThrowIfBlocked(Session pChar) //Checar Ban
@@ -59,11 +59,11 @@ internal sealed class BlockList
                 // character and ignores case.
                 if (fBan.rq == aa.aIp && pChar.GetConnection().aoh() == fBan.rr)
                 {
-                    throw new AppException2(fBan.rs);
+                    throw new AppException(fBan.rs);
                 }
-                else if (pChar.GetCharacter() != null && fBan.rq == aa.aUser && pChar.GetCharacter().akf.ToLower() == fBan.rr.ToLower())
+                else if (pChar.GetCharacter() != null && fBan.rq == aa.aUser && pChar.GetCharacter().ItemName.ToLower() == fBan.rr.ToLower())
                 {
-                    throw new AppException2(fBan.rs);
+                    throw new AppException(fBan.rs);
                 }
             }
         }
@@ -75,15 +75,15 @@ internal sealed class BlockList
     }
 
     /// <summary>
-    /// pLiftDate is relative and is added to the current App.aqz() value. The entry is added in
+    /// pLiftDate is relative and is added to the current App.GetTimestamp() value. The entry is added in
     /// memory before the database insert.
     /// </summary>
     public void AddBlock(Session pChar, string pReason, double pLiftDate, string pRecipient, bool pIp)
     {
         aa fType = aa.aUser; //Characterban
-        string fName = pChar.GetCharacter().akf;
+        string fName = pChar.GetCharacter().ItemName;
         string fDbName = StringTable.Resolve(-1508954060);
-        double fLiftDate = App.aqz() + pLiftDate;
+        double fLiftDate = App.GetTimestamp() + pLiftDate;
 
         if (pIp)
         {
@@ -94,9 +94,9 @@ internal sealed class BlockList
 
         // Entries is modified here without the lock used in ThrowIfBlocked.
         Entries.Add(new ae(fType, fName, pRecipient, fLiftDate));
-        using (DbSession fDb = App.aqv().art())
+        using (DbSession fDb = App.GetDbPoolService().Acquire())
         {
-            fDb.zm(StringTable.Resolve(-1508953986) 
+            fDb.ExecuteQuery(StringTable.Resolve(-1508953986) 
                 + fDbName + StringTable.Resolve(-1508945590) + EscapeSql(fName) + StringTable.Resolve(-1508945590) + EscapeSql(pRecipient) + StringTable.Resolve(-1508945590)
                 + fLiftDate + StringTable.Resolve(-1508945590) + EscapeSql(pReason) + StringTable.Resolve(-1508945590) + System.DateTime.Now.ToLongDateString() + StringTable.Resolve(-1508945239));
         }
@@ -106,17 +106,17 @@ internal sealed class BlockList
         if (pIp) //Ban todas as contas logadas naquele ip
         {
             DataTable fChars = null;
-            using (DbSession fDb1 = App.aqv().art())
+            using (DbSession fDb1 = App.GetDbPoolService().Acquire())
             {
-                fChars = fDb1.atm(StringTable.Resolve(-1508953685) + EscapeSql(fName) + StringTable.Resolve(-1508942356));
+                fChars = fDb1.ReadTable(StringTable.Resolve(-1508953685) + EscapeSql(fName) + StringTable.Resolve(-1508942356));
             }
             if (fChars != null)
             {
                 foreach (DataRow fRow in fChars.Rows)
                 {
-                    using (DbSession fDb1 = App.aqv().art())
+                    using (DbSession fDb1 = App.GetDbPoolService().Acquire())
                     {
-                        fDb1.zm(StringTable.Resolve(-1508953602) + (uint)fRow[StringTable.Resolve(-1508946189)] + StringTable.Resolve(-1508944519));
+                        fDb1.ExecuteQuery(StringTable.Resolve(-1508953602) + (uint)fRow[StringTable.Resolve(-1508946189)] + StringTable.Resolve(-1508944519));
                     }
                 }
             }
@@ -124,9 +124,9 @@ internal sealed class BlockList
         else
         {
             //Ban somente do char atingido
-            using (DbSession fDb1 = App.aqv().art())
+            using (DbSession fDb1 = App.GetDbPoolService().Acquire())
             {
-                fDb1.zm(StringTable.Resolve(-1508953602) + pChar.GetCharacter().ake + StringTable.Resolve(-1508944519));
+                fDb1.ExecuteQuery(StringTable.Resolve(-1508953602) + pChar.GetCharacter().ItemId + StringTable.Resolve(-1508944519));
             }
         }
 

@@ -42,9 +42,9 @@ internal sealed class BuffRegistry
     public void LoadFromDatabase()
     {
         DataTable fTable = null;
-        using (DbSession fDb = App.aqv().art())
+        using (DbSession fDb = App.GetDbPoolService().Acquire())
         {
-            fTable = fDb.atm(StringTable.Resolve(-1508934739) + ownerId + StringTable.Resolve(-1508942356));
+            fTable = fDb.ReadTable(StringTable.Resolve(-1508934739) + ownerId + StringTable.Resolve(-1508942356));
         }
         if (fTable != null)
         {
@@ -82,7 +82,7 @@ internal sealed class BuffRegistry
     }
 
     /// <summary>
-    /// Extends an existing buff by pDays, or creates one expiring pDays after the current App.aqz()
+    /// Extends an existing buff by pDays, or creates one expiring pDays after the current App.GetTimestamp()
     /// value. Memory and database are updated together.
     /// </summary>
     public void ApplyBuff(string pCode, int pDays)
@@ -93,20 +93,20 @@ internal sealed class BuffRegistry
             TimedBuff fTeleport = buffs[pCode];
             fTeleport.Extend(pDays);
 
-            using (DbSession fDb = App.aqv().art())
+            using (DbSession fDb = App.GetDbPoolService().Acquire())
             {
-                fDb.zm(StringTable.Resolve(-1508934867) + fTeleport.GetExpiry() + StringTable.Resolve(-1508934796) + ownerId + StringTable.Resolve(-1508934818) + EscapeSql(pCode) + StringTable.Resolve(-1508944519));
+                fDb.ExecuteQuery(StringTable.Resolve(-1508934867) + fTeleport.GetExpiry() + StringTable.Resolve(-1508934796) + ownerId + StringTable.Resolve(-1508934818) + EscapeSql(pCode) + StringTable.Resolve(-1508944519));
             }
         }
         else
         {
-            int fGameMapId = (int)App.aqz();
-            int fExpireDate = (int)App.aqz() + pDays;
+            int fGameMapId = (int)App.GetTimestamp();
+            int fExpireDate = (int)App.GetTimestamp() + pDays;
             TimedBuff fTeleport = new TimedBuff(pCode, fGameMapId, fExpireDate);
 
-            using (DbSession fDb = App.aqv().art())
+            using (DbSession fDb = App.GetDbPoolService().Acquire())
             {
-                fDb.zm(StringTable.Resolve(-1508940610) + ownerId + StringTable.Resolve(-1508945590) + EscapeSql(pCode) + StringTable.Resolve(-1508945590) + fGameMapId + StringTable.Resolve(-1508945590) + fExpireDate + StringTable.Resolve(-1508945239));
+                fDb.ExecuteQuery(StringTable.Resolve(-1508940610) + ownerId + StringTable.Resolve(-1508945590) + EscapeSql(pCode) + StringTable.Resolve(-1508945590) + fGameMapId + StringTable.Resolve(-1508945590) + fExpireDate + StringTable.Resolve(-1508945239));
             }
             // The key is lowercased so later lookups with lowercase codes match.
             buffs.Add(fTeleport.GetName().ToLower(), fTeleport);

@@ -27,7 +27,7 @@ internal sealed class ClientListener
 		if (!IPAddress.TryParse(host, out iPAddress))
 		{
 			iPAddress = IPAddress.Loopback;
-			App.aqy().aax(StringTable.Resolve(-1508961706) + host + StringTable.Resolve(-1508961376) + IPAddress.Loopback.ToString() + StringTable.Resolve(-1508961396), LogLevel.Warning);
+			App.GetLoggingService().LogEvent(StringTable.Resolve(-1508961706) + host + StringTable.Resolve(-1508961376) + IPAddress.Loopback.ToString() + StringTable.Resolve(-1508961396), LogLevel.Warning);
 		}
 		this.listener = new TcpListener(iPAddress, port);
 		this.acceptCallback = new AsyncCallback(this.OnAccept);
@@ -97,7 +97,7 @@ internal sealed class ClientListener
 			// Accept failures after Stop are expected and not logged.
 			if (this.running)
 			{
-				App.aqy().aax(StringTable.Resolve(-1508961284) + ex.Message, LogLevel.Error);
+				App.GetLoggingService().LogEvent(StringTable.Resolve(-1508961284) + ex.Message, LogLevel.Error);
 			}
 		}
 		finally

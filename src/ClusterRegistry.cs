@@ -33,7 +33,7 @@ internal sealed class ClusterRegistry
     {
         // The database rows are deleted first, then both lists are reloaded and the client is
         // notified.
-        using (DbSession dbSession = App.GetDatabase().GetSession())
+        using (DbSession dbSession = App.GetDbPoolService().Acquire())
         {
             dbSession.AddParameter(StringTable.Resolve(-1508943128), (object)RegistryId);
             dbSession.ExecuteQuery(StringTable.Resolve(-1508963830));
@@ -43,7 +43,7 @@ internal sealed class ClusterRegistry
 
     public void ClearGroups()
     {
-        using (DbSession dbSession = App.GetDatabase().GetSession())
+        using (DbSession dbSession = App.GetDbPoolService().Acquire())
         {
             dbSession.AddParameter(StringTable.Resolve(-1508943128), (object)RegistryId);
             dbSession.ExecuteQuery(StringTable.Resolve(-1508963759));
@@ -59,7 +59,7 @@ internal sealed class ClusterRegistry
         {
             units.Clear();
             DataTable table = null;
-            using (DbSession dbSession = App.GetDatabase().GetSession())
+            using (DbSession dbSession = App.GetDbPoolService().Acquire())
             {
                 dbSession.AddParameter(StringTable.Resolve(-1508943128), (object)RegistryId);
                 table = dbSession.ReadTable(StringTable.Resolve(-1508963443));
@@ -77,7 +77,7 @@ internal sealed class ClusterRegistry
         {
             groups.Clear();
             DataTable table = null;
-            using (DbSession dbSession = App.GetDatabase().GetSession())
+            using (DbSession dbSession = App.GetDbPoolService().Acquire())
             {
                 dbSession.AddParameter(StringTable.Resolve(-1508943128), (object)RegistryId);
                 table = dbSession.ReadTable(StringTable.Resolve(-1508963392));
@@ -86,7 +86,7 @@ internal sealed class ClusterRegistry
             {
                 foreach (DataRow row in table.Rows)
                 {
-                    groups.Add(App.GetGame().GetGroupManager().CreateGroup(row));
+                    groups.Add(App.GetHost().GetRoles().CreateGroup(row));
                 }
             }
         }
@@ -149,7 +149,7 @@ internal sealed class ClusterRegistry
             // The unit is added in memory before the insert runs. The name is passed as a
             // parameter.
             units.Add(new SpawnedEntity(instanceId, templateId, name));
-            using (DbSession dbSession = App.GetDatabase().GetSession())
+            using (DbSession dbSession = App.GetDbPoolService().Acquire())
             {
                 dbSession.AddParameter(StringTable.Resolve(-1508944199), (object)name);
                 dbSession.ExecuteQuery(StringTable.Resolve(-1508943852) +
@@ -173,7 +173,7 @@ internal sealed class ClusterRegistry
         }
         group.IsNew = false;
         groups.Add(group);
-        using (DbSession dbSession = App.GetDatabase().GetSession())
+        using (DbSession dbSession = App.GetDbPoolService().Acquire())
         {
             dbSession.AddParameter(StringTable.Resolve(-1508963463), (object)group.Id);
             dbSession.ExecuteQuery(StringTable.Resolve(-1508963475));
@@ -209,7 +209,7 @@ internal sealed class ClusterRegistry
         // The database row is deleted only if the group was found in memory.
         if (TryRemoveGroup(groupId))
         {
-            using (DbSession dbSession = App.GetDatabase().GetSession())
+            using (DbSession dbSession = App.GetDbPoolService().Acquire())
             {
                 dbSession.AddParameter(StringTable.Resolve(-1508946632), (object)ownerId);
                 dbSession.AddParameter(StringTable.Resolve(-1508943188), (object)groupId);
@@ -228,7 +228,7 @@ internal sealed class ClusterRegistry
         lock (units)
         {
             units.Remove(FindUnit(instanceId));
-            using (DbSession dbSession = App.GetDatabase().GetSession())
+            using (DbSession dbSession = App.GetDbPoolService().Acquire())
             {
                 dbSession.ExecuteQuery(StringTable.Resolve(-1508953025) + instanceId + StringTable.Resolve(-1508944519));
             }
@@ -265,6 +265,6 @@ internal sealed class ClusterRegistry
 
     private Session GetOwner()
     {
-        return App.GetGame().GetSessionManager().GetSession(RegistryId);
+        return App.GetHost().GetAccounts().FindSessionByCharacterId(RegistryId);
     }
 }

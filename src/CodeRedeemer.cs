@@ -8,7 +8,7 @@ internal sealed class CodeRedeemer
 
 	public bool Exists(string text)
 	{
-		using (DbSession db = App.GetDatabaseManager().CreateSession())
+		using (DbSession db = App.GetDbPoolService().Acquire())
 		{
 			db.AddParameter(StringTable.Resolve(-1508955011), text);
 			if (db.ReadDataRow(StringTable.Resolve(-1508955018)) != null)
@@ -22,7 +22,7 @@ internal sealed class CodeRedeemer
 	public int GetCount(string text)
 	{
 		DataRow dataRow = null;
-		using (DbSession db = App.GetDatabaseManager().CreateSession())
+		using (DbSession db = App.GetDbPoolService().Acquire())
 		{
 			db.AddParameter(StringTable.Resolve(-1508955011), text);
 			dataRow = db.ReadDataRow(StringTable.Resolve(-1508954704));
@@ -36,10 +36,10 @@ internal sealed class CodeRedeemer
 
 	public void Delete(string text)
 	{
-		using (DbSession db = App.GetDatabaseManager().CreateSession())
+		using (DbSession db = App.GetDbPoolService().Acquire())
 		{
 			db.AddParameter(StringTable.Resolve(-1508955011), text);
-			db.RunQuery(StringTable.Resolve(-1508954643));
+			db.ExecuteQuery(StringTable.Resolve(-1508954643));
 		}
 	}
 
@@ -56,8 +56,8 @@ internal sealed class CodeRedeemer
 		Delete(text);
 		if (num > 0)
 		{
-			session.GetCharacter().Credits += num;
-			session.GetCharacter().Refresh(true);
+			session.GetCharacter().Level += num;
+			session.GetCharacter().ApplyRank(true);
 		}
 		session.Send(new PacketWriter(212u));
 	}

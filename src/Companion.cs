@@ -17,7 +17,7 @@ internal sealed class Companion
 	{
 		this.Id = id;
 		DataRow dataRow = null;
-		using (DbSession db = App.GetDatabaseManager().CreateSession())
+		using (DbSession db = App.GetDbPoolService().Acquire())
 		{
 			dataRow = db.ReadDataRow(StringTable.Resolve(-1508957680) + id.ToString() + StringTable.Resolve(-1508944519));
 		}
@@ -36,18 +36,18 @@ internal sealed class Companion
 	public void Enable()
 	{
 		Enabled = true;
-		using (DbSession db = App.GetDatabaseManager().CreateSession())
+		using (DbSession db = App.GetDbPoolService().Acquire())
 		{
-			db.RunQuery(StringTable.Resolve(-1508957225) + Id.ToString() + StringTable.Resolve(-1508944519));
+			db.ExecuteQuery(StringTable.Resolve(-1508957225) + Id.ToString() + StringTable.Resolve(-1508944519));
 		}
 	}
 
 	public void Disable()
 	{
 		Enabled = false;
-		using (DbSession db = App.GetDatabaseManager().CreateSession())
+		using (DbSession db = App.GetDbPoolService().Acquire())
 		{
-			db.RunQuery(StringTable.Resolve(-1508957427) + Id.ToString() + StringTable.Resolve(-1508944519));
+			db.ExecuteQuery(StringTable.Resolve(-1508957427) + Id.ToString() + StringTable.Resolve(-1508944519));
 		}
 	}
 
@@ -73,9 +73,9 @@ internal sealed class Companion
 			column = StringTable.Resolve(-1508954959);
 			break;
 		}
-		using (DbSession db = App.GetDatabaseManager().CreateSession())
+		using (DbSession db = App.GetDbPoolService().Acquire())
 		{
-			db.RunQuery(StringTable.Resolve(-1508954965) + column + StringTable.Resolve(-1508942251) + text + StringTable.Resolve(-1508945256) + num2.ToString() + StringTable.Resolve(-1508945256) + App.FormatBool(extra).ToString() + StringTable.Resolve(-1508954887) + Id.ToString() + StringTable.Resolve(-1508944519));
+			db.ExecuteQuery(StringTable.Resolve(-1508954965) + column + StringTable.Resolve(-1508942251) + text + StringTable.Resolve(-1508945256) + num2.ToString() + StringTable.Resolve(-1508945256) + App.FormatBool(extra).ToString() + StringTable.Resolve(-1508954887) + Id.ToString() + StringTable.Resolve(-1508944519));
 		}
 		this.GetSkill(num).Name = text;
 		this.GetSkill(num).Level = num2;

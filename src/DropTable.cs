@@ -42,7 +42,7 @@ internal sealed class DropTable
         if (HasMultipleTemplates())
             return null;
 
-        return App.aqx().asc().aqm(TemplateIds[0]);
+        return App.GetHost().GetServers().Find(TemplateIds[0]);
     }
 
     public void WritePacket(PacketWriter pList)

@@ -112,7 +112,7 @@ sealed class EntityCache
             }
             catch (InvalidOperationException)
             {
-                App.aqy().aax(StringTable.Resolve(-1508952688), LogLevel.Error);
+                App.GetLoggingService().LogEvent(StringTable.Resolve(-1508952688), LogLevel.Error);
             }
             finally
             {
@@ -134,9 +134,9 @@ sealed class EntityCache
         DataTable dataTable = null;
         settings.Clear();
 
-        using (DbSession bT = App.aqv().art())
+        using (DbSession bT = App.GetDbPoolService().Acquire())
         {
-            dataTable = bT.atm(StringTable.Resolve(-1508952603));
+            dataTable = bT.ReadTable(StringTable.Resolve(-1508952603));
         }
 
         if (dataTable == null)
@@ -146,7 +146,7 @@ sealed class EntityCache
         {
             // Add throws on a duplicate key, so two rows with the same name stop the load partway,
             // with settings already cleared.
-            settings.Add((string)dataRow[StringTable.Resolve(-1508946189)], new SettingDefinition((string)dataRow[StringTable.Resolve(-1508946189)], (int)dataRow[StringTable.Resolve(-1508952827)], (int)dataRow[StringTable.Resolve(-1508952712)], (double)dataRow[StringTable.Resolve(-1508952721)], (int)dataRow[StringTable.Resolve(-1508952734)], (string)dataRow[StringTable.Resolve(-1508952749)], (string)dataRow[StringTable.Resolve(-1508952765)], App.vf(dataRow[StringTable.Resolve(-1508939468)].ToString())));
+            settings.Add((string)dataRow[StringTable.Resolve(-1508946189)], new SettingDefinition((string)dataRow[StringTable.Resolve(-1508946189)], (int)dataRow[StringTable.Resolve(-1508952827)], (int)dataRow[StringTable.Resolve(-1508952712)], (double)dataRow[StringTable.Resolve(-1508952721)], (int)dataRow[StringTable.Resolve(-1508952734)], (string)dataRow[StringTable.Resolve(-1508952749)], (string)dataRow[StringTable.Resolve(-1508952765)], App.ParseBool(dataRow[StringTable.Resolve(-1508939468)].ToString())));
         }
 
     }
@@ -185,9 +185,9 @@ sealed class EntityCache
         else
         {
             DataRow dataRow = null;
-            using (DbSession bT = App.aqv().art())
+            using (DbSession bT = App.GetDbPoolService().Acquire())
             {
-                dataRow = bT.atn(StringTable.Resolve(-1508952404) + objectGuid + StringTable.Resolve(-1508944519));
+                dataRow = bT.ReadDataRow(StringTable.Resolve(-1508952404) + objectGuid + StringTable.Resolve(-1508944519));
             }
 
             if (dataRow == null)
@@ -224,7 +224,7 @@ sealed class EntityCache
 
         worldObject.aou();
         worldObject.aox();
-        App.aqy().aax(StringTable.Resolve(-1508952443) + worldObject.mr + StringTable.Resolve(-1508952342) + objectGuid + StringTable.Resolve(-1508952360), LogLevel.Info);
+        App.GetLoggingService().LogEvent(StringTable.Resolve(-1508952443) + worldObject.GetName() + StringTable.Resolve(-1508952342) + objectGuid + StringTable.Resolve(-1508952360), LogLevel.Info);
     }
     /// <summary>
     /// Only queues; the object is removed on the next maintenance pass, not here.
@@ -251,7 +251,7 @@ sealed class EntityCache
             worldObject.oi();
             entities.Remove(objectGuid);
         }
-        App.aqy().aax(StringTable.Resolve(-1508952368) + worldObject.mr + StringTable.Resolve(-1508952342) + objectGuid + StringTable.Resolve(-1508952360), LogLevel.Info);
+        App.GetLoggingService().LogEvent(StringTable.Resolve(-1508952368) + worldObject.GetName() + StringTable.Resolve(-1508952342) + objectGuid + StringTable.Resolve(-1508952360), LogLevel.Info);
     }
     /// <summary>
     /// Linear scan over all objects comparing aos(), not a key lookup.
@@ -278,7 +278,7 @@ sealed class EntityCache
             account.SendNotice(StringTable.Resolve(-1508952525));
             return null;
         }
-        else if (settings[objectType].tg && !account.GetCharacter().alp(StringTable.Resolve(-1508952471)))
+        else if (settings[objectType].tg && !account.GetCharacter().HasTag(StringTable.Resolve(-1508952471)))
         {
             account.SendNotice(StringTable.Resolve(-1508952507));
             return null;
@@ -292,21 +292,21 @@ sealed class EntityCache
         }
 
         //save object in the database
-        using (DbSession bT = App.aqv().art())
+        using (DbSession bT = App.GetDbPoolService().Acquire())
         {
-            bT.zm(StringTable.Resolve(-1508944994), objectName);
-            bT.zm(StringTable.Resolve(-1508952102), objectType);
-            bT.zm(StringTable.Resolve(-1508935871), account.GetCharacter().akf);
-            bT.zm(StringTable.Resolve(-1508952114));
+            bT.AddParameter(StringTable.Resolve(-1508944994), objectName);
+            bT.AddParameter(StringTable.Resolve(-1508952102), objectType);
+            bT.AddParameter(StringTable.Resolve(-1508935871), account.GetCharacter().ItemName);
+            bT.ExecuteQuery(StringTable.Resolve(-1508952114));
         }
 
         //we have to read out ObjectGuid
         uint vr = 0;
-        using (DbSession bT = App.aqv().art())
+        using (DbSession bT = App.GetDbPoolService().Acquire())
         {
-            bT.zm(StringTable.Resolve(-1508944994), objectName);
-            bT.zm(StringTable.Resolve(-1508935871), account.GetCharacter().akf);
-            vr = (uint)bT.atn(StringTable.Resolve(-1508952223))[0];
+            bT.AddParameter(StringTable.Resolve(-1508944994), objectName);
+            bT.AddParameter(StringTable.Resolve(-1508935871), account.GetCharacter().ItemName);
+            vr = (uint)bT.ReadDataRow(StringTable.Resolve(-1508952223))[0];
         }
 
         return LoadEntity(vr);

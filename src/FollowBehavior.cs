@@ -12,7 +12,7 @@ internal sealed class FollowBehavior : StateBehavior
 			UnitState unit = context.GetZone().GetUnit(context.HeldUnitId);
 			if (unit != null)
 			{
-				unit.CanWalk = true;
+				unit.CanMove = true;
 			}
 		}
 	}
@@ -25,28 +25,28 @@ internal sealed class FollowBehavior : StateBehavior
 			UnitState unit = context.GetZone().GetUnit(context.HeldUnitId);
 			if (unit != null)
 			{
-				unit.CanWalk = true;
+				unit.CanMove = true;
 			}
 		}
 	}
 
 	public override void Update(Session session, ActorContext context, int value, bool valid)
 	{
-		if (context.Status != StringTable.Resolve(-1508944557) && context.GetDefinition().Items.Count >= 1 && context.HeldUnitId == 0u)
+		if (context.Status != StringTable.Resolve(-1508944557) && context.GetDefinition().Requirements.Count >= 1 && context.HeldUnitId == 0u)
 		{
-			UnitState unit = context.GetZone().GetUnit(session.GetCharacter().Id);
+			UnitState unit = context.GetZone().GetUnit(session.GetCharacter().ItemId);
 			if (unit == null)
 			{
 				return;
 			}
 			if (!context.GetZone().IsInRange(unit.PosX, unit.PosY, context.X, context.Y))
 			{
-				unit.WalkTo(context.GetPosition());
+				unit.MoveTo(context.GetPosition());
 				return;
 			}
-			context.HeldUnitId = session.GetCharacter().Id;
-			unit.CanWalk = false;
-			unit.ResetPath(true);
+			context.HeldUnitId = session.GetCharacter().ItemId;
+			unit.CanMove = false;
+			unit.ResetMovement(true);
 			unit.SetRotation(DirectionHelper.GetDirection(unit.PosX, unit.PosY, context.X, context.Y));
 			context.SetTimer(2);
 			context.Status = StringTable.Resolve(-1508944557);

@@ -37,13 +37,13 @@ internal sealed class GuardedCycleHandler : StateBehavior
         // still goes on to compute the next state.
         if (this.maxState == 0)
         {
-            context.ajn(false, true);
+            context.SetActive(false, true);
         }
         int current = 0;
         int next = 0;
         try
         {
-            current = int.Parse(context.ajd);
+            current = int.Parse(context.Status);
         }
         catch (Exception)
         {
@@ -63,11 +63,11 @@ internal sealed class GuardedCycleHandler : StateBehavior
         // Only the move back to 0 is guarded; moving up between states never checks the cells.
         if (next == 0)
         {
-            if (context.avx().ob(context.aje, context.ajf))
+            if (context.GetZone().ob(context.X, context.Y))
             {
                 return;
             }
-            Dictionary<int, Point3> dictionary = context.avx().oa(context.avw().MaxStack, context.avw().Rarity, context.aje, context.ajf, context.ajh);
+            Dictionary<int, Point3> dictionary = context.GetZone().oa(context.GetDefinition().MaxStack, context.GetDefinition().Rarity, context.X, context.Y, context.ajh);
             // A null footprint counts as empty, so only the object's own cell is checked.
             if (dictionary == null)
             {
@@ -75,15 +75,15 @@ internal sealed class GuardedCycleHandler : StateBehavior
             }
             foreach (Point3 point in dictionary.Values)
             {
-                if (context.avx().ob(point.GetX(), point.GetY()))
+                if (context.GetZone().ob(point.GetX(), point.GetY()))
                 {
                     return;
                 }
             }
         }
-        context.ajd = next.ToString();
+        context.Status = next.ToString();
         context.avz();
         // od runs only after a change was accepted and saved.
-        context.avx().od();
+        context.GetZone().od();
     }
 }

@@ -25,9 +25,9 @@ internal sealed class GuildDirectory
         Guilds.Clear();
 
         DataTable fClans = null;
-        using (DbSession fDb = App.aqv().art())
+        using (DbSession fDb = App.GetDbPoolService().Acquire())
         {
-            fClans = fDb.atm(StringTable.Resolve(-1508950550));
+            fClans = fDb.ReadTable(StringTable.Resolve(-1508950550));
         }
         if (fClans == null)
             return;
@@ -59,9 +59,9 @@ internal sealed class GuildDirectory
         Members.Clear();
 
         DataTable fMembers = null;
-        using (DbSession fDb = App.aqv().art())
+        using (DbSession fDb = App.GetDbPoolService().Acquire())
         {
-            fMembers = fDb.atm(StringTable.Resolve(-1508950588));
+            fMembers = fDb.ReadTable(StringTable.Resolve(-1508950588));
         }
         if (fMembers == null)
             return;
@@ -214,12 +214,12 @@ internal sealed class GuildDirectory
     public PacketWriter BuildSearchPacket(string pText)
     {
         DataTable fTable = null;
-        using (DbSession fDb = App.aqv().art())
+        using (DbSession fDb = App.GetDbPoolService().Acquire())
         {
             // The search text is passed as a separate argument to zm, not concatenated, before the
             // query runs on the same session.
-            fDb.zm(StringTable.Resolve(-1508958502), pText);
-            fTable = fDb.atm(StringTable.Resolve(-1508950675));
+            fDb.AddParameter(StringTable.Resolve(-1508958502), pText);
+            fTable = fDb.ReadTable(StringTable.Resolve(-1508950675));
         }
 
         PacketWriter fResult = new PacketWriter(521);

@@ -78,9 +78,9 @@ internal sealed class InventoryList
 		}
 		if (extra)
 		{
-			using (DbSession db = App.GetDatabaseManager().CreateSession())
+			using (DbSession db = App.GetDbPoolService().Acquire())
 			{
-				db.RunQuery(StringTable.Resolve(-1508961893) + ownerId.ToString() + StringTable.Resolve(-1508945590) + MySqlHelper.EscapeString(text) + StringTable.Resolve(-1508945590) + num.ToString() + StringTable.Resolve(-1508945239));
+				db.ExecuteQuery(StringTable.Resolve(-1508961893) + ownerId.ToString() + StringTable.Resolve(-1508945590) + MySqlHelper.EscapeString(text) + StringTable.Resolve(-1508945590) + num.ToString() + StringTable.Resolve(-1508945239));
 			}
 		}
 		entries.Add(new NamedValue(text, num));
@@ -110,9 +110,9 @@ internal sealed class InventoryList
 	{
 		if (Contains(text))
 		{
-			using (DbSession db = App.GetDatabaseManager().CreateSession())
+			using (DbSession db = App.GetDbPoolService().Acquire())
 			{
-				db.RunQuery(StringTable.Resolve(-1508961839) + MySqlHelper.EscapeString(text) + StringTable.Resolve(-1508942460) + ownerId.ToString() + StringTable.Resolve(-1508944519));
+				db.ExecuteQuery(StringTable.Resolve(-1508961839) + MySqlHelper.EscapeString(text) + StringTable.Resolve(-1508942460) + ownerId.ToString() + StringTable.Resolve(-1508944519));
 			}
 			entries.Remove(Find(text));
 		}
@@ -122,9 +122,9 @@ internal sealed class InventoryList
 	{
 		entries.Clear();
 		DataTable dataTable = null;
-		using (DbSession db = App.GetDatabaseManager().CreateSession())
+		using (DbSession db = App.GetDbPoolService().Acquire())
 		{
-			dataTable = db.ReadDataTable(StringTable.Resolve(-1508962016) + ownerId.ToString() + StringTable.Resolve(-1508942356));
+			dataTable = db.ReadTable(StringTable.Resolve(-1508962016) + ownerId.ToString() + StringTable.Resolve(-1508942356));
 		}
 		if (dataTable == null)
 		{

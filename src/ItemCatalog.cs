@@ -25,9 +25,9 @@ internal sealed class ItemCatalog
 	{
 		this.ClearItems();
 		DataTable dataTable = null;
-		using (DbSession dbSession = App.aqv().art())
+		using (DbSession dbSession = App.GetDbPoolService().Acquire())
 		{
-			dataTable = dbSession.atm(StringTable.Resolve(-1508961481));
+			dataTable = dbSession.ReadTable(StringTable.Resolve(-1508961481));
 		}
 		if (dataTable != null)
 		{
@@ -46,10 +46,10 @@ internal sealed class ItemCatalog
 		this.ClearIds();
 		DataTable dataTable = null;
 		DataTable dataTable2 = null;
-		using (DbSession dbSession = App.aqv().art())
+		using (DbSession dbSession = App.GetDbPoolService().Acquire())
 		{
-			dataTable = dbSession.atm(StringTable.Resolve(-1508961527));
-			dataTable2 = dbSession.atm(StringTable.Resolve(-1508961426));
+			dataTable = dbSession.ReadTable(StringTable.Resolve(-1508961527));
+			dataTable2 = dbSession.ReadTable(StringTable.Resolve(-1508961426));
 		}
 		if (dataTable != null)
 		{
@@ -99,7 +99,7 @@ internal sealed class ItemCatalog
 		// Names reached by OwnerId are listed first, then names whose value matches any entry from
 		// oz; a name can appear in both.
 		list.AddRange(this.GetNamesUpTo(record.OwnerId));
-		foreach (string value in record.GetTimer().oz())
+		foreach (string value in record.GetTimer().GetBuffNames())
 		{
 			list.AddRange(this.GetKeysWithValue(value));
 		}

@@ -20,9 +20,9 @@ internal sealed class ItemPool
     {
         Items.Clear();
         DataTable fTable = null;
-        using (DbSession fDb = App.aqv().art())
+        using (DbSession fDb = App.GetDbPoolService().Acquire())
         {
-            fTable = fDb.atm(StringTable.Resolve(-1508947892));
+            fTable = fDb.ReadTable(StringTable.Resolve(-1508947892));
         }
         if (fTable == null)
             return;

@@ -96,7 +96,7 @@ internal sealed class ItemRecord
         IsLoaded = false;
         IsClosed = false;
 
-        App.GetLogger().WriteLine(itemName + StringTable.Resolve(-1508962419), LogLevel.Info);
+        App.GetLoggingService().LogEvent(itemName + StringTable.Resolve(-1508962419), LogLevel.Info);
     }
 
     /// <summary>
@@ -117,7 +117,7 @@ internal sealed class ItemRecord
         {
             return null;
         }
-        return App.GetGame().GetZoneManager().GetZone(ActiveZoneId);
+        return App.GetHost().GetNotifications().FindById(ActiveZoneId);
     }
 
     /// <summary>
@@ -142,14 +142,14 @@ internal sealed class ItemRecord
     /// </summary>
     public bool HasTag(string tag)
     {
-        if (App.GetGame().GetRoleManager().HasRight(OwnerId, tag))
+        if (App.GetHost().GetReports().IsLevelReached(OwnerId, tag))
         {
             return true;
         }
 
         foreach (string name in GetTimer().GetBuffNames())
         {
-            if (App.GetGame().GetRoleManager().HasRight(name, tag))
+            if (App.GetHost().GetReports().HasValue(name, tag))
             {
                 return true;
             }
@@ -164,7 +164,7 @@ internal sealed class ItemRecord
         // stale entries.
         ZoneIds.Clear();
         DataTable dataTable = null;
-        using (DbSession dbSession = App.GetDatabase().GetSession())
+        using (DbSession dbSession = App.GetDbPoolService().Acquire())
         {
             dataTable = dbSession.ReadTable(StringTable.Resolve(-1508962309) + ItemId + StringTable.Resolve(-1508942356));
         }
@@ -182,7 +182,7 @@ internal sealed class ItemRecord
     {
         PageIds.Clear();
         DataTable dataTable = null;
-        using (DbSession dbSession = App.GetDatabase().GetSession())
+        using (DbSession dbSession = App.GetDbPoolService().Acquire())
         {
             dataTable = dbSession.ReadTable(StringTable.Resolve(-1508962500) + ItemId + StringTable.Resolve(-1508942356));
         }
@@ -200,7 +200,7 @@ internal sealed class ItemRecord
     {
         Tags.Clear();
         DataTable dataTable = null;
-        using (DbSession dbSession = App.GetDatabase().GetSession())
+        using (DbSession dbSession = App.GetDbPoolService().Acquire())
         {
             dataTable = dbSession.ReadTable(StringTable.Resolve(-1508962447) + ItemId + StringTable.Resolve(-1508942356));
         }
@@ -216,7 +216,7 @@ internal sealed class ItemRecord
         // time the count reaches five.
         if (Tags.Count >= 5)
         {
-            App.GetGame().GetAchievementManager().Progress(GetSession(), 7u, 1);
+            App.GetHost().GetJobs().ave(GetSession(), 7u, 1);
         }
     }
 
@@ -224,7 +224,7 @@ internal sealed class ItemRecord
     {
         Counts.Clear();
         DataTable dataTable = null;
-        using (DbSession dbSession = App.GetDatabase().GetSession())
+        using (DbSession dbSession = App.GetDbPoolService().Acquire())
         {
             dataTable = dbSession.ReadTable(StringTable.Resolve(-1508964171) + ItemId + StringTable.Resolve(-1508942356));
         }
@@ -246,10 +246,10 @@ internal sealed class ItemRecord
         {
             return;
         }
-        App.GetLogger().WriteLine(ItemName + StringTable.Resolve(-1508964303), LogLevel.Info);
+        App.GetLoggingService().LogEvent(ItemName + StringTable.Resolve(-1508964303), LogLevel.Info);
         IsClosed = true;
         var dateTime = DateTime.Now;
-        using (DbSession dbSession = App.GetDatabase().GetSession())
+        using (DbSession dbSession = App.GetDbPoolService().Acquire())
         {
             dbSession.ExecuteQuery(StringTable.Resolve(-1508964322) +
                                    dateTime.ToString() +
@@ -260,7 +260,7 @@ internal sealed class ItemRecord
         // The session leaves its zone before the report and buffs are released.
         if (IsActive())
         {
-            App.GetGame().GetZoneManager().GetZone(ActiveZoneId).RemoveSession(GetSession(), false, false);
+            App.GetHost().GetNotifications().FindById(ActiveZoneId).RemoveSession(GetSession(), false, false);
         }
         if (report != null)
         {
@@ -279,7 +279,7 @@ internal sealed class ItemRecord
 
     public void ActivateZone(uint zoneId)
     {
-        using (DbSession dbSession = App.GetDatabase().GetSession())
+        using (DbSession dbSession = App.GetDbPoolService().Acquire())
         {
             // The row is written before ActiveZoneId changes, and the report refresh then sees the
             // new zone.
@@ -304,7 +304,7 @@ internal sealed class ItemRecord
 
     public void DeactivateZone()
     {
-        using (DbSession dbSession = App.GetDatabase().GetSession())
+        using (DbSession dbSession = App.GetDbPoolService().Acquire())
         {
             // The query uses the current ActiveZoneId, so it has to run before the id is zeroed
             // below.
@@ -349,7 +349,7 @@ internal sealed class ItemRecord
         GetSession().GetHandler().SendResponse();
         if (save)
         {
-            using (DbSession dbSession = App.GetDatabase().GetSession())
+            using (DbSession dbSession = App.GetDbPoolService().Acquire())
             {
                 dbSession.ExecuteQuery(StringTable.Resolve(-1508964012) +
                                        Level +
@@ -377,7 +377,7 @@ internal sealed class ItemRecord
         GetSession().GetHandler().SendResponse();
         if (save)
         {
-            using (DbSession dbSession = App.GetDatabase().GetSession())
+            using (DbSession dbSession = App.GetDbPoolService().Acquire())
             {
                 dbSession.ExecuteQuery(StringTable.Resolve(-1508963663) +
                                        Rank +
@@ -414,7 +414,7 @@ internal sealed class ItemRecord
     /// </summary>
     private Session GetSession()
     {
-        return App.GetGame().GetSessionManager().GetSession(ItemId);
+        return App.GetHost().GetAccounts().FindSessionByCharacterId(ItemId);
     }
 
     public BuffRegistry GetTimer()

@@ -42,7 +42,7 @@ internal sealed class LimitedCycleHandler : StateBehavior
         try
         {
             // Unparsable or empty text leaves current at 0, so the next state becomes 1.
-            current = int.Parse(context.ajd);
+            current = int.Parse(context.Status);
         }
         catch (Exception)
         {
@@ -59,7 +59,7 @@ internal sealed class LimitedCycleHandler : StateBehavior
         {
             next = current + 1;
         }
-        context.ajd = next.ToString();
+        context.Status = next.ToString();
         context.avz();
     }
 }

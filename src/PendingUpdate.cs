@@ -17,8 +17,8 @@ sealed class PendingUpdate
         // Skipped when the unit is gone or has no target by the time it is applied.
         if (unit == null || unit.HasNoTarget())
             return;
-        unit.GetOwner().GetCharacter().akx = true;
-        unit.GetOwner().GetCharacter().aky = amount;
+        unit.GetOwner().GetCharacter().IsDirty = true;
+        unit.GetOwner().GetCharacter().LastSeenId = amount;
         unit.GetOwner().GetHandler().fm(targetId, string.Empty);
     }
 }

@@ -12,7 +12,7 @@ internal sealed class PickUpBehavior : StateBehavior
 			UnitState unit = context.GetZone().GetUnit(context.HeldUnitId);
 			if (unit != null)
 			{
-				unit.ResetPath(true);
+				unit.ResetMovement(true);
 				unit.ClearMoveFlags();
 			}
 			context.HeldUnitId = 0u;
@@ -27,7 +27,7 @@ internal sealed class PickUpBehavior : StateBehavior
 			UnitState unit = context.GetZone().GetUnit(context.HeldUnitId);
 			if (unit != null)
 			{
-				unit.ResetPath(true);
+				unit.ResetMovement(true);
 				unit.ClearMoveFlags();
 			}
 			context.HeldUnitId = 0u;
@@ -36,27 +36,27 @@ internal sealed class PickUpBehavior : StateBehavior
 
 	public override void Update(Session session, ActorContext context, int value, bool valid)
 	{
-		UnitState unit = context.GetZone().GetUnit(session.GetCharacter().Id);
+		UnitState unit = context.GetZone().GetUnit(session.GetCharacter().ItemId);
 		if (unit == null)
 		{
 			return;
 		}
-		if (unit.GetPosition() != context.GetPosition() && unit.CanWalk)
+		if (unit.GetPosition() != context.GetPosition() && unit.CanMove)
 		{
-			unit.WalkTo(context.GetPosition());
+			unit.MoveTo(context.GetPosition());
 		}
 		else if (context.GetZone().IsInRange(context.GetTarget().X, context.GetTarget().Y, context.Range, true))
 		{
 			if (context.HeldUnitId == 0u)
 			{
 				context.HeldUnitId = unit.UnitId;
-				unit.CanWalk = false;
+				unit.CanMove = false;
 				if (unit.IsWalking && (unit.GoalX != context.GetPosition().X || unit.GoalY != context.GetPosition().Y))
 				{
-					unit.ResetPath(true);
+					unit.ResetMovement(true);
 				}
-				unit.IsCarried = true;
-				unit.WalkTo(context.GetHoldPosition());
+				unit.IsFrozen = true;
+				unit.MoveTo(context.GetHoldPosition());
 				context.SetTimer(3);
 			}
 		}

@@ -29,8 +29,8 @@ internal sealed class PlayerReport
     public PacketWriter BuildPacket(Session pChar)
     {
         PacketWriter fInvite = new PacketWriter(370);
-        fInvite.WriteSeparatedString(pChar.GetCharacter().ake.ToString());
-        fInvite.WriteSeparatedString(pChar.GetCharacter().akf);
+        fInvite.WriteSeparatedString(pChar.GetCharacter().ItemId.ToString());
+        fInvite.WriteSeparatedString(pChar.GetCharacter().ItemName);
         fInvite.WriteSeparatedString(ReporterId.ToString());
         fInvite.WriteInt(Severity);
         fInvite.WriteSeparatedString(ReporterName);

@@ -53,7 +53,7 @@ internal sealed class RecordEntry
 		{
 			return new EntityRecord();
 		}
-		return App.aqx().ash().aoa(this.ItemId);
+		return App.GetHost().GetNotifications().LoadEntity(this.ItemId);
 	}
 
 	public void WriteTo(PacketWriter packet)

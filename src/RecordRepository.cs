@@ -35,11 +35,11 @@ internal sealed class RecordRepository
 		DataTable dataTable = null;
 		DataTable dataTable2 = null;
 		DataTable dataTable3 = null;
-		using (DbSession dbSession = App.aqv().art())
+		using (DbSession dbSession = App.GetDbPoolService().Acquire())
 		{
-			dataTable = dbSession.atm(StringTable.Resolve(-1508959062));
-			dataTable2 = dbSession.atm(StringTable.Resolve(-1508959001));
-			dataTable3 = dbSession.atm(StringTable.Resolve(-1508959206));
+			dataTable = dbSession.ReadTable(StringTable.Resolve(-1508959062));
+			dataTable2 = dbSession.ReadTable(StringTable.Resolve(-1508959001));
+			dataTable3 = dbSession.ReadTable(StringTable.Resolve(-1508959206));
 		}
 		if (dataTable != null)
 		{
@@ -178,7 +178,7 @@ internal sealed class RecordRepository
 			foreach (uint zoneId in session.GetCharacter().ZoneIds)
 			{
 				// aoa's result is used without a null check, so every zone id must resolve.
-				App.aqx().ash().aoa(zoneId).aar(packet, false);
+				App.GetHost().GetNotifications().LoadEntity(zoneId).aar(packet, false);
 			}
 		}
 		finally
@@ -194,9 +194,9 @@ internal sealed class RecordRepository
 	public PacketWriter BuildMatchingPacket(Session session)
 	{
 		DataTable dataTable = null;
-		using (DbSession dbSession = App.aqv().art())
+		using (DbSession dbSession = App.GetDbPoolService().Acquire())
 		{
-			dataTable = dbSession.atm(StringTable.Resolve(-1508958934));
+			dataTable = dbSession.ReadTable(StringTable.Resolve(-1508958934));
 		}
 		List<EntityRecord> list = new List<EntityRecord>();
 		List<uint> list2 = new List<uint>();
@@ -204,7 +204,7 @@ internal sealed class RecordRepository
 		{
 			foreach (DataRow dataRow in dataTable.Rows)
 			{
-				EntityRecord entity = App.aqx().ash().aoa((uint)dataRow[StringTable.Resolve(-1508947389)]);
+				EntityRecord entity = App.GetHost().GetNotifications().LoadEntity((uint)dataRow[StringTable.Resolve(-1508947389)]);
 				// Skips missing entities, those where aar() is true, and repeats of the same zv,
 				// so each zv is sent once.
 				if (entity != null && !entity.aar() && !list2.Contains(entity.zv))
@@ -234,7 +234,7 @@ internal sealed class RecordRepository
 		// with true.
 		packet.WriteInt(12);
 		packet.WriteSeparatedString(string.Empty);
-		List<Zone> list = App.aqx().ash().anz(zoneId);
+		List<Zone> list = App.GetHost().GetNotifications().FindByType(zoneId);
 		packet.WriteInt(list.Count);
 		foreach (Zone zone in list)
 		{
@@ -249,9 +249,9 @@ internal sealed class RecordRepository
 	{
 		Dictionary<string, int> dictionary = new Dictionary<string, int>();
 		DataTable dataTable = null;
-		using (DbSession dbSession = App.aqv().art())
+		using (DbSession dbSession = App.GetDbPoolService().Acquire())
 		{
-			dataTable = dbSession.atm(StringTable.Resolve(-1508958881));
+			dataTable = dbSession.ReadTable(StringTable.Resolve(-1508958881));
 		}
 		if (dataTable != null)
 		{
@@ -301,7 +301,7 @@ internal sealed class RecordRepository
 	public PacketWriter BuildSearchPacket(string query)
 	{
 		DataTable dataTable = null;
-		using (DbSession dbSession = App.aqv().art())
+		using (DbSession dbSession = App.GetDbPoolService().Acquire())
 		{
 			// The query is lowercased, passed through arb and trimmed; an empty result skips the
 			// query and sends an empty list.
@@ -310,9 +310,9 @@ internal sealed class RecordRepository
 			{
 				// The first parameter gets the suffix appended, and the second gets it on both
 				// sides.
-				dbSession.zm(StringTable.Resolve(-1508958502), query + StringTable.Resolve(-1508949581));
-				dbSession.zm(StringTable.Resolve(-1508958514), StringTable.Resolve(-1508949581) + query + StringTable.Resolve(-1508949581));
-				dataTable = dbSession.atm(StringTable.Resolve(-1508958663));
+				dbSession.AddParameter(StringTable.Resolve(-1508958502), query + StringTable.Resolve(-1508949581));
+				dbSession.AddParameter(StringTable.Resolve(-1508958514), StringTable.Resolve(-1508949581) + query + StringTable.Resolve(-1508949581));
+				dataTable = dbSession.ReadTable(StringTable.Resolve(-1508958663));
 			}
 		}
 		List<EntityRecord> list = new List<EntityRecord>();
@@ -369,7 +369,7 @@ internal sealed class RecordRepository
 		}
 		packet.WriteSeparatedString("");
 		DataTable dataTable = null;
-		using (DbSession dbSession = App.aqv().art())
+		using (DbSession dbSession = App.GetDbPoolService().Acquire())
 		{
 			switch (groupId)
 			{
@@ -383,7 +383,7 @@ internal sealed class RecordRepository
                     Monitor.Enter(accounts, ref flag);
 					foreach (AccountHandle account in session.GetCharacter().GetReport().avk())
 					{
-						Session other = App.aqx().asa().ass(account.GetAccountId());
+						Session other = App.GetHost().GetAccounts().FindSessionByCharacterId(account.GetAccountId());
 						// Only reported accounts that are online with a positive ActiveZoneId
 						// contribute a zone.
 						if (other != null && other.GetCharacter() != null && other.GetCharacter().ActiveZoneId > 0u)
@@ -415,7 +415,7 @@ internal sealed class RecordRepository
 				// With no zones the query is skipped and the packet gets a count of 0.
 				if (num > 0)
 				{
-					dataTable = dbSession.atm(stringBuilder.ToString());
+					dataTable = dbSession.ReadTable(stringBuilder.ToString());
 				}
 				else
 				{
@@ -458,7 +458,7 @@ internal sealed class RecordRepository
 				stringBuilder2.Append(StringTable.Resolve(-1508958409));
 				if (num2 > 0)
 				{
-					dataTable = dbSession.atm(stringBuilder2.ToString());
+					dataTable = dbSession.ReadTable(stringBuilder2.ToString());
 				}
 				else
 				{
@@ -467,18 +467,18 @@ internal sealed class RecordRepository
 				break;
 			}
 			case -3:
-				dataTable = dbSession.atm(StringTable.Resolve(-1508958338) + RecordRepository.EscapeSql(session.GetCharacter().ItemName) + StringTable.Resolve(-1508958384));
+				dataTable = dbSession.ReadTable(StringTable.Resolve(-1508958338) + RecordRepository.EscapeSql(session.GetCharacter().ItemName) + StringTable.Resolve(-1508958384));
 				break;
 			case -2:
-				dataTable = dbSession.atm(StringTable.Resolve(-1508960072));
+				dataTable = dbSession.ReadTable(StringTable.Resolve(-1508960072));
 				break;
 			case -1:
-				dataTable = dbSession.atm(StringTable.Resolve(-1508960040));
+				dataTable = dbSession.ReadTable(StringTable.Resolve(-1508960040));
 				break;
 			default:
 				// groupId is an int, so putting it into the text adds only digits and an optional
 				// minus sign.
-				dataTable = dbSession.atm(StringTable.Resolve(-1508960144) + groupId + StringTable.Resolve(-1508960185));
+				dataTable = dbSession.ReadTable(StringTable.Resolve(-1508960144) + groupId + StringTable.Resolve(-1508960185));
 				break;
 			}
 		}
@@ -493,7 +493,7 @@ internal sealed class RecordRepository
 			{
 				// Every returned id must resolve through aoa, since the result is used without a
 				// null check.
-				App.aqx().ash().aoa((uint)dataRow[StringTable.Resolve(-1508946189)]).aar(packet, false);
+				App.GetHost().GetNotifications().LoadEntity((uint)dataRow[StringTable.Resolve(-1508946189)]).aar(packet, false);
 			}
 		}
 		return packet;

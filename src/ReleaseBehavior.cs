@@ -12,9 +12,9 @@ internal sealed class ReleaseBehavior : StateBehavior
 			UnitState unit = context.GetZone().GetUnit(context.HeldUnitId);
 			if (unit != null)
 			{
-				unit.ResetPath(true);
-				unit.IsCarried = false;
-				unit.CanWalk = true;
+				unit.ResetMovement(true);
+				unit.IsFrozen = false;
+				unit.CanMove = true;
 			}
 			context.HeldUnitId = 0u;
 		}
@@ -23,9 +23,9 @@ internal sealed class ReleaseBehavior : StateBehavior
 			UnitState unit2 = context.GetZone().GetUnit(context.TargetUnitId);
 			if (unit2 != null)
 			{
-				unit2.ResetPath(true);
-				unit2.IsCarried = false;
-				unit2.CanWalk = true;
+				unit2.ResetMovement(true);
+				unit2.IsFrozen = false;
+				unit2.CanMove = true;
 			}
 			context.TargetUnitId = 0u;
 		}
@@ -58,7 +58,7 @@ internal sealed class ReleaseBehavior : StateBehavior
 
 	public override void Update(Session session, ActorContext context, int value, bool valid)
 	{
-		UnitState unit = context.GetZone().GetUnit(session.GetCharacter().Id);
+		UnitState unit = context.GetZone().GetUnit(session.GetCharacter().ItemId);
 		if (unit != null)
 		{
 			if (unit.GetPosition() == context.GetHoldPosition() || unit.GetPosition() == context.GetPosition())
@@ -67,12 +67,12 @@ internal sealed class ReleaseBehavior : StateBehavior
 				{
 					return;
 				}
-				unit.Action = -1;
-				context.HeldUnitId = unit.GetOwner().GetCharacter().Id;
+				unit.CarryItemId = -1;
+				context.HeldUnitId = unit.GetOwner().GetCharacter().ItemId;
 			}
-			else if (unit.CanWalk)
+			else if (unit.CanMove)
 			{
-				unit.WalkTo(context.GetPosition());
+				unit.MoveTo(context.GetPosition());
 			}
 		}
 	}

@@ -29,8 +29,8 @@ internal sealed class RosterManager
     {
         entries.Clear();
         DataTable fTable = null;
-        using (DbSession fDb = App.aqv().art())
-            fTable = fDb.atm(StringTable.Resolve(-1508940596) + ownerId + StringTable.Resolve(-1508942356));
+        using (DbSession fDb = App.GetDbPoolService().Acquire())
+            fTable = fDb.ReadTable(StringTable.Resolve(-1508940596) + ownerId + StringTable.Resolve(-1508942356));
 
         if (fTable == null)
             return;
@@ -38,11 +38,11 @@ internal sealed class RosterManager
         foreach (DataRow fRow in fTable.Rows)
         {
             bb fBuddy = new bb((int)fRow[StringTable.Resolve(-1508940775)], (int)fRow[StringTable.Resolve(-1508940791)],
-                App.vf(fRow[StringTable.Resolve(-1508940684)].ToString()), (double)fRow[StringTable.Resolve(-1508940703)]);
+                App.ParseBool(fRow[StringTable.Resolve(-1508940684)].ToString()), (double)fRow[StringTable.Resolve(-1508940703)]);
             if (fBuddy.arp())
             {
-                using (DbSession fDb = App.aqv().art())
-                    fDb.zm(StringTable.Resolve(-1508940721) + ownerId + StringTable.Resolve(-1508940386) + fBuddy.vt + StringTable.Resolve(-1508944519));
+                using (DbSession fDb = App.GetDbPoolService().Acquire())
+                    fDb.ExecuteQuery(StringTable.Resolve(-1508940721) + ownerId + StringTable.Resolve(-1508940386) + fBuddy.vt + StringTable.Resolve(-1508944519));
                 continue;
             }
             entries.Add(fBuddy);
@@ -55,17 +55,17 @@ internal sealed class RosterManager
     /// </summary>
     public void AddEntry(int pId, int pUserId)
     {
-        using (DbSession fDb = App.aqv().art())
-            fDb.zm(StringTable.Resolve(-1508940416) + ownerId + StringTable.Resolve(-1508945590) + pId + StringTable.Resolve(-1508945590) + pUserId + StringTable.Resolve(-1508940517));
+        using (DbSession fDb = App.GetDbPoolService().Acquire())
+            fDb.ExecuteQuery(StringTable.Resolve(-1508940416) + ownerId + StringTable.Resolve(-1508945590) + pId + StringTable.Resolve(-1508945590) + pUserId + StringTable.Resolve(-1508940517));
 
         entries.Add(new bb(pId, pUserId, false, 0d));
 
         // aon() is reset and filled in place before kd() sends it, so these four calls must stay
         // in this order.
-        GetOwnerSession().GetHandler().aon().Reset(461u);
-        GetOwnerSession().GetHandler().aon().WriteInt(pId);
-        GetOwnerSession().GetHandler().aon().WriteInt(pUserId);
-        GetOwnerSession().GetHandler().kd();
+        GetOwnerSession().GetHandler().GetResponse().Reset(461u);
+        GetOwnerSession().GetHandler().GetResponse().WriteInt(pId);
+        GetOwnerSession().GetHandler().GetResponse().WriteInt(pUserId);
+        GetOwnerSession().GetHandler().SendResponse();
     }
 
     /// <summary>
@@ -78,14 +78,14 @@ internal sealed class RosterManager
         if (fBuddy == null || !fBuddy.arp())
             return;
 
-        using (DbSession fDb = App.aqv().art())
-            fDb.zm(StringTable.Resolve(-1508940721) + ownerId + StringTable.Resolve(-1508940386) + pUserId + StringTable.Resolve(-1508940534));
+        using (DbSession fDb = App.GetDbPoolService().Acquire())
+            fDb.ExecuteQuery(StringTable.Resolve(-1508940721) + ownerId + StringTable.Resolve(-1508940386) + pUserId + StringTable.Resolve(-1508940534));
 
         entries.Remove(fBuddy);
 
-        GetOwnerSession().GetHandler().aon().Reset(463u);
-        GetOwnerSession().GetHandler().aon().WriteInt(pUserId);
-        GetOwnerSession().GetHandler().kd();
+        GetOwnerSession().GetHandler().GetResponse().Reset(463u);
+        GetOwnerSession().GetHandler().GetResponse().WriteInt(pUserId);
+        GetOwnerSession().GetHandler().SendResponse();
 
         // Any active selection is cleared afterwards; SelectEntry(-1) passes HasEntry because -1
         // always returns true.
@@ -106,7 +106,7 @@ internal sealed class RosterManager
         if (fBuddyList == null)
             return;
 
-        UnitState fBattleSession = fBuddyList.ob(GetOwnerSession().GetCharacter().ake);
+        UnitState fBattleSession = fBuddyList.GetUnit(GetOwnerSession().GetCharacter().ItemId);
         if (fBattleSession == null)
             return;
 
@@ -115,12 +115,12 @@ internal sealed class RosterManager
         PacketWriter fBuddy = new PacketWriter(485);
         fBuddy.WriteInt(fBattleSession.Slot);
         fBuddy.WriteInt(pUserId);
-        fBuddyList.oa(fBuddy);
+        fBuddyList.SendToAll(fBuddy);
     }
 
     /// <summary>
     /// Skips missing entries, entries for which arp() is true, and entries with vv set. It stamps
-    /// the current App.aqz() value, calls arq() and sends packet 462.
+    /// the current App.GetTimestamp() value, calls arq() and sends packet 462.
     /// </summary>
     public void ReleaseEntry(int pUserId)
     {
@@ -128,15 +128,15 @@ internal sealed class RosterManager
         if (fBuddy == null || fBuddy.arp() || fBuddy.vv)
             return;
 
-        using (DbSession fDb = App.aqv().art())
-            fDb.zm(StringTable.Resolve(-1508940445) + App.aqz() + StringTable.Resolve(-1508934796) + ownerId + StringTable.Resolve(-1508940386) + pUserId + StringTable.Resolve(-1508944519));
+        using (DbSession fDb = App.GetDbPoolService().Acquire())
+            fDb.ExecuteQuery(StringTable.Resolve(-1508940445) + App.GetTimestamp() + StringTable.Resolve(-1508934796) + ownerId + StringTable.Resolve(-1508940386) + pUserId + StringTable.Resolve(-1508944519));
 
         fBuddy.arq();
 
-        GetOwnerSession().GetHandler().aon().Reset(462u);
-        GetOwnerSession().GetHandler().aon().WriteInt(fBuddy.vt);
-        GetOwnerSession().GetHandler().aon().WriteInt(fBuddy.vu);
-        GetOwnerSession().GetHandler().kd();
+        GetOwnerSession().GetHandler().GetResponse().Reset(462u);
+        GetOwnerSession().GetHandler().GetResponse().WriteInt(fBuddy.vt);
+        GetOwnerSession().GetHandler().GetResponse().WriteInt(fBuddy.vu);
+        GetOwnerSession().GetHandler().SendResponse();
     }
 
     /// <summary>
@@ -263,11 +263,11 @@ internal sealed class RosterManager
 
     private Session GetOwnerSession()
     {
-        return App.aqx().asa().ass(ownerId);
+        return App.GetHost().GetAccounts().FindSessionByCharacterId(ownerId);
     }
 
     private Zone GetZone()
     {
-        return App.aqx().ash().axf(GetOwnerSession().GetCharacter().akv);
+        return App.GetHost().GetNotifications().FindById(GetOwnerSession().GetCharacter().ActiveZoneId);
     }
 }

@@ -15,7 +15,7 @@ internal sealed class Session
 
 	public void Disconnect()
 	{
-		App.aqx().asa().DisconnectSession(this.id);
+		App.GetHost().GetAccounts().DisconnectSession(this.id);
 	}
 
 	public ClientSession GetConnection()
@@ -48,7 +48,7 @@ internal sealed class Session
 					// body. The length counts the opcode, so a length of 2 means an empty body.
 					if (data.Length - i < 5)
 					{
-						App.aqy().aax("Unable to handle a request correctly: incomplete packet header", LogLevel.Error);
+						App.GetLoggingService().LogEvent("Unable to handle a request correctly: incomplete packet header", LogLevel.Error);
 						this.Disconnect();
 						return;
 					}
@@ -62,7 +62,7 @@ internal sealed class Session
 					// the array. Example: length 7 means opcode plus a 5-byte body.
 					if (length < 2 || length > data.Length - i)
 					{
-						App.aqy().aax("Unable to handle a request correctly: invalid packet length", LogLevel.Error);
+						App.GetLoggingService().LogEvent("Unable to handle a request correctly: invalid packet length", LogLevel.Error);
 						this.Disconnect();
 						return;
 					}
@@ -83,7 +83,7 @@ internal sealed class Session
 				{
 					// The loop keeps running after this Disconnect and goes on parsing the rest of
 					// the data.
-					App.aqy().aax("Unable to handle a request correctly: " + ex.Message, LogLevel.Error);
+					App.GetLoggingService().LogEvent("Unable to handle a request correctly: " + ex.Message, LogLevel.Error);
 					this.Disconnect();
 				}
 			}
@@ -99,7 +99,7 @@ internal sealed class Session
 			ItemRecord loaded = CharacterLoader.vy(ticket);
 			// Any other session logged in under the same name is dropped before this one takes the
 			// character.
-			App.aqx().asa().DisconnectByName(loaded.ItemName);
+			App.GetHost().GetAccounts().DisconnectByName(loaded.ItemName);
 			this.character = loaded;
 			// From here on the character is set, so a failure later in login still leaves it
 			// attached until Disconnect releases it.
@@ -113,69 +113,69 @@ internal sealed class Session
 		}
 		try
 		{
-			App.aqx().arx().qb(this);
+			App.GetHost().GetSessions().ThrowIfBlocked(this);
 		}
-		catch (AppException2 ex2)
+		catch (AppException ex2)
 		{
 			this.SendError(ex2.Message);
 			this.Disconnect();
 			return;
 		}
-		using (DbSession db = App.aqv().art())
+		using (DbSession db = App.GetDbPoolService().Acquire())
 		{
-			db.zm(StringTable.Resolve(-1508937920) + this.GetConnection().aom() + StringTable.Resolve(-1508945216) + this.GetCharacter().ItemId + " LIMIT 1");
-			db.zm(StringTable.Resolve(-1508939523) + App.aqz() + StringTable.Resolve(-1508934796) + this.GetCharacter().ItemId + " LIMIT 1");
+			db.ExecuteQuery(StringTable.Resolve(-1508937920) + this.GetConnection().aoh() + StringTable.Resolve(-1508945216) + this.GetCharacter().ItemId + " LIMIT 1");
+			db.ExecuteQuery(StringTable.Resolve(-1508939523) + App.GetTimestamp() + StringTable.Resolve(-1508934796) + this.GetCharacter().ItemId + " LIMIT 1");
 		}
-		List<string> list = App.aqx().asg().adu(this.GetCharacter());
-		this.GetHandler().aon().Reset(2u);
-		this.GetHandler().aon().WriteInt(list.Count);
+		List<string> list = App.GetHost().GetReports().GetNamesFor(this.GetCharacter());
+		this.GetHandler().GetResponse().Reset(2u);
+		this.GetHandler().GetResponse().WriteInt(list.Count);
 		foreach (string entry in list)
 		{
-			this.GetHandler().aon().WriteSeparatedString(entry);
+			this.GetHandler().GetResponse().WriteSeparatedString(entry);
 		}
-		this.GetHandler().kd();
+		this.GetHandler().SendResponse();
 		if (this.GetCharacter().HasTag("citizen"))
 		{
-			this.Send(App.aqx().asd().so());
-			App.aqx().asd().so(this);
+			this.Send(App.GetHost().GetSecurity().so());
+			App.GetHost().GetSecurity().so(this);
 		}
-		this.Send(this.GetCharacter().GetEventsRoot().apu());
-		this.handler.aon().Reset(290u);
-		this.handler.aon().WriteBool(true);
-		this.handler.aon().WriteBool(false);
-		this.handler.kd();
-		this.handler.aon().Reset(3u);
-		this.handler.kd();
-		this.handler.aon().Reset(517u);
-		this.handler.aon().WriteBool(true);
-		this.handler.kd();
-		if (App.aqx().asf().mo(this))
+		this.Send(this.GetCharacter().GetEventsRoot().BuildSnapshotPacket());
+		this.handler.GetResponse().Reset(290u);
+		this.handler.GetResponse().WriteBool(true);
+		this.handler.GetResponse().WriteBool(false);
+		this.handler.SendResponse();
+		this.handler.GetResponse().Reset(3u);
+		this.handler.SendResponse();
+		this.handler.GetResponse().Reset(517u);
+		this.handler.GetResponse().WriteBool(true);
+		this.handler.SendResponse();
+		if (App.GetHost().GetScheduler().mo(this))
 		{
-			App.aqx().asf().aoo(this);
+			App.GetHost().GetScheduler().aoo(this);
 		}
-		this.handler.aon().Reset(455u);
-		this.handler.aon().WriteUInt(this.GetCharacter().ParentId);
-		this.handler.kd();
-		this.handler.aon().Reset(458u);
-		this.handler.aon().WriteInt(30);
-		this.handler.aon().WriteInt(this.GetCharacter().ZoneIds.Count);
+		this.handler.GetResponse().Reset(455u);
+		this.handler.GetResponse().WriteUInt(this.GetCharacter().ParentId);
+		this.handler.SendResponse();
+		this.handler.GetResponse().Reset(458u);
+		this.handler.GetResponse().WriteInt(30);
+		this.handler.GetResponse().WriteInt(this.GetCharacter().ZoneIds.Count);
 		foreach (uint zoneId in this.GetCharacter().ZoneIds)
 		{
-			this.handler.aon().WriteUInt(zoneId);
+			this.handler.GetResponse().WriteUInt(zoneId);
 		}
-		this.handler.kd();
-		App.aqx().arv().ave(this, 11u, 1);
-		if (this.GetCharacter().HasTag("hall_of_fame") && !this.GetCharacter().GetEffects().atx("hof_badge"))
+		this.handler.SendResponse();
+		App.GetHost().GetJobs().ave(this, 11u, 1);
+		if (this.GetCharacter().HasTag("hall_of_fame") && !this.GetCharacter().GetEffects().Contains("hof_badge"))
 		{
-			this.GetCharacter().GetEffects().abd("hof_badge", true);
+			this.GetCharacter().GetEffects().Add("hof_badge", true);
 		}
-		else if (!this.GetCharacter().HasTag("hall_of_fame") && this.GetCharacter().GetEffects().atx("hof_badge"))
+		else if (!this.GetCharacter().HasTag("hall_of_fame") && this.GetCharacter().GetEffects().Contains("hof_badge"))
 		{
-			this.GetCharacter().GetEffects().aty("hof_badge");
+			this.GetCharacter().GetEffects().Remove("hof_badge");
 		}
-		if (!this.GetCharacter().GetEffects().atx("UBR"))
+		if (!this.GetCharacter().GetEffects().Contains("UBR"))
 		{
-			this.GetCharacter().GetEffects().abd("UBR", true);
+			this.GetCharacter().GetEffects().Add("UBR", true);
 		}
 		this.handler.jq();
 		this.handler.kb();

@@ -47,9 +47,9 @@ internal sealed class SessionRegistry
 		else
 		{
 			System.Data.DataRow dataRow = null;
-			using (DbSession db = App.aqv().art())
+			using (DbSession db = App.GetDbPoolService().Acquire())
 			{
-				dataRow = db.atn("SELECT username FROM users WHERE rank_id>0 AND id=" + id + " LIMIT 1");
+				dataRow = db.ReadDataRow("SELECT username FROM users WHERE rank_id>0 AND id=" + id + " LIMIT 1");
 			}
 			if (dataRow == null)
 			{
@@ -74,9 +74,9 @@ internal sealed class SessionRegistry
 				if (session.GetCharacter() != null)
 				{
 					int tickets = 0;
-					using (DbSession db = App.aqv().art())
+					using (DbSession db = App.GetDbPoolService().Acquire())
 					{
-						tickets = (int)db.atn("SELECT tickets FROM users WHERE id=" + session.GetCharacter().ItemId + " LIMIT 1")[0];
+						tickets = (int)db.ReadDataRow("SELECT tickets FROM users WHERE id=" + session.GetCharacter().ItemId + " LIMIT 1")[0];
 					}
 					int level = session.GetCharacter().Level;
 					// The tickets column replaces Level, but the branch below tests the value
@@ -116,7 +116,7 @@ internal sealed class SessionRegistry
 	{
 		// Failures are collected and handled after the lock is released, because Disconnect
 		// removes sessions from the dictionary being walked.
-		Dictionary<Session, AppException2> dictionary = new Dictionary<Session, AppException2>();
+		Dictionary<Session, AppException> dictionary = new Dictionary<Session, AppException>();
 		Dictionary<uint, Session> syncRoot = this.sessions;
 		lock (syncRoot)
 		{
@@ -124,15 +124,15 @@ internal sealed class SessionRegistry
 			{
 				try
 				{
-					App.aqx().arx().qb(session);
+					App.GetHost().GetSessions().ThrowIfBlocked(session);
 				}
-				catch (AppException2 ex)
+				catch (AppException ex)
 				{
 					dictionary.Add(session, ex);
 				}
 			}
 		}
-		foreach (KeyValuePair<Session, AppException2> keyValuePair in dictionary)
+		foreach (KeyValuePair<Session, AppException> keyValuePair in dictionary)
 		{
 			keyValuePair.Key.SendError(keyValuePair.Value.Message);
 			keyValuePair.Key.Disconnect();
@@ -150,16 +150,16 @@ internal sealed class SessionRegistry
 				{
 					// Sessions without a loaded character are skipped. Any exception ends the
 					// whole pass and is only logged.
-					if (session.GetCharacter() != null && App.aqx().asf().mo(session))
+					if (session.GetCharacter() != null && App.GetHost().GetScheduler().mo(session))
 					{
-						App.aqx().asf().aoo(session);
+						App.GetHost().GetScheduler().aoo(session);
 					}
 				}
 			}
 		}
 		catch (Exception ex)
 		{
-			App.aqy().aax("PLAYER MANAGER ERROR: " + ex.Message);
+			App.GetLoggingService().LogEvent("PLAYER MANAGER ERROR: " + ex.Message);
 		}
 	}
 
@@ -260,7 +260,7 @@ internal sealed class SessionRegistry
 	{
 		// The interval is in milliseconds and must be above 100. A missing or non-numeric setting
 		// throws here and the worker thread ends.
-		int interval = int.Parse(App.aqt().aib["connection.check.interval"]);
+		int interval = int.Parse(App.GetSettingsManager().Values["connection.check.interval"]);
 		if (interval <= 100)
 		{
 			throw new ArgumentException("Connection check interval value is too fast!");
@@ -295,7 +295,7 @@ internal sealed class SessionRegistry
 				}
 				foreach (uint id in list)
 				{
-					App.aqx().asa().DisconnectSession(id);
+					App.GetHost().GetAccounts().DisconnectSession(id);
 				}
 				foreach (Session session2 in list2)
 				{
@@ -395,7 +395,7 @@ internal sealed class SessionRegistry
 			{
 				if (session.GetCharacter() != null && session.GetCharacter().GetEventsRoot() != null)
 				{
-					session.GetCharacter().GetEventsRoot().pl();
+					session.GetCharacter().GetEventsRoot().RemoveActiveEntries();
 				}
 			}
 		}

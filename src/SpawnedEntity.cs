@@ -36,7 +36,7 @@ internal sealed class SpawnedEntity
         pPartyList.WriteBool(GetTemplate().CanSell);
         pPartyList.WriteBool(GetTemplate().CanTrade);
         pPartyList.WriteBool(GetTemplate().IsUnique);
-        pPartyList.WriteInt(App.aqx().arz().atf().mc(this));
+        pPartyList.WriteInt(App.GetHost().GetTemplates().atf().mc(this));
         pPartyList.WriteInt(-1);
 
         // One template kind adds an extra empty string and -1; the client must expect these
@@ -50,6 +50,6 @@ internal sealed class SpawnedEntity
 
     public ItemTemplate GetTemplate()
     {
-        return App.aqx().asc().aqm(TemplateId);
+        return App.GetHost().GetServers().Find(TemplateId);
     }
 }

@@ -26,7 +26,7 @@ internal sealed class StepHandler : StateBehavior
         int current = 0;
         try
         {
-            current = int.Parse(context.ajd);
+            current = int.Parse(context.Status);
         }
         catch (Exception)
         {
@@ -66,7 +66,7 @@ internal sealed class StepHandler : StateBehavior
         }
         // Other request values still rewrite and save the parsed value, which turns unparsable
         // text into "0".
-        context.ajd = current.ToString();
+        context.Status = current.ToString();
         context.avz();
     }
 }

@@ -1,5 +1,5 @@
 /// <summary>
-/// Expiry is an int on the same scale as App.aqz(); Extend adds pDays directly.
+/// Expiry is an int on the same scale as App.GetTimestamp(); Extend adds pDays directly.
 /// </summary>
 internal sealed class TimedBuff
 {
@@ -27,7 +27,7 @@ internal sealed class TimedBuff
     public bool IsActive()
     {
         // The buff is inactive when expiry is at or before now, so exactly now counts as expired.
-        if (expiry <= App.aqz())
+        if (expiry <= App.GetTimestamp())
             return false;
 
         return true;

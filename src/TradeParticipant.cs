@@ -30,7 +30,7 @@ internal sealed class TradeParticipant
 
 	public UnitState GetObject()
 	{
-		Zone zone = App.GetGame().GetZoneManager().GetZone(this.zoneId);
+		Zone zone = App.GetHost().GetNotifications().FindById(this.zoneId);
 		if (zone == null)
 		{
 			return null;
@@ -40,6 +40,6 @@ internal sealed class TradeParticipant
 
 	public Session GetPlayer()
 	{
-		return App.GetGame().GetSessionManager().GetSession(this.Id);
+		return App.GetHost().GetAccounts().FindSessionByCharacterId(this.Id);
 	}
 }

@@ -27,7 +27,7 @@ internal sealed class TradeSession
 			if (!participant.GetObject().Properties.ContainsKey(StringTable.Resolve(-1508961604)))
 			{
 				participant.GetObject().SetProperty(StringTable.Resolve(-1508961604), string.Empty);
-				participant.GetObject().PropertiesChanged = true;
+				participant.GetObject().NeedsUpdate = true;
 			}
 		}
 		PacketWriter packet = new PacketWriter(104u);
@@ -86,7 +86,7 @@ internal sealed class TradeSession
 	public void AddOffer(uint id, SpawnedEntity item)
 	{
 		TradeParticipant participant = FindParticipant(id);
-		if (participant != null && item != null && item.GetTemplate().IsTradeable && !participant.IsReady() && stage == 1)
+		if (participant != null && item != null && item.GetTemplate().CanTrade && !participant.IsReady() && stage == 1)
 		{
 			ClearAccepts();
 			participant.offers.Add(item);
@@ -183,16 +183,16 @@ internal sealed class TradeSession
 					foreach (SpawnedEntity item in participant.offers)
 					{
 						packet.WriteUInt(item.InstanceId);
-						packet.WriteSeparatedString(item.GetTemplate().Name.ToLower());
+						packet.WriteSeparatedString(item.GetTemplate().Notes.ToLower());
 						packet.WriteUInt(item.InstanceId);
-						packet.WriteInt(item.GetTemplate().TypeId);
+						packet.WriteInt(item.GetTemplate().Level);
 						packet.WriteBool(true);
 						packet.WriteBool(true);
 						packet.WriteSeparatedString(string.Empty);
 						packet.WriteBool(false);
 						packet.WriteBool(false);
 						packet.WriteBool(false);
-						if (item.GetTemplate().Name.ToLower() == StringTable.Resolve(-1508946571))
+						if (item.GetTemplate().Notes.ToLower() == StringTable.Resolve(-1508946571))
 						{
 							packet.WriteInt(-1);
 						}
@@ -209,7 +209,7 @@ internal sealed class TradeSession
 		List<SpawnedEntity> list2 = this.FindParticipant(this.secondId).offers;
 		foreach (SpawnedEntity item in list)
 		{
-			if (this.FindParticipant(this.firstId).GetPlayer().GetCharacter().GetInventory().GetItem(item.InstanceId) == null)
+			if (this.FindParticipant(this.firstId).GetPlayer().GetCharacter().GetEvents().FindUnit(item.InstanceId) == null)
 			{
 				this.FindParticipant(this.firstId).GetPlayer().SendNotice(StringTable.Resolve(-1508961610));
 				this.FindParticipant(this.secondId).GetPlayer().SendNotice(StringTable.Resolve(-1508961610));
@@ -218,7 +218,7 @@ internal sealed class TradeSession
 		}
 		foreach (SpawnedEntity item in list2)
 		{
-			if (this.FindParticipant(this.secondId).GetPlayer().GetCharacter().GetInventory().GetItem(item.InstanceId) == null)
+			if (this.FindParticipant(this.secondId).GetPlayer().GetCharacter().GetEvents().FindUnit(item.InstanceId) == null)
 			{
 				this.FindParticipant(this.firstId).GetPlayer().SendNotice(StringTable.Resolve(-1508961610));
 				this.FindParticipant(this.secondId).GetPlayer().SendNotice(StringTable.Resolve(-1508961610));
@@ -227,16 +227,16 @@ internal sealed class TradeSession
 		}
 		foreach (SpawnedEntity item in list)
 		{
-			this.FindParticipant(this.firstId).GetPlayer().GetCharacter().GetInventory().RemoveItem(item.InstanceId);
-			this.FindParticipant(this.secondId).GetPlayer().GetCharacter().GetInventory().AddItem(item.InstanceId, item.TemplateId, item.DisplayName);
+			this.FindParticipant(this.firstId).GetPlayer().GetCharacter().GetEvents().RemoveUnit(item.InstanceId);
+			this.FindParticipant(this.secondId).GetPlayer().GetCharacter().GetEvents().AddUnit(item.InstanceId, item.TemplateId, item.DisplayName);
 		}
 		foreach (SpawnedEntity item in list2)
 		{
-			this.FindParticipant(this.secondId).GetPlayer().GetCharacter().GetInventory().RemoveItem(item.InstanceId);
-			this.FindParticipant(this.firstId).GetPlayer().GetCharacter().GetInventory().AddItem(item.InstanceId, item.TemplateId, item.DisplayName);
+			this.FindParticipant(this.secondId).GetPlayer().GetCharacter().GetEvents().RemoveUnit(item.InstanceId);
+			this.FindParticipant(this.firstId).GetPlayer().GetCharacter().GetEvents().AddUnit(item.InstanceId, item.TemplateId, item.DisplayName);
 		}
-		this.FindParticipant(this.firstId).GetPlayer().GetCharacter().GetInventory().Sync(false);
-		this.FindParticipant(this.secondId).GetPlayer().GetCharacter().GetInventory().Sync(false);
+		this.FindParticipant(this.firstId).GetPlayer().GetCharacter().GetEvents().RefreshUnits(false);
+		this.FindParticipant(this.secondId).GetPlayer().GetCharacter().GetEvents().RefreshUnits(false);
 	}
 
 	public void Close()
@@ -246,7 +246,7 @@ internal sealed class TradeSession
 			foreach (TradeParticipant participant in participants)
 			{
 				participant.GetObject().RemoveProperty(StringTable.Resolve(-1508961604));
-				participant.GetObject().PropertiesChanged = true;
+				participant.GetObject().NeedsUpdate = true;
 			}
 		}
 		Broadcast(new PacketWriter(112u));
@@ -262,7 +262,7 @@ internal sealed class TradeSession
 				if (participant.GetObject() != null)
 				{
 					participant.GetObject().RemoveProperty(StringTable.Resolve(-1508961604));
-					participant.GetObject().PropertiesChanged = true;
+					participant.GetObject().NeedsUpdate = true;
 				}
 			}
 		}
@@ -284,6 +284,6 @@ internal sealed class TradeSession
 
 	private Zone GetZone()
 	{
-		return App.GetGame().GetZoneManager().GetZone(zoneId);
+		return App.GetHost().GetNotifications().FindById(zoneId);
 	}
 }

@@ -177,7 +177,7 @@ internal sealed class UnitState
         }
         if (!HasNoTarget())
         {
-            using (DbSession dbSession = App.GetDatabase().GetSession())
+            using (DbSession dbSession = App.GetDbPoolService().Acquire())
             {
                 // The message goes in as a parameter, and the zone and character names are
                 // escaped. The other parts are numbers or literals.
@@ -451,11 +451,11 @@ internal sealed class UnitState
         {
             return null;
         }
-        return App.GetGame().GetSessionManager().GetSession(UnitId);
+        return App.GetHost().GetAccounts().FindSessionByCharacterId(UnitId);
     }
 
     private Zone GetZone()
     {
-        return App.GetGame().GetZoneManager().GetZone(ZoneId);
+        return App.GetHost().GetNotifications().FindById(ZoneId);
     }
 }

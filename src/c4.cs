@@ -67,6 +67,6 @@ sealed class QuotaCounter
         this.Hits++;
 
         using (DbSession conn = App.GetDbPoolService().Acquire())
-            conn.Execute(StringTable.Resolve(-1508952003) + this.Id + StringTable.Resolve(-1508942356));
+            conn.ExecuteQuery(StringTable.Resolve(-1508952003) + this.Id + StringTable.Resolve(-1508942356));
     }
 }

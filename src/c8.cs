@@ -36,7 +36,7 @@ sealed class AccountHandle
 
         if (tagLoggedInService != null)
         {
-            return tagLoggedInService.GetCharacter().Username;
+            return tagLoggedInService.GetCharacter().ItemName;
         }
         else
         {
