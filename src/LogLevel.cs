@@ -1,0 +1,11 @@
+/// <summary>
+/// Severity of a log line, lowest first; LoggingService drops lines below its minimum level.
+/// </summary>
+internal enum LogLevel
+{
+    Diagnostic,
+    Info,
+    Warning,
+    Error,
+    Emergency
+}

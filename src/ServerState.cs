@@ -1,0 +1,129 @@
+using System;
+using System.Collections.Generic;
+
+/// <summary>
+/// Per-session request handling: a table of handlers by opcode, and one response packet that is
+/// filled in place and sent. Requests: 1 keep-alive reply, 2 ticket login, 3 enter a zone.
+/// </summary>
+internal sealed class ServerState
+{
+    private Session session;
+
+    private PacketWriter response;
+
+    private Dictionary<uint, Action<RawPacket>> handlers;
+
+    public ServerState(Session session)
+    {
+        this.session = session;
+        this.response = new PacketWriter();
+        this.handlers = new Dictionary<uint, Action<RawPacket>>();
+    }
+
+    /// <summary>
+    /// Runs the handler registered for the packet's opcode; other opcodes are ignored.
+    /// </summary>
+    public void fm(RawPacket packet)
+    {
+        Action<RawPacket> handler;
+        if (this.handlers.TryGetValue(packet.GetOpcode(), out handler))
+        {
+            handler(packet);
+        }
+    }
+
+    public void fn()
+    {
+        this.handlers[1u] = this.ReceiveKeepAlive;
+    }
+
+    public void lx()
+    {
+        this.handlers[2u] = this.ReceiveTicket;
+    }
+
+    public void lb()
+    {
+        this.handlers[3u] = this.ReceiveEnterZone;
+    }
+
+    private void ReceiveKeepAlive(RawPacket packet)
+    {
+        this.session.isInitializing = true;
+    }
+
+    private void ReceiveTicket(RawPacket packet)
+    {
+        this.session.Login(packet.ReadString());
+    }
+
+    private void ReceiveEnterZone(RawPacket packet)
+    {
+        uint zoneId = (uint)packet.ReadInt();
+        this.fm(zoneId, packet.ReadString());
+    }
+
+    /// <summary>
+    /// Enters the zone with this id, loading it first if it is not cached; the character leaves the
+    /// zone it is in. Nothing happens when the zone cannot be loaded.
+    /// </summary>
+    public void fm(uint zoneId, string text)
+    {
+        ItemRecord character = this.session.GetCharacter();
+        EntityCache zones = App.GetHost().GetNotifications();
+        zones.RegisterEntity(zoneId);
+        Zone zone = zones.FindById(zoneId);
+        if (character == null || zone == null)
+        {
+            return;
+        }
+        if (character.IsActive())
+        {
+            character.GetActiveZone().RemoveSession(this.session, false, false);
+        }
+        zone.AddSession(this.session);
+        character.ActivateZone(zoneId);
+    }
+
+    public void jq()
+    {
+        this.session.Send(this.session.GetCharacter().GetEffects().BuildPacket());
+    }
+
+    public void kb()
+    {
+        this.session.Send(this.session.GetCharacter().GetEvents().BuildSnapshot());
+    }
+
+    public void gf()
+    {
+        this.session.GetCharacter().ApplyDefaultBonus(false);
+    }
+
+    public void lu()
+    {
+        this.session.Send(App.GetHost().GetCategories().BuildMembersPacket(this.session));
+    }
+
+    public void jf()
+    {
+        this.session.GetCharacter().OpenReport();
+    }
+
+    public void kc()
+    {
+        this.handlers.Clear();
+        this.response = null;
+        this.session = null;
+    }
+
+    public PacketWriter GetResponse()
+    {
+        return this.response;
+    }
+
+    public void SendResponse()
+    {
+        this.session.Send(this.response);
+    }
+}

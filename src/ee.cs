@@ -1,0 +1,43 @@
+using System.Collections.Generic;
+
+/// <summary>
+/// Keeps the open client connections by id; each new connection gets its Session in the host's
+/// session registry.
+/// </summary>
+internal sealed class ee
+{
+    private readonly Dictionary<uint, ClientSession> connections = new Dictionary<uint, ClientSession>();
+
+    public void akc(ClientSession connection)
+    {
+        lock (this.connections)
+        {
+            this.connections.Add(connection.GetId(), connection);
+        }
+        App.GetHost().GetAccounts().AddSession(connection.GetId());
+    }
+
+    public ClientSession awd(uint id)
+    {
+        ClientSession connection;
+        lock (this.connections)
+        {
+            this.connections.TryGetValue(id, out connection);
+        }
+        return connection;
+    }
+
+    public void awe(uint id)
+    {
+        ClientSession connection;
+        lock (this.connections)
+        {
+            if (!this.connections.TryGetValue(id, out connection))
+            {
+                return;
+            }
+            this.connections.Remove(id);
+        }
+        connection.Close();
+    }
+}
