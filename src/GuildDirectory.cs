@@ -272,4 +272,13 @@ internal sealed class GuildDirectory
         }
         return fPacket;
     }
+
+    /// <summary>
+    /// Builds a group from a row whose first column is its id. A loaded group is already held by
+    /// its owner, so it is not new.
+    /// </summary>
+    public GroupEntry CreateGroup(DataRow pRow)
+    {
+        return new GroupEntry((uint)pRow[0], false);
+    }
 }

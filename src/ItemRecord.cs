@@ -29,6 +29,9 @@ internal sealed class ItemRecord
     public uint ParentId;
     public bool IsDirty;
     public uint LastSeenId;
+    public string Email;
+    public string Phone;
+    public string DisplayName;
 
     public List<uint> ZoneIds;
     public List<uint> PageIds;
@@ -415,6 +418,16 @@ internal sealed class ItemRecord
     private Session GetSession()
     {
         return App.GetHost().GetAccounts().FindSessionByCharacterId(ItemId);
+    }
+
+    public ClientSession GetConnection()
+    {
+        return GetSession().GetConnection();
+    }
+
+    public bool HasAdminRights()
+    {
+        return HasTag("admin");
     }
 
     public BuffRegistry GetTimer()

@@ -299,6 +299,15 @@ internal sealed class UnitState
         GetZone().SendToAll(packet);
     }
 
+    /// <summary>
+    /// The unit is handed item n to carry.
+    /// </summary>
+    public void ani(int n)
+    {
+        CarryItemId = n;
+        NeedsUpdate = true;
+    }
+
     public void SetRotation(int rotation)
     {
         SetRotation(rotation, false);

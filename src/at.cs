@@ -1,0 +1,37 @@
+/// <summary>
+/// Base of a bot's behaviour: the hooks for its zone's events and access to the bot's unit
+/// (Unit, set by whoever attaches the behaviour), its zone and its profile.
+/// </summary>
+internal abstract class at
+{
+    public UnitState Unit;
+
+    public abstract void OnStart();
+
+    public abstract void OnPause(bool paused);
+
+    public abstract void OnEnter(UnitState unit);
+
+    public abstract void OnLeave(Session session);
+
+    public abstract void OnCommand(UnitState unit, string keyword);
+
+    public abstract void __n838894fd93bbee7ab5098e45(UnitState unit, string chatText);
+
+    public abstract void __n838894fd93bbee7ab5098e45();
+
+    public Zone ut()
+    {
+        return App.GetHost().GetNotifications().FindById(Unit.ZoneId);
+    }
+
+    public UnitState aqp()
+    {
+        return Unit;
+    }
+
+    public BotProfile aqq()
+    {
+        return Unit.Target;
+    }
+}

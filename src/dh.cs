@@ -1,0 +1,8 @@
+/// <summary>
+/// Kind of a catalog record; it decides which slot of the record packet carries its text.
+/// </summary>
+internal enum dh
+{
+    auv,
+    auw
+}
