@@ -1,8 +1,18 @@
+using System;
 using System.Collections.Generic;
 using Xunit;
 
 public class RuleTests
 {
+    [Fact]
+    public void StartReadsTheSettingsBesideTheProgramThenStopsAtStringTable()
+    {
+        Assert.Throws<ArgumentNullException>(() => App.vf());
+        Assert.Equal("5000", App.GetSettingsManager().Values["connection.check.interval"]);
+        Assert.NotNull(App.GetLoggingService());
+        Assert.Null(App.GetDbPoolService());
+    }
+
     [Fact]
     public void RandomRangeIncludesBothEnds()
     {
