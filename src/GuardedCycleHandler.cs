@@ -33,7 +33,7 @@ internal sealed class GuardedCycleHandler : StateBehavior
         {
             return;
         }
-        // Unlike the limited cycle, a single-state object does not return here; it calls ajn and
+        // Unlike the limited cycle, a single-state object does not return here; it calls SetActive and
         // still goes on to compute the next state.
         if (this.maxState == 0)
         {

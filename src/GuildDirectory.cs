@@ -216,7 +216,7 @@ internal sealed class GuildDirectory
         DataTable fTable = null;
         using (DbSession fDb = App.GetDbPoolService().Acquire())
         {
-            // The search text is passed as a separate argument to zm, not concatenated, before the
+            // The search text is passed as a separate argument to AddParameter, not concatenated, before the
             // query runs on the same session.
             fDb.AddParameter(StringTable.Resolve(-1508958502), pText);
             fTable = fDb.ReadTable(StringTable.Resolve(-1508950675));

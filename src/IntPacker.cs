@@ -2,7 +2,7 @@ public static class IntPacker
 {
     /// <summary>
     /// Packs a signed int into 1 to 6 bytes, each with 0x40 added. The first byte carries the 2 low
-    /// value bits, the sign in bit 2 and the total byte count in bits 3 to 5. Example: 5 gives 0x49
+    /// value bits, the sign in bit 2 and the total byte count in bits 3 to 5. Example: 5 gives 0x51
     /// 0x41.
     /// </summary>
     public static byte[] Pack(int pVal)

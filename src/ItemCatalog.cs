@@ -97,7 +97,7 @@ internal sealed class ItemCatalog
 	{
 		List<string> list = new List<string>();
 		// Names reached by OwnerId are listed first, then names whose value matches any entry from
-		// oz; a name can appear in both.
+		// GetBuffNames; a name can appear in both.
 		list.AddRange(this.GetNamesUpTo(record.OwnerId));
 		foreach (string value in record.GetTimer().GetBuffNames())
 		{

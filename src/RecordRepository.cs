@@ -177,7 +177,7 @@ internal sealed class RecordRepository
             Monitor.Enter(session.GetCharacter().ZoneIds, ref flag);
 			foreach (uint zoneId in session.GetCharacter().ZoneIds)
 			{
-				// aoa's result is used without a null check, so every zone id must resolve.
+				// LoadEntity's result is used without a null check, so every zone id must resolve.
 				App.GetHost().GetNotifications().LoadEntity(zoneId).aar(packet, false);
 			}
 		}
@@ -491,7 +491,7 @@ internal sealed class RecordRepository
 			packet.WriteInt(dataTable.Rows.Count);
 			foreach (DataRow dataRow in dataTable.Rows)
 			{
-				// Every returned id must resolve through aoa, since the result is used without a
+				// Every returned id must resolve through LoadEntity, since the result is used without a
 				// null check.
 				App.GetHost().GetNotifications().LoadEntity((uint)dataRow[StringTable.Resolve(-1508946189)]).aar(packet, false);
 			}

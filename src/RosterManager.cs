@@ -60,8 +60,8 @@ internal sealed class RosterManager
 
         entries.Add(new bb(pId, pUserId, false, 0d));
 
-        // aon() is reset and filled in place before kd() sends it, so these four calls must stay
-        // in this order.
+        // GetResponse() is reset and filled in place before SendResponse() sends it, so these four
+        // calls must stay in this order.
         GetOwnerSession().GetHandler().GetResponse().Reset(461u);
         GetOwnerSession().GetHandler().GetResponse().WriteInt(pId);
         GetOwnerSession().GetHandler().GetResponse().WriteInt(pUserId);
