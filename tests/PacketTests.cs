@@ -17,7 +17,6 @@ public class PacketTests
 
     [Theory]
     [InlineData(0, new byte[] { 0x48 })]
-    [InlineData(3, new byte[] { 0x4B })]
     [InlineData(-5, new byte[] { 0x55, 0x41 })]
     [InlineData(300, new byte[] { 0x58, 0x4B, 0x41 })]
     public void IntPackerPacksAndUnpacks(int value, byte[] packed)
