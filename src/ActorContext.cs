@@ -1,7 +1,8 @@
 /// <summary>
 /// An item placed in a zone at (X, Y) facing ajh, with its state text and the units it holds;
-/// the StateBehavior classes act on it. A held unit is parked on the cell in front of the item,
-/// and the item's target is the cell behind it.
+/// the StateBehavior classes act on it. Units walk to the cell in front of the item (GetPosition),
+/// a held unit is parked on the item's own cell (GetHoldPosition), and the item's target is the
+/// cell behind it.
 /// </summary>
 internal sealed class ActorContext
 {
@@ -51,12 +52,12 @@ internal sealed class ActorContext
 
     public GridPoint GetPosition()
     {
-        return new GridPoint(X, Y);
+        return new GridPoint(X + FacingX[ajh], Y + FacingY[ajh]);
     }
 
     public GridPoint GetHoldPosition()
     {
-        return new GridPoint(X + FacingX[ajh], Y + FacingY[ajh]);
+        return new GridPoint(X, Y);
     }
 
     public GridPoint GetTarget()
@@ -77,7 +78,7 @@ internal sealed class ActorContext
     }
 
     /// <summary>
-    /// The item's next timed step comes after this many zone ticks.
+    /// Stores the delay, in zone ticks, in Timer.
     /// </summary>
     public void SetTimer(int ticks)
     {

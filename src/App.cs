@@ -50,6 +50,7 @@ internal static class App
             listener.Dispose();
             listener = null;
         }
+        connections.CloseAll();
         if (host != null)
         {
             host.Shutdown();

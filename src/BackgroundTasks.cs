@@ -2,8 +2,8 @@ using System;
 using System.Threading;
 
 /// <summary>
-/// Body of the host's lowest-priority thread: every Interval milliseconds it expires roster entries,
-/// re-applies the bans to every session and refreshes the sessions' statuses from the database.
+/// Body of the host's lowest-priority thread: every Interval milliseconds it expires roster entries
+/// and re-applies the bans to every session.
 /// </summary>
 internal static class BackgroundTasks
 {
@@ -20,9 +20,11 @@ internal static class BackgroundTasks
                 SessionRegistry sessions = App.GetHost().GetAccounts();
                 sessions.TickSessions();
                 sessions.EnterAllSessions();
-                sessions.RefreshSessionStatuses();
             }
-            catch (Exception ex) when (!(ex is ThreadAbortException))
+            catch (ThreadAbortException)
+            {
+            }
+            catch (Exception ex)
             {
                 // A failed pass is logged and the next one runs on schedule.
                 App.GetLoggingService().LogEvent("Background task error: " + ex.Message, LogLevel.Error);

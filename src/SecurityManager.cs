@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 
 /// <summary>
-/// Security view for citizen sessions: so() lists the bans in force, and so(session) writes an audit
+/// Security view for citizen sessions: so() lists the user bans in force, and so(session) writes an audit
 /// line for each citizen login, numbered from start-up.
 /// </summary>
 internal sealed class SecurityManager
@@ -22,8 +22,8 @@ internal sealed class SecurityManager
     }
 
     /// <summary>
-    /// Packet 15: the count of bans in force, then the banned name and the reason of each. Expired
-    /// entries are left out.
+    /// Packet 15: the count of user bans in force, then the banned name and the reason of each. IP
+    /// bans and expired entries are left out.
     /// </summary>
     public PacketWriter so()
     {
@@ -33,7 +33,7 @@ internal sealed class SecurityManager
         {
             foreach (ae ban in entries)
             {
-                if (!ban.ru())
+                if (ban.rq == aa.aUser && !ban.ru())
                 {
                     bans.Add(ban);
                 }

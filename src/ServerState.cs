@@ -70,10 +70,14 @@ internal sealed class ServerState
     public void fm(uint zoneId, string text)
     {
         ItemRecord character = this.session.GetCharacter();
+        if (character == null)
+        {
+            return;
+        }
         EntityCache zones = App.GetHost().GetNotifications();
         zones.RegisterEntity(zoneId);
         Zone zone = zones.FindById(zoneId);
-        if (character == null || zone == null)
+        if (zone == null)
         {
             return;
         }

@@ -8,7 +8,7 @@ using System.Collections.Generic;
 /// </summary>
 internal sealed class Zone
 {
-    // Units farther apart than this do not hear each other's normal chat.
+    // Chat goes to the whole zone; this only limits which units turn toward a speaker.
     private const int HearingRange = 8;
 
     public uint zv;
@@ -329,15 +329,14 @@ internal sealed class Zone
     }
 
     /// <summary>
-    /// Bots that can act, hear the line (a shout reaches the whole zone) and are named in it turn
-    /// to face the speaker.
+    /// Bots that can act and hear the line (a shout reaches the whole zone) turn to face the
+    /// speaker.
     /// </summary>
     public void HandleSpeech(UnitState unit, string message, bool shout)
     {
-        string text = message.ToLower();
         foreach (UnitState bot in GetUnits())
         {
-            if (bot.CanAct() && (shout || app(bot.PosX, bot.PosY, unit.PosX, unit.PosY) <= HearingRange) && text.Contains(bot.Target.Name.ToLower()))
+            if (bot.CanAct() && (shout || app(bot.PosX, bot.PosY, unit.PosX, unit.PosY) <= HearingRange))
             {
                 bot.SetRotation(DirectionHelper.GetDirection(bot.PosX, bot.PosY, unit.PosX, unit.PosY));
             }
@@ -361,8 +360,8 @@ internal sealed class Zone
     }
 
     /// <summary>
-    /// True when some unit stands within range steps of (x, y); with diagonal a diagonal step
-    /// counts as one, otherwise as two.
+    /// True when no unit stands within range steps of (x, y); with diagonal a diagonal step counts
+    /// as one, otherwise as two.
     /// </summary>
     public bool IsInRange(int x, int y, int range, bool diagonal)
     {
@@ -371,10 +370,10 @@ internal sealed class Zone
             int distance = diagonal ? app(x, y, unit.PosX, unit.PosY) : Math.Abs(x - unit.PosX) + Math.Abs(y - unit.PosY);
             if (distance <= range)
             {
-                return true;
+                return false;
             }
         }
-        return false;
+        return true;
     }
 
     /// <summary>

@@ -40,4 +40,17 @@ internal sealed class ee
         }
         connection.Close();
     }
+
+    public void CloseAll()
+    {
+        List<uint> ids;
+        lock (this.connections)
+        {
+            ids = new List<uint>(this.connections.Keys);
+        }
+        foreach (uint id in ids)
+        {
+            this.awe(id);
+        }
+    }
 }
