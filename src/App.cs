@@ -110,13 +110,13 @@ internal static class App
     }
 
     /// <summary>
-    /// Random number from min to max; max itself can come back (see SampleRandom.Next).
+    /// Random number from min to max, both included.
     /// </summary>
     public static int vf(int min, int max)
     {
         lock (random)
         {
-            return random.Next(min, max);
+            return random.Next(min, max + 1);
         }
     }
 

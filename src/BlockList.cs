@@ -16,7 +16,7 @@ internal sealed class BlockList
 
     public void Load()
     {
-        Entries.Clear();
+        lock (Entries) Entries.Clear();
 
         DataTable fBans = null;
         using (DbSession fDb = App.GetDbPoolService().Acquire())
@@ -33,7 +33,7 @@ internal sealed class BlockList
             if ((string)fRow[StringTable.Resolve(-1508953914)] == StringTable.Resolve(-1508954060))
                 fType = aa.aUser;
 
-            Entries.Add(new ae(fType, (string)fRow[StringTable.Resolve(-1508954071)], (string)fRow[StringTable.Resolve(-1508954083)],
+            lock (Entries) Entries.Add(new ae(fType, (string)fRow[StringTable.Resolve(-1508954071)], (string)fRow[StringTable.Resolve(-1508954083)],
                 (double)fRow[StringTable.Resolve(-1508954096)]));
         }
     }
@@ -92,8 +92,7 @@ internal sealed class BlockList
             fDbName = StringTable.Resolve(-1508954105);
         }
 
-        // Entries is modified here without the lock used in ThrowIfBlocked.
-        Entries.Add(new ae(fType, fName, pRecipient, fLiftDate));
+        lock (Entries) Entries.Add(new ae(fType, fName, pRecipient, fLiftDate));
         using (DbSession fDb = App.GetDbPoolService().Acquire())
         {
             fDb.ExecuteQuery(StringTable.Resolve(-1508953986) 

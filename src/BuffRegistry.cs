@@ -51,14 +51,14 @@ internal sealed class BuffRegistry
             foreach (DataRow fRow in fTable.Rows)
             {
                 // Dictionary.Add throws if the table holds the same name twice.
-                buffs.Add((string)fRow[StringTable.Resolve(-1508934668)], new TimedBuff((string)fRow[StringTable.Resolve(-1508934668)], (int)fRow[StringTable.Resolve(-1508934686)], (int)fRow[StringTable.Resolve(-1508934716)]));
+                lock (buffs.Values) buffs.Add((string)fRow[StringTable.Resolve(-1508934668)], new TimedBuff((string)fRow[StringTable.Resolve(-1508934668)], (int)fRow[StringTable.Resolve(-1508934686)], (int)fRow[StringTable.Resolve(-1508934716)]));
             }
         }
     }
 
     public void ClearBuffs()
     {
-        buffs.Clear();
+        lock (buffs.Values) buffs.Clear();
     }
 
     public TimedBuff FindBuff(string pCode)
@@ -109,7 +109,7 @@ internal sealed class BuffRegistry
                 fDb.ExecuteQuery(StringTable.Resolve(-1508940610) + ownerId + StringTable.Resolve(-1508945590) + EscapeSql(pCode) + StringTable.Resolve(-1508945590) + fGameMapId + StringTable.Resolve(-1508945590) + fExpireDate + StringTable.Resolve(-1508945239));
             }
             // The key is lowercased so later lookups with lowercase codes match.
-            buffs.Add(fTeleport.GetName().ToLower(), fTeleport);
+            lock (buffs.Values) buffs.Add(fTeleport.GetName().ToLower(), fTeleport);
         }
     }
 

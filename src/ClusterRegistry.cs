@@ -165,14 +165,13 @@ internal sealed class ClusterRegistry
 
     public void AddGroup(GroupEntry group)
     {
-        // A null group is ignored. The in-memory add is not locked, unlike the other group
-        // changes.
+        // A null group is ignored.
         if (group == null)
         {
             return;
         }
         group.IsNew = false;
-        groups.Add(group);
+        lock (groups) groups.Add(group);
         using (DbSession dbSession = App.GetDbPoolService().Acquire())
         {
             dbSession.AddParameter(StringTable.Resolve(-1508963463), (object)group.Id);
@@ -239,26 +238,28 @@ internal sealed class ClusterRegistry
     {
         PacketWriter packet = new PacketWriter(140u);
         // The unit count is written both before and after the entries, and clients read both.
-        packet.WriteInt(GetUnitCount());
         lock (units)
         {
+            packet.WriteInt(GetUnitCount());
             foreach (SpawnedEntity unit in units)
             {
                 unit.WriteSpawnData(packet, true);
             }
+            packet.WriteInt(GetUnitCount());
         }
-        packet.WriteInt(GetUnitCount());
         return packet;
     }
 
     public PacketWriter BuildGroupSnapshot()
     {
         PacketWriter packet = new PacketWriter(600u);
-        // Groups are read here without taking the groups lock.
-        packet.WriteInt(groups.Count);
-        foreach (GroupEntry group in groups)
+        lock (groups)
         {
-            group.Serialize(packet);
+            packet.WriteInt(groups.Count);
+            foreach (GroupEntry group in groups)
+            {
+                group.Serialize(packet);
+            }
         }
         return packet;
     }

@@ -2,6 +2,8 @@ using System.Data;
 
 internal sealed class CodeRedeemer
 {
+	private static readonly object redeemLock = new object();
+
 	public CodeRedeemer()
 	{
 	}
@@ -45,15 +47,19 @@ internal sealed class CodeRedeemer
 
 	public void Redeem(Session session, string text)
 	{
-		if (!Exists(text))
+		int num;
+		lock (redeemLock)
 		{
-			PacketWriter packet = new PacketWriter(213u);
-			packet.WriteAsciiInt(1);
-			session.Send(packet);
-			return;
+			if (!Exists(text))
+			{
+				PacketWriter packet = new PacketWriter(213u);
+				packet.WriteAsciiInt(1);
+				session.Send(packet);
+				return;
+			}
+			num = GetCount(text);
+			Delete(text);
 		}
-		int num = GetCount(text);
-		Delete(text);
 		if (num > 0)
 		{
 			session.GetCharacter().Level += num;

@@ -50,9 +50,9 @@ sealed class ConnectionPool
 
     public void CloseAll()
     {
-        // Locking on the array instance: Grow swaps in a new array, so callers that locked the old
-        // one do not exclude callers locking the new one.
-        lock (this.Connections)
+        // Locking on the pool itself: Grow swaps in new arrays, so a lock on an array would not
+        // exclude callers that read the other one.
+        lock (this)
         {
             for (int i = 0; i < this.Connections.Length; i++)
             {
@@ -70,7 +70,7 @@ sealed class ConnectionPool
         // nulled.
         this.StopReaper();
 
-        lock (this.Connections)
+        lock (this)
         {
             for (int i = 0; i < this.Connections.Length; i++)
             {
@@ -127,13 +127,13 @@ sealed class ConnectionPool
         {
             try
             {
-                lock (this.Connections)
+                lock (this)
                 {
                     for (int i = 0; i < this.Connections.Length; i++)
                     {
                         // A session open but unused for 60 seconds or more is closed; the slot
                         // stays in the pool and is reopened on the next Acquire.
-                        if (this.Connections[i].GetState() != ConnectionState.Closed && this.Connections[i].GetIdleSeconds() >= 60)
+                        if (this.Connections[i] != null && this.Connections[i].GetState() != ConnectionState.Closed && this.Connections[i].GetIdleSeconds() >= 60)
                         {
                             this.Connections[i].CloseIdle();
                         }
@@ -155,7 +155,7 @@ sealed class ConnectionPool
 
     public DbSession Acquire()
     {
-        lock (this.Connections)
+        lock (this)
         {
             lock (this.InUse)
             {
@@ -224,7 +224,7 @@ sealed class ConnectionPool
     /// </summary>
     public void Grow(uint i)
     {
-        lock (this.Connections)
+        lock (this)
         {
             lock (this.InUse)
             {
@@ -268,7 +268,7 @@ sealed class ConnectionPool
     /// </summary>
     public void MarkAvailable(uint i)
     {
-        lock (this.Connections)
+        lock (this)
         {
             lock (this.InUse)
             {

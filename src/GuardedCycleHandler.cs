@@ -33,11 +33,11 @@ internal sealed class GuardedCycleHandler : StateBehavior
         {
             return;
         }
-        // Unlike the limited cycle, a single-state object does not return here; it calls SetActive and
-        // still goes on to compute the next state.
+        // A single-state object calls SetActive and keeps its state.
         if (this.maxState == 0)
         {
             context.SetActive(false, true);
+            return;
         }
         int current = 0;
         int next = 0;

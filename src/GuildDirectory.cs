@@ -50,13 +50,9 @@ internal sealed class GuildDirectory
         Guilds.Clear();
     }
 
-    /// <summary>
-    /// Members.Clear does not empty Leaders or Officers, so reloading without ClearMembers
-    /// duplicates them.
-    /// </summary>
     public void LoadMembers()
     {
-        Members.Clear();
+        ClearMembers();
 
         DataTable fMembers = null;
         using (DbSession fDb = App.GetDbPoolService().Acquire())

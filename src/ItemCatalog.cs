@@ -41,8 +41,6 @@ internal sealed class ItemCatalog
 
 	public void LoadIds()
 	{
-		// Only levels are cleared, so a second LoadIds adds values again and throws on the first
-		// repeated key.
 		this.ClearIds();
 		DataTable dataTable = null;
 		DataTable dataTable2 = null;
@@ -177,6 +175,7 @@ internal sealed class ItemCatalog
 	public void ClearIds()
 	{
 		this.levels.Clear();
+		this.values.Clear();
 	}
 
 

@@ -35,12 +35,11 @@ internal sealed class ItemPool
     }
 
     /// <summary>
-    /// Returns null when the pool is empty. If every entry is null or at its limit, the loop never
-    /// ends.
+    /// Returns null when the pool is empty or every entry is null or at its limit.
     /// </summary>
     public QuotaCounter PickRandom() // recherche aléatoire d'une room
     {
-        if (Items.Count <= 0)
+        if (!Items.Exists(fItem => fItem != null && !fItem.IsLimitReached()))
             return null;
 
         int fVal;

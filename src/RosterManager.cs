@@ -27,7 +27,7 @@ internal sealed class RosterManager
     /// </summary>
     public void Load()
     {
-        entries.Clear();
+        lock (entries) entries.Clear();
         DataTable fTable = null;
         using (DbSession fDb = App.GetDbPoolService().Acquire())
             fTable = fDb.ReadTable(StringTable.Resolve(-1508940596) + ownerId + StringTable.Resolve(-1508942356));
@@ -45,7 +45,7 @@ internal sealed class RosterManager
                     fDb.ExecuteQuery(StringTable.Resolve(-1508940721) + ownerId + StringTable.Resolve(-1508940386) + fBuddy.vt + StringTable.Resolve(-1508944519));
                 continue;
             }
-            entries.Add(fBuddy);
+            lock (entries) entries.Add(fBuddy);
         }
     }
 
@@ -58,7 +58,7 @@ internal sealed class RosterManager
         using (DbSession fDb = App.GetDbPoolService().Acquire())
             fDb.ExecuteQuery(StringTable.Resolve(-1508940416) + ownerId + StringTable.Resolve(-1508945590) + pId + StringTable.Resolve(-1508945590) + pUserId + StringTable.Resolve(-1508940517));
 
-        entries.Add(new bb(pId, pUserId, false, 0d));
+        lock (entries) entries.Add(new bb(pId, pUserId, false, 0d));
 
         // GetResponse() is reset and filled in place before SendResponse() sends it, so these four
         // calls must stay in this order.
@@ -81,7 +81,7 @@ internal sealed class RosterManager
         using (DbSession fDb = App.GetDbPoolService().Acquire())
             fDb.ExecuteQuery(StringTable.Resolve(-1508940721) + ownerId + StringTable.Resolve(-1508940386) + pUserId + StringTable.Resolve(-1508940534));
 
-        entries.Remove(fBuddy);
+        lock (entries) entries.Remove(fBuddy);
 
         GetOwnerSession().GetHandler().GetResponse().Reset(463u);
         GetOwnerSession().GetHandler().GetResponse().WriteInt(pUserId);
@@ -204,14 +204,13 @@ internal sealed class RosterManager
     public PacketWriter BuildSnapshotPacket()
     {
         PacketWriter fBuddyList = new PacketWriter(460);
-        // The count is written before the lock is taken, so it reflects the list at that moment.
-        fBuddyList.WriteInt(EntryCount());
 
         bool fLock = false;
         System.Collections.Generic.List<bb> fPending = entries;
         try
         {
             System.Threading.Monitor.Enter(fPending = entries, ref fLock);
+            fBuddyList.WriteInt(EntryCount());
             foreach (bb fBuddy in entries)
             {
                 fBuddyList.WriteInt(fBuddy.vt);

@@ -37,9 +37,8 @@ public abstract class SampleRandom : Random
 
 	public override int Next(int minValue, int maxValue)
 	{
-		// Convert.ToInt32 rounds to the nearest value rather than truncating, so maxValue itself
-		// can be returned. Example: range 0..10 with a sample of 0.97 gives 10.
-		return Convert.ToInt32((double)(maxValue - minValue) * this.Sample() + (double)minValue);
+		// The scaled sample is truncated, so maxValue itself is never returned.
+		return minValue + (int)((double)(maxValue - minValue) * this.Sample());
 	}
 
 	public override double NextDouble()

@@ -32,7 +32,11 @@ internal sealed class SessionRegistry
 		}
 		for (int i = 0; i < list.Count; i++)
 		{
-			this.sessions[list[i]].Disconnect();
+			Session session = this.FindSession(list[i]);
+			if (session != null)
+			{
+				session.Disconnect();
+			}
 		}
 	}
 
@@ -178,19 +182,22 @@ internal sealed class SessionRegistry
 	}
 
 	/// <summary>
-	/// Reads without the lock, so it can race with Add or Remove on other threads. Returns null for
-	/// an unknown id.
+	/// Returns null for an unknown id.
 	/// </summary>
 	public Session FindSession(uint id)
 	{
 		Session result;
-		if (this.sessions.ContainsKey(id))
+		Dictionary<uint, Session> syncRoot = this.sessions;
+		lock (syncRoot)
 		{
-			result = this.sessions[id];
-		}
-		else
-		{
-			result = null;
+			if (this.sessions.ContainsKey(id))
+			{
+				result = this.sessions[id];
+			}
+			else
+			{
+				result = null;
+			}
 		}
 		return result;
 	}

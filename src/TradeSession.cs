@@ -86,10 +86,10 @@ internal sealed class TradeSession
 	public void AddOffer(uint id, SpawnedEntity item)
 	{
 		TradeParticipant participant = FindParticipant(id);
-		if (participant != null && item != null && item.GetTemplate().CanTrade && !participant.IsReady() && stage == 1)
+		if (participant != null && item != null && item.GetTemplate().CanTrade && !participant.IsReady() && stage == 1 && !participant.offers.Contains(item))
 		{
 			ClearAccepts();
-			participant.offers.Add(item);
+			lock (participant.offers) participant.offers.Add(item);
 			this.SendOffers();
 		}
 	}
@@ -100,7 +100,7 @@ internal sealed class TradeSession
 		if (participant != null && item != null && !participant.IsReady() && stage == 1)
 		{
 			ClearAccepts();
-			participant.offers.Remove(item);
+			lock (participant.offers) participant.offers.Remove(item);
 			this.SendOffers();
 		}
 	}
@@ -245,8 +245,11 @@ internal sealed class TradeSession
 		{
 			foreach (TradeParticipant participant in participants)
 			{
-				participant.GetObject().RemoveProperty(StringTable.Resolve(-1508961604));
-				participant.GetObject().NeedsUpdate = true;
+				if (participant.GetObject() != null)
+				{
+					participant.GetObject().RemoveProperty(StringTable.Resolve(-1508961604));
+					participant.GetObject().NeedsUpdate = true;
+				}
 			}
 		}
 		Broadcast(new PacketWriter(112u));

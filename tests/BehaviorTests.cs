@@ -91,7 +91,7 @@ public class BehaviorTests
     }
 
     [Fact]
-    public void GuardedCycleWithOneStateStillMovesOn()
+    public void GuardedCycleWithOneStateKeepsItsState()
     {
         ActorContext context = MakeContext(MakeZone(), "0");
         context.IsActive = true;
@@ -99,7 +99,7 @@ public class BehaviorTests
         new GuardedCycleHandler(1).Update(null, context, 0, true);
 
         Assert.False(context.IsActive);
-        Assert.Equal("1", context.Status);
+        Assert.Equal("0", context.Status);
         Assert.Equal("0", Run(new GuardedCycleHandler(2), "0", 0, false));
     }
 }

@@ -17,11 +17,13 @@ public class RuleTests
     public void RandomRangeIncludesBothEnds()
     {
         HashSet<int> seen = new HashSet<int>();
+        SampleRandom random = new DefaultRandom();
         for (int i = 0; i < 2000; i++)
         {
             int value = App.vf(0, 2);
             Assert.InRange(value, 0, 2);
             seen.Add(value);
+            Assert.InRange(random.Next(0, 2), 0, 1);
         }
         Assert.Equal(3, seen.Count);
     }
@@ -40,6 +42,8 @@ public class RuleTests
         {
             Assert.Same(unlimited, pool.PickRandom());
         }
+        pool.Items.Remove(unlimited);
+        Assert.Null(pool.PickRandom());
     }
 
     [Theory]
