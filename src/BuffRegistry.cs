@@ -74,8 +74,7 @@ internal sealed class BuffRegistry
         if (!buffs.ContainsKey(pCode))
             return false;
 
-        TimedBuff fTeleport = buffs[pCode];
-        if (fTeleport.IsActive())
+        if (buffs[pCode].IsActive())
             return true;
 
         return false;

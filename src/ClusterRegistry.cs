@@ -35,7 +35,7 @@ internal sealed class ClusterRegistry
         // notified.
         using (DbSession dbSession = App.GetDbPoolService().Acquire())
         {
-            dbSession.AddParameter(StringTable.Resolve(-1508943128), (object)RegistryId);
+            dbSession.AddParameter(StringTable.Resolve(-1508943128), RegistryId);
             dbSession.ExecuteQuery(StringTable.Resolve(-1508963830));
         }
         RefreshUnits(true);
@@ -45,7 +45,7 @@ internal sealed class ClusterRegistry
     {
         using (DbSession dbSession = App.GetDbPoolService().Acquire())
         {
-            dbSession.AddParameter(StringTable.Resolve(-1508943128), (object)RegistryId);
+            dbSession.AddParameter(StringTable.Resolve(-1508943128), RegistryId);
             dbSession.ExecuteQuery(StringTable.Resolve(-1508963759));
         }
         RefreshGroups(true);
@@ -61,7 +61,7 @@ internal sealed class ClusterRegistry
             DataTable table = null;
             using (DbSession dbSession = App.GetDbPoolService().Acquire())
             {
-                dbSession.AddParameter(StringTable.Resolve(-1508943128), (object)RegistryId);
+                dbSession.AddParameter(StringTable.Resolve(-1508943128), RegistryId);
                 table = dbSession.ReadTable(StringTable.Resolve(-1508963443));
             }
             if (table != null)
@@ -79,7 +79,7 @@ internal sealed class ClusterRegistry
             DataTable table = null;
             using (DbSession dbSession = App.GetDbPoolService().Acquire())
             {
-                dbSession.AddParameter(StringTable.Resolve(-1508943128), (object)RegistryId);
+                dbSession.AddParameter(StringTable.Resolve(-1508943128), RegistryId);
                 table = dbSession.ReadTable(StringTable.Resolve(-1508963392));
             }
             if (table != null)
@@ -151,7 +151,7 @@ internal sealed class ClusterRegistry
             units.Add(new SpawnedEntity(instanceId, templateId, name));
             using (DbSession dbSession = App.GetDbPoolService().Acquire())
             {
-                dbSession.AddParameter(StringTable.Resolve(-1508944199), (object)name);
+                dbSession.AddParameter(StringTable.Resolve(-1508944199), name);
                 dbSession.ExecuteQuery(StringTable.Resolve(-1508943852) +
                                        instanceId +
                                        StringTable.Resolve(-1508945590) +
@@ -174,7 +174,7 @@ internal sealed class ClusterRegistry
         lock (groups) groups.Add(group);
         using (DbSession dbSession = App.GetDbPoolService().Acquire())
         {
-            dbSession.AddParameter(StringTable.Resolve(-1508963463), (object)group.Id);
+            dbSession.AddParameter(StringTable.Resolve(-1508963463), group.Id);
             dbSession.ExecuteQuery(StringTable.Resolve(-1508963475));
         }
         PacketWriter packet = new PacketWriter(603u);
@@ -210,8 +210,8 @@ internal sealed class ClusterRegistry
         {
             using (DbSession dbSession = App.GetDbPoolService().Acquire())
             {
-                dbSession.AddParameter(StringTable.Resolve(-1508946632), (object)ownerId);
-                dbSession.AddParameter(StringTable.Resolve(-1508943188), (object)groupId);
+                dbSession.AddParameter(StringTable.Resolve(-1508946632), ownerId);
+                dbSession.AddParameter(StringTable.Resolve(-1508943188), groupId);
                 dbSession.ExecuteQuery(StringTable.Resolve(-1508952933));
             }
         }

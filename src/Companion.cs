@@ -84,12 +84,11 @@ internal sealed class Companion
 
 	public SkillSlot ParseSkill(string text)
 	{
-		string text2 = text;
 		char[] separator = new char[1]
 		{
 			','
 		};
-		string[] array = text2.Split(separator);
+		string[] array = text.Split(separator);
 		if (!this.IsValidSkillName(array[0]))
 		{
 			array[0] = StringTable.Resolve(-1508954909);

@@ -201,7 +201,7 @@ sealed class ConnectionPool
                 this.MissCount = 0;
                 // The float add truncates to Length + 1, so the pool grows by exactly one slot per
                 // growth step.
-                this.Grow((uint)((float)this.Connections.Length + 1.3f));
+                this.Grow((uint)(this.Connections.Length + 1.3f));
                 // Retries on the enlarged array; the new slot is marked free, so this normally
                 // returns it.
                 return this.Acquire();

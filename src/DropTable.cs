@@ -18,8 +18,7 @@ internal sealed class DropTable
         Id = pId;
         Name = pPlayMode;
         TemplateIds = new System.Collections.Generic.List<uint>();
-        var fInfo = pGameMode.Split(',');
-        foreach (var info in fInfo)
+        foreach (var info in pGameMode.Split(','))
             TemplateIds.Add(uint.Parse(info));
         Rank = pPartySize;
         Slots = pMapSelMode;

@@ -116,11 +116,9 @@ sealed class EntityCache
             }
             finally
             {
-                DateTime now = DateTime.Now;
-                double totalMilliseconds = (now - dateTime).TotalMilliseconds;
                 // Pads each pass to 500 ms: a pass taking 120 ms sleeps 380 ms, one over 500 ms
                 // does not sleep. The upper clamp covers a clock moved backwards.
-                double num = 500.0 - totalMilliseconds;
+                double num = 500.0 - (DateTime.Now - dateTime).TotalMilliseconds;
                 if (num < 0.0)
                     num = 0.0;
                 if (num > 500.0)

@@ -72,9 +72,8 @@ internal sealed class ItemCatalog
 		{
 			return false;
 		}
-		uint required = this.levels[name];
 		// A name absent from the table never counts as reached.
-		return level >= required;
+		return level >= this.levels[name];
 	}
 
 	public bool HasValue(string value, string key)

@@ -73,8 +73,7 @@ internal sealed class ItemTemplate
 		});
 		for (int i = 0; i < array.Length; i++)
 		{
-			string part = array[i];
-			this.Requirements.Add(int.Parse(part));
+			this.Requirements.Add(int.Parse(array[i]));
 		}
 	}
 

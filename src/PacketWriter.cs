@@ -114,14 +114,12 @@ internal sealed class PacketWriter
 	public void WriteUInt(uint value)
 	{
 		// The cast keeps the bit pattern, so values above int.MaxValue go out as negative ints.
-		int signedValue = (int)value;
-		this.WriteInt(signedValue);
+		this.WriteInt((int)value);
 	}
 
 	public void WriteUIntAsInt(uint value)
 	{
-		int signedValue = (int)value;
-		this.WriteAsciiInt(signedValue);
+		this.WriteAsciiInt((int)value);
 	}
 
 	/// <summary>

@@ -38,7 +38,7 @@ public abstract class SampleRandom : Random
 	public override int Next(int minValue, int maxValue)
 	{
 		// The scaled sample is truncated, so maxValue itself is never returned.
-		return minValue + (int)((double)(maxValue - minValue) * this.Sample());
+		return minValue + (int)((maxValue - minValue) * this.Sample());
 	}
 
 	public override double NextDouble()
@@ -56,7 +56,7 @@ public abstract class SampleRandom : Random
 			buffer[i] = Convert.ToByte(value & 255);
 			buffer[i + 1] = Convert.ToByte((value & 65280) >> 8);
 			buffer[i + 2] = Convert.ToByte((value & 16711680) >> 16);
-			buffer[i + 3] = Convert.ToByte(((long)value & 4278190080L) >> 24);
+			buffer[i + 3] = Convert.ToByte((value & 4278190080L) >> 24);
 		}
 		int next = this.Next();
 		// The 1 to 3 trailing bytes take the low bytes of one extra value. Next() is still called

@@ -59,8 +59,7 @@ internal sealed class ServerState
 
     private void ReceiveEnterZone(RawPacket packet)
     {
-        uint zoneId = (uint)packet.ReadInt();
-        this.fm(zoneId, packet.ReadString());
+        this.fm((uint)packet.ReadInt(), packet.ReadString());
     }
 
     /// <summary>

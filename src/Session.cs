@@ -238,9 +238,8 @@ internal sealed class Session
 			this.handler.fn();
 			this.handler.lx();
 			this.handler.lb();
-			ClientSession.ReceiveHandler receiveHandler = new ClientSession.ReceiveHandler(this.ReceiveRaw);
 			// The receive handler is hooked up last, after the handler setup above.
-			this.connection.ff(receiveHandler);
+			this.connection.ff(new ClientSession.ReceiveHandler(this.ReceiveRaw));
 		}
 	}
 

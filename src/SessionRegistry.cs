@@ -19,8 +19,7 @@ internal sealed class SessionRegistry
 		// entries from this dictionary, which would break the foreach. The match is
 		// case-insensitive, so "Bob" also drops "bob".
 		List<uint> list = new List<uint>();
-		Dictionary<uint, Session> syncRoot = this.sessions;
-		lock (syncRoot)
+		lock (this.sessions)
 		{
 			foreach (Session session in this.sessions.Values)
 			{
@@ -70,8 +69,7 @@ internal sealed class SessionRegistry
 
 	public void RefreshSessionStatuses()
 	{
-		Dictionary<uint, Session> syncRoot = this.sessions;
-		lock (syncRoot)
+		lock (this.sessions)
 		{
 			foreach (Session session in this.sessions.Values)
 			{
@@ -121,8 +119,7 @@ internal sealed class SessionRegistry
 		// Failures are collected and handled after the lock is released, because Disconnect
 		// removes sessions from the dictionary being walked.
 		Dictionary<Session, AppException> dictionary = new Dictionary<Session, AppException>();
-		Dictionary<uint, Session> syncRoot = this.sessions;
-		lock (syncRoot)
+		lock (this.sessions)
 		{
 			foreach (Session session in this.sessions.Values)
 			{
@@ -147,8 +144,7 @@ internal sealed class SessionRegistry
 	{
 		try
 		{
-			Dictionary<uint, Session> syncRoot = this.sessions;
-			lock (syncRoot)
+			lock (this.sessions)
 			{
 				foreach (Session session in this.sessions.Values)
 				{
@@ -174,8 +170,7 @@ internal sealed class SessionRegistry
 
 	public void ClearSessions()
 	{
-		Dictionary<uint, Session> syncRoot = this.sessions;
-		lock (syncRoot)
+		lock (this.sessions)
 		{
 			this.sessions.Clear();
 		}
@@ -187,8 +182,7 @@ internal sealed class SessionRegistry
 	public Session FindSession(uint id)
 	{
 		Session result;
-		Dictionary<uint, Session> syncRoot = this.sessions;
-		lock (syncRoot)
+		lock (this.sessions)
 		{
 			if (this.sessions.ContainsKey(id))
 			{
@@ -204,9 +198,8 @@ internal sealed class SessionRegistry
 
 	public bool RemoveSession(uint id)
 	{
-		Dictionary<uint, Session> syncRoot = this.sessions;
 		bool result;
-		lock (syncRoot)
+		lock (this.sessions)
 		{
 			result = this.sessions.Remove(id);
 		}
@@ -215,8 +208,7 @@ internal sealed class SessionRegistry
 
 	public void AddSession(uint id)
 	{
-		Dictionary<uint, Session> syncRoot = this.sessions;
-		lock (syncRoot)
+		lock (this.sessions)
 		{
 			// Add throws on a duplicate id, so an id can be registered only once.
 			this.sessions.Add(id, new Session(id));
@@ -280,8 +272,7 @@ internal sealed class SessionRegistry
 			{
 				List<uint> list = new List<uint>();
 				List<Session> list2 = new List<Session>();
-				Dictionary<uint, Session> syncRoot = this.sessions;
-				lock (syncRoot)
+				lock (this.sessions)
 				{
 					foreach (Session session in this.sessions.Values)
 					{
@@ -331,9 +322,7 @@ internal sealed class SessionRegistry
 	/// </summary>
 	public Session FindSessionByCharacterId(uint id)
 	{
-		Dictionary<uint, Session> syncRoot = this.sessions;
-		Session result;
-		lock (syncRoot)
+		lock (this.sessions)
 		{
 			foreach (Session session in this.sessions.Values)
 			{
@@ -343,15 +332,12 @@ internal sealed class SessionRegistry
 				}
 			}
 		}
-		result = null;
-		return result;
+		return null;
 	}
 
 	public Session FindSessionByName(string name)
 	{
-		Dictionary<uint, Session> syncRoot = this.sessions;
-		Session result;
-		lock (syncRoot)
+		lock (this.sessions)
 		{
 			foreach (Session session in this.sessions.Values)
 			{
@@ -361,8 +347,7 @@ internal sealed class SessionRegistry
 				}
 			}
 		}
-		result = null;
-		return result;
+		return null;
 	}
 
 	public void BroadcastPacket(PacketWriter packet)
@@ -372,8 +357,7 @@ internal sealed class SessionRegistry
 
 	public void BroadcastPacketFiltered(PacketWriter packet, string tag)
 	{
-		Dictionary<uint, Session> syncRoot = this.sessions;
-		lock (syncRoot)
+		lock (this.sessions)
 		{
 			foreach (Session session in this.sessions.Values)
 			{
@@ -395,8 +379,7 @@ internal sealed class SessionRegistry
 
 	public void TickSessions()
 	{
-		Dictionary<uint, Session> syncRoot = this.sessions;
-		lock (syncRoot)
+		lock (this.sessions)
 		{
 			foreach (Session session in this.sessions.Values)
 			{

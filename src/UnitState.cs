@@ -181,7 +181,7 @@ internal sealed class UnitState
             {
                 // The message goes in as a parameter, and the zone and character names are
                 // escaped. The other parts are numbers or literals.
-                dbSession.AddParameter(StringTable.Resolve(-1508945442), (object)message);
+                dbSession.AddParameter(StringTable.Resolve(-1508945442), message);
                 object[] parts = new object[15];
                 parts[0] = StringTable.Resolve(-1508945613);
                 parts[1] = session.GetCharacter().ItemId;
