@@ -7,11 +7,11 @@ using System.Data;
 /// </summary>
 internal sealed class BlockList
 {
-    public List<ae> Entries;
+    public List<BanEntry> Entries;
 
     public BlockList()
     {
-        Entries = new List<ae>();
+        Entries = new List<BanEntry>();
     }
 
     public void Load()
@@ -28,42 +28,42 @@ internal sealed class BlockList
 
         foreach (DataRow fRow in fBans.Rows)
         {
-            aa fType = aa.aIp;
+            BanType fType = BanType.Ip;
             // Rows default to an IP ban; only the matching type string makes a user ban.
             if ((string)fRow[StringTable.Resolve(-1508953914)] == StringTable.Resolve(-1508954060))
-                fType = aa.aUser;
+                fType = BanType.User;
 
-            lock (Entries) Entries.Add(new ae(fType, (string)fRow[StringTable.Resolve(-1508954071)], (string)fRow[StringTable.Resolve(-1508954083)],
+            lock (Entries) Entries.Add(new BanEntry(fType, (string)fRow[StringTable.Resolve(-1508954071)], (string)fRow[StringTable.Resolve(-1508954083)],
                 (double)fRow[StringTable.Resolve(-1508954096)]));
         }
     }
 
     /// <summary>
-    /// Throws AppException with the entry's rs for the first matching ban; entries for which ru()
-    /// is true are skipped. Returns normally when nothing matches.
+    /// Throws AppException with the entry's Reason for the first matching ban; entries for which
+    /// IsExpired() is true are skipped. Returns normally when nothing matches.
     /// </summary>
     public void ThrowIfBlocked(Session pChar) //Checar Ban
     {
         bool fLock = false;
-        List<ae> fPending = Entries;
+        List<BanEntry> fPending = Entries;
         try
         {
             System.Threading.Monitor.Enter(fPending = Entries, ref fLock);
 
-            foreach (ae fBan in Entries)
+            foreach (BanEntry fBan in Entries)
             {
-                if (fBan.ru())
+                if (fBan.IsExpired())
                     continue;
 
                 // The IP check runs even when no character is loaded. The name check needs a
                 // character and ignores case.
-                if (fBan.rq == aa.aIp && pChar.GetConnection().aoh() == fBan.rr)
+                if (fBan.Kind == BanType.Ip && pChar.GetConnection().aoh() == fBan.Value)
                 {
-                    throw new AppException(fBan.rs);
+                    throw new AppException(fBan.Reason);
                 }
-                else if (pChar.GetCharacter() != null && fBan.rq == aa.aUser && pChar.GetCharacter().ItemName.ToLower() == fBan.rr.ToLower())
+                else if (pChar.GetCharacter() != null && fBan.Kind == BanType.User && pChar.GetCharacter().ItemName.ToLower() == fBan.Value.ToLower())
                 {
-                    throw new AppException(fBan.rs);
+                    throw new AppException(fBan.Reason);
                 }
             }
         }
@@ -78,26 +78,26 @@ internal sealed class BlockList
     /// pLiftDate is relative and is added to the current App.GetTimestamp() value. The entry is added in
     /// memory before the database insert.
     /// </summary>
-    public void AddBlock(Session pChar, string pReason, double pLiftDate, string pRecipient, bool pIp)
+    public void AddBlock(Session pChar, string pNote, double pLiftDate, string pReason, bool pIp)
     {
-        aa fType = aa.aUser; //Characterban
-        string fName = pChar.GetCharacter().ItemName;
-        string fDbName = StringTable.Resolve(-1508954060);
+        BanType fType = BanType.User; //Characterban
+        string fValue = pChar.GetCharacter().ItemName;
+        string fTypeText = StringTable.Resolve(-1508954060);
         double fLiftDate = App.GetTimestamp() + pLiftDate;
 
         if (pIp)
         {
-            fType = aa.aIp; //IpBan
-            fName = pChar.GetConnection().aoh();
-            fDbName = StringTable.Resolve(-1508954105);
+            fType = BanType.Ip; //IpBan
+            fValue = pChar.GetConnection().aoh();
+            fTypeText = StringTable.Resolve(-1508954105);
         }
 
-        lock (Entries) Entries.Add(new ae(fType, fName, pRecipient, fLiftDate));
+        lock (Entries) Entries.Add(new BanEntry(fType, fValue, pReason, fLiftDate));
         using (DbSession fDb = App.GetDbPoolService().Acquire())
         {
             fDb.ExecuteQuery(StringTable.Resolve(-1508953986) 
-                + fDbName + StringTable.Resolve(-1508945590) + EscapeSql(fName) + StringTable.Resolve(-1508945590) + EscapeSql(pRecipient) + StringTable.Resolve(-1508945590)
-                + fLiftDate + StringTable.Resolve(-1508945590) + EscapeSql(pReason) + StringTable.Resolve(-1508945590) + System.DateTime.Now.ToLongDateString() + StringTable.Resolve(-1508945239));
+                + fTypeText + StringTable.Resolve(-1508945590) + EscapeSql(fValue) + StringTable.Resolve(-1508945590) + EscapeSql(pReason) + StringTable.Resolve(-1508945590)
+                + fLiftDate + StringTable.Resolve(-1508945590) + EscapeSql(pNote) + StringTable.Resolve(-1508945590) + System.DateTime.Now.ToLongDateString() + StringTable.Resolve(-1508945239));
         }
 
         // For IP bans, every character row returned for that address is updated; otherwise only
@@ -107,7 +107,7 @@ internal sealed class BlockList
             DataTable fChars = null;
             using (DbSession fDb1 = App.GetDbPoolService().Acquire())
             {
-                fChars = fDb1.ReadTable(StringTable.Resolve(-1508953685) + EscapeSql(fName) + StringTable.Resolve(-1508942356));
+                fChars = fDb1.ReadTable(StringTable.Resolve(-1508953685) + EscapeSql(fValue) + StringTable.Resolve(-1508942356));
             }
             if (fChars != null)
             {
@@ -130,7 +130,7 @@ internal sealed class BlockList
         }
 
         // The error goes out before Disconnect so the client receives it.
-        pChar.SendError(StringTable.Resolve(-1508953795) + pRecipient);
+        pChar.SendError(StringTable.Resolve(-1508953795) + pReason);
         pChar.Disconnect();
     }
 

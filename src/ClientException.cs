@@ -2,8 +2,8 @@ using System;
 
 public sealed class ClientException : Exception
 {
-	public ClientException(string text)
-		: base(text)
+	public ClientException(string message)
+		: base(message)
 	{
 	}
 }

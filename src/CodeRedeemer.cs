@@ -8,11 +8,11 @@ internal sealed class CodeRedeemer
 	{
 	}
 
-	public bool Exists(string text)
+	public bool Exists(string code)
 	{
 		using (DbSession db = App.GetDbPoolService().Acquire())
 		{
-			db.AddParameter(StringTable.Resolve(-1508955011), text);
+			db.AddParameter(StringTable.Resolve(-1508955011), code);
 			if (db.ReadDataRow(StringTable.Resolve(-1508955018)) != null)
 			{
 				return true;
@@ -21,12 +21,12 @@ internal sealed class CodeRedeemer
 		return false;
 	}
 
-	public int GetCount(string text)
+	public int GetCount(string code)
 	{
 		DataRow dataRow = null;
 		using (DbSession db = App.GetDbPoolService().Acquire())
 		{
-			db.AddParameter(StringTable.Resolve(-1508955011), text);
+			db.AddParameter(StringTable.Resolve(-1508955011), code);
 			dataRow = db.ReadDataRow(StringTable.Resolve(-1508954704));
 		}
 		if (dataRow != null)
@@ -36,34 +36,34 @@ internal sealed class CodeRedeemer
 		return 0;
 	}
 
-	public void Delete(string text)
+	public void Delete(string code)
 	{
 		using (DbSession db = App.GetDbPoolService().Acquire())
 		{
-			db.AddParameter(StringTable.Resolve(-1508955011), text);
+			db.AddParameter(StringTable.Resolve(-1508955011), code);
 			db.ExecuteQuery(StringTable.Resolve(-1508954643));
 		}
 	}
 
-	public void Redeem(Session session, string text)
+	public void Redeem(Session session, string code)
 	{
-		int num;
+		int amount;
 		lock (redeemLock)
 		{
-			if (!Exists(text))
+			if (!Exists(code))
 			{
 				PacketWriter packet = new PacketWriter(213u);
 				packet.WriteAsciiInt(1);
 				session.Send(packet);
 				return;
 			}
-			num = GetCount(text);
-			Delete(text);
+			amount = GetCount(code);
+			Delete(code);
 		}
-		if (num > 0)
+		if (amount > 0)
 		{
-			session.GetCharacter().Level += num;
-			session.GetCharacter().ApplyRank(true);
+			session.GetCharacter().Level += amount;
+			session.GetCharacter().ApplyLevel(true);
 		}
 		session.Send(new PacketWriter(212u));
 	}

@@ -6,7 +6,7 @@ using System.Data;
 /// </summary>
 internal sealed class GuildDirectory
 {
-    public System.Collections.Generic.Dictionary<uint, ah> Guilds;
+    public System.Collections.Generic.Dictionary<uint, Guild> Guilds;
     public System.Collections.Generic.Dictionary<uint, NameRecord> Members;
 
     public System.Collections.Generic.List<NameRecord> Officers;
@@ -14,7 +14,7 @@ internal sealed class GuildDirectory
 
     public GuildDirectory()
     {
-        Guilds = new System.Collections.Generic.Dictionary<uint, ah>();
+        Guilds = new System.Collections.Generic.Dictionary<uint, Guild>();
         Members = new System.Collections.Generic.Dictionary<uint, NameRecord>();
         Officers = new System.Collections.Generic.List<NameRecord>();
         Leaders = new System.Collections.Generic.List<NameRecord>();
@@ -34,11 +34,11 @@ internal sealed class GuildDirectory
 
         foreach (DataRow fRow in fClans.Rows)
         {
-            Guilds.Add((uint)fRow[StringTable.Resolve(-1508946189)], new ah((uint)fRow[StringTable.Resolve(-1508946189)], (string)fRow[StringTable.Resolve(-1508944994)]));
+            Guilds.Add((uint)fRow[StringTable.Resolve(-1508946189)], new Guild((uint)fRow[StringTable.Resolve(-1508946189)], (string)fRow[StringTable.Resolve(-1508944994)]));
         }
     }
 
-    public ah FindGuild(uint pId)
+    public Guild FindGuild(uint pId)
     {
         if (Guilds.ContainsKey(pId))
             return Guilds[pId];
@@ -129,8 +129,8 @@ internal sealed class GuildDirectory
     /// </summary>
     public PacketWriter BuildLeaderPacket()
     {
-        PacketWriter fInfo = new PacketWriter(518);
-        fInfo.WriteInt(Officers.Count);
+        PacketWriter fPacket = new PacketWriter(518);
+        fPacket.WriteInt(Officers.Count);
 
         bool fLock = false;
         System.Collections.Generic.List<NameRecord> fPending = Officers;
@@ -141,8 +141,8 @@ internal sealed class GuildDirectory
 
             foreach (NameRecord fMember in Officers)
             {
-                fInfo.WriteUInt(fMember.GetId());
-                fInfo.WriteSeparatedString(fMember.Label);
+                fPacket.WriteUInt(fMember.GetId());
+                fPacket.WriteSeparatedString(fMember.Label);
             }
         }
         finally
@@ -151,7 +151,7 @@ internal sealed class GuildDirectory
                 System.Threading.Monitor.Exit(fPending);
         }
 
-        fInfo.WriteInt(Leaders.Count);
+        fPacket.WriteInt(Leaders.Count);
         try
         {
             // fLock is reset so the second finally only exits when this Enter succeeded.
@@ -160,8 +160,8 @@ internal sealed class GuildDirectory
 
             foreach (NameRecord fMember in Leaders)
             {
-                fInfo.WriteUInt(fMember.GetId());
-                fInfo.WriteSeparatedString(fMember.Label);
+                fPacket.WriteUInt(fMember.GetId());
+                fPacket.WriteSeparatedString(fMember.Label);
             }
         }
         finally
@@ -169,7 +169,7 @@ internal sealed class GuildDirectory
             if (fLock)
                 System.Threading.Monitor.Exit(fPending);
         }
-        return fInfo;
+        return fPacket;
     }
 
     public PacketWriter BuildGuildListPacket()
@@ -178,17 +178,17 @@ internal sealed class GuildDirectory
         fClanList.WriteInt(Guilds.Count);
 
         bool fLock = false;
-        System.Collections.Generic.Dictionary<uint, ah> fClans = Guilds;
+        System.Collections.Generic.Dictionary<uint, Guild> fClans = Guilds;
         try
         {
             System.Threading.Monitor.Enter(fClans = Guilds, ref fLock);
-            foreach (ah qClan in Guilds.Values)
+            foreach (Guild qClan in Guilds.Values)
             {
-                fClanList.WriteUInt(qClan.si());
-                fClanList.WriteSeparatedString(qClan.sh);
+                fClanList.WriteUInt(qClan.GetId());
+                fClanList.WriteSeparatedString(qClan.Name);
                 // CountMembers takes a lock on Members while this guild lock is held. Locking in
                 // the reverse order elsewhere could deadlock.
-                fClanList.WriteInt(CountMembers(qClan.si()));
+                fClanList.WriteInt(CountMembers(qClan.GetId()));
             }
         }
         finally
@@ -240,12 +240,12 @@ internal sealed class GuildDirectory
     /// The member count is written before the lock, so it can differ from the entries written after
     /// it.
     /// </summary>
-    public PacketWriter BuildGuildDetailPacket(ah pClan)
+    public PacketWriter BuildGuildDetailPacket(Guild pClan)
     {
         PacketWriter fPacket = new PacketWriter(522);
-        fPacket.WriteUInt(pClan.si());
+        fPacket.WriteUInt(pClan.GetId());
         fPacket.WriteSeparatedString(string.Empty);
-        fPacket.WriteInt(CountMembers(pClan.si()));
+        fPacket.WriteInt(CountMembers(pClan.GetId()));
 
         bool fLock = false;
         System.Collections.Generic.Dictionary<uint, NameRecord> fMembers = Members;
@@ -254,7 +254,7 @@ internal sealed class GuildDirectory
             System.Threading.Monitor.Enter(fMembers = Members, ref fLock);
             foreach (NameRecord qMember in Members.Values)
             {
-                if (qMember.Parent == pClan.si())
+                if (qMember.Parent == pClan.GetId())
                 {
                     fPacket.WriteUInt(qMember.GetId());
                     fPacket.WriteSeparatedString(qMember.Label);

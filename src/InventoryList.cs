@@ -22,18 +22,18 @@ internal sealed class InventoryList
 
 	public int CountActive()
 	{
-		int num = 0;
+		int count = 0;
 		lock (entries)
 		{
 			foreach (NamedValue entry in entries)
 			{
 				if (entry.Value > 0)
 				{
-					num++;
+					count++;
 				}
 			}
 		}
-		return num;
+		return count;
 	}
 
 	public List<NamedValue> GetEntries()
@@ -41,13 +41,13 @@ internal sealed class InventoryList
 		return entries;
 	}
 
-	public NamedValue Find(string text)
+	public NamedValue Find(string name)
 	{
 		lock (entries)
 		{
 			foreach (NamedValue entry in entries)
 			{
-				if (text.ToLower() == entry.Name.ToLower())
+				if (name.ToLower() == entry.Name.ToLower())
 				{
 					return entry;
 				}
@@ -56,42 +56,42 @@ internal sealed class InventoryList
 		return null;
 	}
 
-	public bool Contains(string text)
+	public bool Contains(string name)
 	{
-		if (Find(text) != null)
+		if (Find(name) != null)
 		{
 			return true;
 		}
 		return false;
 	}
 
-	public void Add(string text, bool extra)
+	public void Add(string name, bool save)
 	{
-		this.AddEntry(text, 0, extra);
+		this.AddEntry(name, 0, save);
 	}
 
-	public void AddEntry(string text, int num, bool extra)
+	public void AddEntry(string name, int value, bool save)
 	{
-		if (Contains(text))
+		if (Contains(name))
 		{
 			return;
 		}
-		if (extra)
+		if (save)
 		{
 			using (DbSession db = App.GetDbPoolService().Acquire())
 			{
-				db.ExecuteQuery(StringTable.Resolve(-1508961893) + ownerId.ToString() + StringTable.Resolve(-1508945590) + MySqlHelper.EscapeString(text) + StringTable.Resolve(-1508945590) + num.ToString() + StringTable.Resolve(-1508945239));
+				db.ExecuteQuery(StringTable.Resolve(-1508961893) + ownerId.ToString() + StringTable.Resolve(-1508945590) + MySqlHelper.EscapeString(name) + StringTable.Resolve(-1508945590) + value.ToString() + StringTable.Resolve(-1508945239));
 			}
 		}
-		entries.Add(new NamedValue(text, num));
+		entries.Add(new NamedValue(name, value));
 	}
 
-	public void SetValue(string text, int num)
+	public void SetValue(string name, int value)
 	{
-		NamedValue entry = Find(text);
+		NamedValue entry = Find(name);
 		if (entry != null)
 		{
-			entry.Value = num;
+			entry.Value = value;
 		}
 	}
 
@@ -106,15 +106,15 @@ internal sealed class InventoryList
 		}
 	}
 
-	public void Remove(string text)
+	public void Remove(string name)
 	{
-		if (Contains(text))
+		if (Contains(name))
 		{
 			using (DbSession db = App.GetDbPoolService().Acquire())
 			{
-				db.ExecuteQuery(StringTable.Resolve(-1508961839) + MySqlHelper.EscapeString(text) + StringTable.Resolve(-1508942460) + ownerId.ToString() + StringTable.Resolve(-1508944519));
+				db.ExecuteQuery(StringTable.Resolve(-1508961839) + MySqlHelper.EscapeString(name) + StringTable.Resolve(-1508942460) + ownerId.ToString() + StringTable.Resolve(-1508944519));
 			}
-			entries.Remove(Find(text));
+			entries.Remove(Find(name));
 		}
 	}
 
@@ -138,7 +138,7 @@ internal sealed class InventoryList
 
 	public PacketWriter BuildPacket()
 	{
-		List<NamedValue> list = new List<NamedValue>();
+		List<NamedValue> activeEntries = new List<NamedValue>();
 		PacketWriter packet = new PacketWriter(229u);
 		packet.WriteInt(this.CountEntries());
 		lock (entries)
@@ -148,15 +148,15 @@ internal sealed class InventoryList
 				packet.WriteSeparatedString(entry.Name);
 				if (entry.Value > 0)
 				{
-					list.Add(entry);
+					activeEntries.Add(entry);
 				}
 			}
 		}
-		packet.WriteInt(list.Count);
-		foreach (NamedValue entry2 in list)
+		packet.WriteInt(activeEntries.Count);
+		foreach (NamedValue activeEntry in activeEntries)
 		{
-			packet.WriteInt(entry2.Value);
-			packet.WriteSeparatedString(entry2.Name);
+			packet.WriteInt(activeEntry.Value);
+			packet.WriteSeparatedString(activeEntry.Name);
 		}
 		return packet;
 	}

@@ -42,26 +42,26 @@ internal sealed class ItemCatalog
 	public void LoadIds()
 	{
 		this.ClearIds();
-		DataTable dataTable = null;
-		DataTable dataTable2 = null;
+		DataTable levelTable = null;
+		DataTable valueTable = null;
 		using (DbSession dbSession = App.GetDbPoolService().Acquire())
 		{
-			dataTable = dbSession.ReadTable(StringTable.Resolve(-1508961527));
-			dataTable2 = dbSession.ReadTable(StringTable.Resolve(-1508961426));
+			levelTable = dbSession.ReadTable(StringTable.Resolve(-1508961527));
+			valueTable = dbSession.ReadTable(StringTable.Resolve(-1508961426));
 		}
-		if (dataTable != null)
+		if (levelTable != null)
 		{
-			foreach (DataRow dataRow in dataTable.Rows)
+			foreach (DataRow levelRow in levelTable.Rows)
 			{
 				// Level names are lowercased on load, so lookups must pass lowercase names.
-				this.levels.Add(dataRow[StringTable.Resolve(-1508961462)].ToString().ToLower(), (uint)dataRow[StringTable.Resolve(-1508959041)]);
+				this.levels.Add(levelRow[StringTable.Resolve(-1508961462)].ToString().ToLower(), (uint)levelRow[StringTable.Resolve(-1508959041)]);
 			}
 		}
-		if (dataTable2 != null)
+		if (valueTable != null)
 		{
-			foreach (DataRow dataRow2 in dataTable2.Rows)
+			foreach (DataRow valueRow in valueTable.Rows)
 			{
-				this.values.Add((string)dataRow2[StringTable.Resolve(-1508961462)], (string)dataRow2[StringTable.Resolve(-1508959056)]);
+				this.values.Add((string)valueRow[StringTable.Resolve(-1508961462)], (string)valueRow[StringTable.Resolve(-1508959056)]);
 			}
 		}
 	}
@@ -93,10 +93,10 @@ internal sealed class ItemCatalog
 	public List<string> GetNamesFor(ItemRecord record)
 	{
 		List<string> list = new List<string>();
-		// Names reached by OwnerId are listed first, then names whose value matches any entry from
+		// Names reached by PermissionLevel are listed first, then names whose value matches any entry from
 		// GetBuffNames; a name can appear in both.
-		list.AddRange(this.GetNamesUpTo(record.OwnerId));
-		foreach (string value in record.GetTimer().GetBuffNames())
+		list.AddRange(this.GetNamesUpTo(record.PermissionLevel));
+		foreach (string value in record.GetBuffs().GetBuffNames())
 		{
 			list.AddRange(this.GetKeysWithValue(value));
 		}
@@ -106,10 +106,10 @@ internal sealed class ItemCatalog
 	public List<string> GetNamesUpTo(uint level)
 	{
 		List<string> list = new List<string>();
-		bool flag = false;
+		bool lockTaken = false;
 		try
 		{
-			Monitor.Enter(this.levels, ref flag);
+			Monitor.Enter(this.levels, ref lockTaken);
 			foreach (KeyValuePair<string, uint> keyValuePair in this.levels)
 			{
 				// Contains guards duplicates, though levels keys are already unique.
@@ -121,7 +121,7 @@ internal sealed class ItemCatalog
 		}
 		finally
 		{
-			if (flag)
+			if (lockTaken)
 			{
 				Monitor.Exit(this.levels);
 			}
@@ -132,12 +132,12 @@ internal sealed class ItemCatalog
 	public List<string> GetKeysWithValue(string value)
 	{
 		List<string> list = new List<string>();
-		bool flag = false;
+		bool lockTaken = false;
 		try
 		{
 
             // This locks levels while iterating values, so it shares one lock with GetNamesUpTo.
-            Monitor.Enter(this.levels, ref flag);
+            Monitor.Enter(this.levels, ref lockTaken);
 			foreach (KeyValuePair<string, string> keyValuePair in this.values)
 			{
 				if (keyValuePair.Value == value)
@@ -148,7 +148,7 @@ internal sealed class ItemCatalog
 		}
 		finally
 		{
-			if (flag)
+			if (lockTaken)
 			{
 				Monitor.Exit(this.levels);
 			}

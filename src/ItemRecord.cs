@@ -12,7 +12,7 @@ internal sealed class ItemRecord
     public string ItemName;
     public string Category;
     public string Subcategory;
-    public uint OwnerId;
+    public uint PermissionLevel;
     public string Region;
     public string NameKey;
     public string CategoryKey;
@@ -41,9 +41,9 @@ internal sealed class ItemRecord
 
     private BuffRegistry buffs;
     private ItemReport report;
-    private InventoryList effects;
-    private ClusterRegistry events;
-    private RosterManager eventsRoot;
+    private InventoryList inventory;
+    private ClusterRegistry clusters;
+    private RosterManager roster;
 
     public int Bonus;
     public bool IsLoaded;
@@ -52,13 +52,13 @@ internal sealed class ItemRecord
     public bool IsVisible;
     public bool IsEnabled;
 
-    public ItemRecord(uint itemId, string itemName, string category, string subcategory, uint ownerId, string region, string nameKey, string categoryKey, int level, int rank, double rating, bool isPaused, uint parentId, int minValue, int maxValue, int step, int bonus, bool isVisible, bool isEnabled)
+    public ItemRecord(uint itemId, string itemName, string category, string subcategory, uint permissionLevel, string region, string nameKey, string categoryKey, int level, int rank, double rating, bool isPaused, uint parentId, int minValue, int maxValue, int step, int bonus, bool isVisible, bool isEnabled)
     {
         ItemId = itemId;
         ItemName = itemName;
         Category = category;
         Subcategory = subcategory;
-        OwnerId = ownerId;
+        PermissionLevel = permissionLevel;
         Region = region;
         // Both keys are stored lowercased, so later comparisons against them need lowercase input.
         // A null key throws here.
@@ -92,9 +92,9 @@ internal sealed class ItemRecord
         // Each sub-registry gets this record's ItemId as its key. None of them loads anything
         // until RefreshAll runs.
         buffs = new BuffRegistry(itemId);
-        effects = new InventoryList(itemId);
-        events = new ClusterRegistry(itemId);
-        eventsRoot = new RosterManager(itemId);
+        inventory = new InventoryList(itemId);
+        clusters = new ClusterRegistry(itemId);
+        roster = new RosterManager(itemId);
 
         IsLoaded = false;
         IsClosed = false;
@@ -130,9 +130,9 @@ internal sealed class ItemRecord
     public void RefreshAll()
     {
         buffs.LoadFromDatabase();
-        effects.Load();
-        events.Reload();
-        eventsRoot.Load();
+        inventory.Load();
+        clusters.Reload();
+        roster.Load();
         LoadCounts();
         LoadZoneIds();
         LoadPageIds();
@@ -143,16 +143,16 @@ internal sealed class ItemRecord
     /// The owner's own rights are checked first, then the rights of each buff name, and the first
     /// match returns true. This reads from the buff registry, which Close sets to null.
     /// </summary>
-    public bool HasTag(string tag)
+    public bool HasRight(string right)
     {
-        if (App.GetHost().GetReports().IsLevelReached(OwnerId, tag))
+        if (App.GetHost().GetReports().IsLevelReached(PermissionLevel, right))
         {
             return true;
         }
 
-        foreach (string name in GetTimer().GetBuffNames())
+        foreach (string buffName in GetBuffs().GetBuffNames())
         {
-            if (App.GetHost().GetReports().HasValue(name, tag))
+            if (App.GetHost().GetReports().HasValue(buffName, right))
             {
                 return true;
             }
@@ -335,17 +335,17 @@ internal sealed class ItemRecord
         }
         report = new ItemReport(ItemId);
         report.Load();
-        report.LoadItems();
+        report.LoadPendingAccounts();
         // The entries packet goes before the summary, and the forced refresh follows both.
         GetSession().Send(report.GetEntriesPacket());
-        GetSession().Send(report.GetSummaryPacket());
+        GetSession().Send(report.GetPendingPacket());
         report.Refresh(true);
     }
 
     /// <summary>
     /// Sends Level to the client. When save is true it also writes Level to the database.
     /// </summary>
-    public void ApplyRank(bool save)
+    public void ApplyLevel(bool save)
     {
         GetSession().GetHandler().GetResponse().Reset(6u);
         GetSession().GetHandler().GetResponse().WriteSeparatedString(Level + StringTable.Resolve(-1508964003));
@@ -427,10 +427,10 @@ internal sealed class ItemRecord
 
     public bool HasAdminRights()
     {
-        return HasTag("admin");
+        return HasRight("admin");
     }
 
-    public BuffRegistry GetTimer()
+    public BuffRegistry GetBuffs()
     {
         return buffs;
     }
@@ -440,18 +440,18 @@ internal sealed class ItemRecord
         return report;
     }
 
-    public InventoryList GetEffects()
+    public InventoryList GetInventory()
     {
-        return effects;
+        return inventory;
     }
 
-    public ClusterRegistry GetEvents()
+    public ClusterRegistry GetClusters()
     {
-        return events;
+        return clusters;
     }
 
-    public RosterManager GetEventsRoot()
+    public RosterManager GetRoster()
     {
-        return eventsRoot;
+        return roster;
     }
 }

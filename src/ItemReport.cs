@@ -3,7 +3,8 @@ using System.Data;
 
 /// <summary>
 /// One character's account report: the accounts it lists (Load) and the accounts waiting to be
-/// added (LoadItems). Refresh sends the owner's own record to every listed account that is online.
+/// added (LoadPendingAccounts). Refresh sends the owner's own record to every listed account that
+/// is online.
 /// </summary>
 internal sealed class ItemReport
 {
@@ -11,7 +12,7 @@ internal sealed class ItemReport
 
     private List<AccountHandle> accounts;
 
-    private List<AccountHandle> items;
+    private List<AccountHandle> pendingAccounts;
 
     /// <summary>
     /// Set when the owner's record must go out on the next refresh even if its zone is unchanged.
@@ -20,11 +21,11 @@ internal sealed class ItemReport
 
     private uint sentZoneId;
 
-    public ItemReport(uint itemId)
+    public ItemReport(uint ownerId)
     {
-        this.ownerId = itemId;
+        this.ownerId = ownerId;
         this.accounts = new List<AccountHandle>();
-        this.items = new List<AccountHandle>();
+        this.pendingAccounts = new List<AccountHandle>();
         this.IsUpdated = false;
         this.sentZoneId = 0;
     }
@@ -34,9 +35,9 @@ internal sealed class ItemReport
         this.accounts = this.ReadAccounts("SELECT account_id FROM report_accounts WHERE owner_id = @owner");
     }
 
-    public void LoadItems()
+    public void LoadPendingAccounts()
     {
-        this.items = this.ReadAccounts("SELECT account_id FROM report_items WHERE owner_id = @owner");
+        this.pendingAccounts = this.ReadAccounts("SELECT account_id FROM report_items WHERE owner_id = @owner");
     }
 
     private List<AccountHandle> ReadAccounts(string sql)
@@ -58,7 +59,7 @@ internal sealed class ItemReport
         return list;
     }
 
-    public List<AccountHandle> avk()
+    public List<AccountHandle> GetAccounts()
     {
         return this.accounts;
     }
@@ -83,16 +84,16 @@ internal sealed class ItemReport
     /// <summary>
     /// Packet 13: the count of waiting accounts, then the id and login of each.
     /// </summary>
-    public PacketWriter GetSummaryPacket()
+    public PacketWriter GetPendingPacket()
     {
         PacketWriter packet = new PacketWriter(13u);
-        lock (this.items)
+        lock (this.pendingAccounts)
         {
-            packet.WriteInt(this.items.Count);
-            foreach (AccountHandle item in this.items)
+            packet.WriteInt(this.pendingAccounts.Count);
+            foreach (AccountHandle account in this.pendingAccounts)
             {
-                packet.WriteUInt(item.GetAccountId());
-                packet.WriteSeparatedString(item.GetLogin());
+                packet.WriteUInt(account.GetAccountId());
+                packet.WriteSeparatedString(account.GetLogin());
             }
         }
         return packet;

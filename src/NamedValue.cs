@@ -6,9 +6,9 @@ internal sealed class NamedValue
     public string Name;
     public int Value;
 
-    public NamedValue(string pUserName, int pDelay)
+    public NamedValue(string pName, int pValue)
     {
-        Name = pUserName;
-        Value = pDelay;
+        Name = pName;
+        Value = pValue;
     }
 }

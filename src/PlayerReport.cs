@@ -12,13 +12,13 @@ internal sealed class PlayerReport
     public string CreatedAt;
     public uint ReporterId;
 
-    public PlayerReport(uint pPartyId, string pLeader, string pAccessMode, int pSize, System.Collections.Generic.List<string> pMembers)
+    public PlayerReport(uint pReporterId, string pReporterName, string pSubject, int pSeverity, System.Collections.Generic.List<string> pDetails)
     {
-        ReporterId = pPartyId;
-        ReporterName = pLeader;
-        Subject = pAccessMode;
-        Severity = pSize;
-        Details = pMembers;
+        ReporterId = pReporterId;
+        ReporterName = pReporterName;
+        Subject = pSubject;
+        Severity = pSeverity;
+        Details = pDetails;
         CreatedAt = System.DateTime.Now.ToShortTimeString();
     }
 
@@ -28,31 +28,31 @@ internal sealed class PlayerReport
     /// </summary>
     public PacketWriter BuildPacket(Session pChar)
     {
-        PacketWriter fInvite = new PacketWriter(370);
-        fInvite.WriteSeparatedString(pChar.GetCharacter().ItemId.ToString());
-        fInvite.WriteSeparatedString(pChar.GetCharacter().ItemName);
-        fInvite.WriteSeparatedString(ReporterId.ToString());
-        fInvite.WriteInt(Severity);
-        fInvite.WriteSeparatedString(ReporterName);
-        fInvite.WriteSeparatedString(Subject);
-        fInvite.WriteSeparatedString(CreatedAt);
+        PacketWriter fPacket = new PacketWriter(370);
+        fPacket.WriteSeparatedString(pChar.GetCharacter().ItemId.ToString());
+        fPacket.WriteSeparatedString(pChar.GetCharacter().ItemName);
+        fPacket.WriteSeparatedString(ReporterId.ToString());
+        fPacket.WriteInt(Severity);
+        fPacket.WriteSeparatedString(ReporterName);
+        fPacket.WriteSeparatedString(Subject);
+        fPacket.WriteSeparatedString(CreatedAt);
         // The count is read outside the lock, so it can differ from the number of entries written
         // if Details changes in between.
-        fInvite.WriteInt(Details.Count);
+        fPacket.WriteInt(Details.Count);
 
         bool fLock = false;
         System.Collections.Generic.List<string> fPending = Details;
         try
         {
             System.Threading.Monitor.Enter(fPending = Details, ref fLock);
-            foreach (string fMember in Details)
-                fInvite.WriteSeparatedString(fMember);
+            foreach (string fDetail in Details)
+                fPacket.WriteSeparatedString(fDetail);
         }
         finally
         {
             if (fLock)
                 System.Threading.Monitor.Exit(fPending);
         }
-        return fInvite;
+        return fPacket;
     }
 }

@@ -32,36 +32,36 @@ internal sealed class RecordRepository
 		this.names = new Dictionary<int, string>();
 		this.entries = new List<aq>();
 		this.records = new Dictionary<int, RecordEntry>();
-		DataTable dataTable = null;
-		DataTable dataTable2 = null;
-		DataTable dataTable3 = null;
+		DataTable nameTable = null;
+		DataTable entryTable = null;
+		DataTable recordTable = null;
 		using (DbSession dbSession = App.GetDbPoolService().Acquire())
 		{
-			dataTable = dbSession.ReadTable(StringTable.Resolve(-1508959062));
-			dataTable2 = dbSession.ReadTable(StringTable.Resolve(-1508959001));
-			dataTable3 = dbSession.ReadTable(StringTable.Resolve(-1508959206));
+			nameTable = dbSession.ReadTable(StringTable.Resolve(-1508959062));
+			entryTable = dbSession.ReadTable(StringTable.Resolve(-1508959001));
+			recordTable = dbSession.ReadTable(StringTable.Resolve(-1508959206));
 		}
-		if (dataTable != null)
+		if (nameTable != null)
 		{
-			foreach (DataRow dataRow in dataTable.Rows)
+			foreach (DataRow nameRow in nameTable.Rows)
 			{
-				this.names.Add((int)dataRow[StringTable.Resolve(-1508946189)], (string)dataRow[StringTable.Resolve(-1508944994)]);
+				this.names.Add((int)nameRow[StringTable.Resolve(-1508946189)], (string)nameRow[StringTable.Resolve(-1508944994)]);
 			}
 		}
-		if (dataTable2 != null)
+		if (entryTable != null)
 		{
-			foreach (DataRow dataRow2 in dataTable2.Rows)
+			foreach (DataRow entryRow in entryTable.Rows)
 			{
-				this.entries.Add(new aq((int)dataRow2[StringTable.Resolve(-1508946189)], (string)dataRow2[StringTable.Resolve(-1508944994)], (int)dataRow2[StringTable.Resolve(-1508939321)]));
+				this.entries.Add(new aq((int)entryRow[StringTable.Resolve(-1508946189)], (string)entryRow[StringTable.Resolve(-1508944994)], (int)entryRow[StringTable.Resolve(-1508939321)]));
 			}
 		}
-		if (dataTable3 != null)
+		if (recordTable != null)
 		{
-			foreach (DataRow dataRow3 in dataTable3.Rows)
+			foreach (DataRow recordRow in recordTable.Rows)
 			{
 				// Rows whose kind text, lowercased, differs from the string-table value become
 				// auw, and the rest auv.
-				this.records.Add((int)dataRow3[StringTable.Resolve(-1508946189)], new RecordEntry((int)dataRow3[StringTable.Resolve(-1508946189)], int.Parse(dataRow3[StringTable.Resolve(-1508958830)].ToString()), (string)dataRow3[StringTable.Resolve(-1508944994)], (string)dataRow3[StringTable.Resolve(-1508958723)], (dataRow3[StringTable.Resolve(-1508958735)].ToString().ToLower() != StringTable.Resolve(-1508958752)) ? dh.auw : dh.auv, (uint)dataRow3[StringTable.Resolve(-1508947389)], (int)dataRow3[StringTable.Resolve(-1508958767)], (int)dataRow3[StringTable.Resolve(-1508958781)]));
+				this.records.Add((int)recordRow[StringTable.Resolve(-1508946189)], new RecordEntry((int)recordRow[StringTable.Resolve(-1508946189)], int.Parse(recordRow[StringTable.Resolve(-1508958830)].ToString()), (string)recordRow[StringTable.Resolve(-1508944994)], (string)recordRow[StringTable.Resolve(-1508958723)], (recordRow[StringTable.Resolve(-1508958735)].ToString().ToLower() != StringTable.Resolve(-1508958752)) ? dh.auw : dh.auv, (uint)recordRow[StringTable.Resolve(-1508947389)], (int)recordRow[StringTable.Resolve(-1508958767)], (int)recordRow[StringTable.Resolve(-1508958781)]));
 			}
 		}
 	}
@@ -69,10 +69,10 @@ internal sealed class RecordRepository
 	public int CountRecords(int groupId)
 	{
 		int count = 0;
-		bool flag = false;
+		bool lockTaken = false;
 		try
 		{
-            Monitor.Enter(this.records, ref flag);
+            Monitor.Enter(this.records, ref lockTaken);
 			foreach (RecordEntry record in this.records.Values)
 			{
 				// -1 counts every record regardless of group.
@@ -84,7 +84,7 @@ internal sealed class RecordRepository
 		}
 		finally
 		{
-			if (flag)
+			if (lockTaken)
 			{
 				Monitor.Exit(this.records);
 			}
@@ -94,10 +94,10 @@ internal sealed class RecordRepository
 
 	public aq FindEntry(int id)
 	{
-		bool flag = false;
+		bool lockTaken = false;
 		try
 		{
-            Monitor.Enter(this.entries, ref flag);
+            Monitor.Enter(this.entries, ref lockTaken);
 			foreach (aq entry in this.entries)
 			{
 				if (entry.ug == id)
@@ -108,7 +108,7 @@ internal sealed class RecordRepository
 		}
 		finally
 		{
-			if (flag)
+			if (lockTaken)
 			{
 				Monitor.Exit(this.entries);
 			}
@@ -142,10 +142,10 @@ internal sealed class RecordRepository
 		// The count is taken under its own lock before the writing loop locks again, so count and
 		// rows can disagree if records change in between.
 		packet.WriteInt(this.CountRecords(-1));
-		bool flag = false;
+		bool lockTaken = false;
 		try
 		{
-            Monitor.Enter(this.records, ref flag);
+            Monitor.Enter(this.records, ref lockTaken);
 			foreach (RecordEntry record in this.records.Values)
 			{
 				record.WriteTo(packet);
@@ -153,7 +153,7 @@ internal sealed class RecordRepository
 		}
 		finally
 		{
-			if (flag)
+			if (lockTaken)
 			{
 				Monitor.Exit(this.records);
 			}
@@ -171,10 +171,10 @@ internal sealed class RecordRepository
 		// Count is read outside the lock that guards the loop, so it can differ from the number of
 		// rows written.
 		packet.WriteInt(session.GetCharacter().ZoneIds.Count);
-		bool flag = false;
+		bool lockTaken = false;
 		try
 		{
-            Monitor.Enter(session.GetCharacter().ZoneIds, ref flag);
+            Monitor.Enter(session.GetCharacter().ZoneIds, ref lockTaken);
 			foreach (uint zoneId in session.GetCharacter().ZoneIds)
 			{
 				// LoadEntity's result is used without a null check, so every zone id must resolve.
@@ -183,7 +183,7 @@ internal sealed class RecordRepository
 		}
 		finally
 		{
-			if (flag)
+			if (lockTaken)
 			{
 				Monitor.Exit(session.GetCharacter().ZoneIds);
 			}
@@ -198,7 +198,7 @@ internal sealed class RecordRepository
 		{
 			dataTable = dbSession.ReadTable(StringTable.Resolve(-1508958934));
 		}
-		List<EntityRecord> list = new List<EntityRecord>();
+		List<EntityRecord> entities = new List<EntityRecord>();
 		List<uint> list2 = new List<uint>();
 		if (dataTable != null)
 		{
@@ -209,7 +209,7 @@ internal sealed class RecordRepository
 				// so each zv is sent once.
 				if (entity != null && !entity.aar() && !list2.Contains(entity.zv))
 				{
-					list.Add(entity);
+					entities.Add(entity);
 					list2.Add(entity.zv);
 				}
 			}
@@ -218,25 +218,25 @@ internal sealed class RecordRepository
 		packet.WriteInt(0);
 		packet.WriteInt(7);
 		packet.WriteSeparatedString(string.Empty);
-		packet.WriteInt(list.Count);
-		foreach (EntityRecord entity2 in list)
+		packet.WriteInt(entities.Count);
+		foreach (EntityRecord entity2 in entities)
 		{
 			entity2.aar(packet, false);
 		}
 		return packet;
 	}
 
-	public PacketWriter BuildNodePacket(Session session, int zoneId)
+	public PacketWriter BuildNodePacket(Session session, int zoneType)
 	{
 		PacketWriter packet = new PacketWriter(451u);
-		packet.WriteInt(zoneId);
+		packet.WriteInt(zoneType);
 		// Header is the zone id and 12, and each zone is wrapped in a fresh EntityRecord written
 		// with true.
 		packet.WriteInt(12);
 		packet.WriteSeparatedString(string.Empty);
-		List<Zone> list = App.GetHost().GetNotifications().FindByType(zoneId);
-		packet.WriteInt(list.Count);
-		foreach (Zone zone in list)
+		List<Zone> zones = App.GetHost().GetNotifications().FindByType(zoneType);
+		packet.WriteInt(zones.Count);
+		foreach (Zone zone in zones)
 		{
 			EntityRecord entity = new EntityRecord();
 			entity.aar(zone);
@@ -247,7 +247,7 @@ internal sealed class RecordRepository
 
 	public PacketWriter BuildTagPacket()
 	{
-		Dictionary<string, int> dictionary = new Dictionary<string, int>();
+		Dictionary<string, int> totals = new Dictionary<string, int>();
 		DataTable dataTable = null;
 		using (DbSession dbSession = App.GetDbPoolService().Acquire())
 		{
@@ -257,40 +257,40 @@ internal sealed class RecordRepository
 		{
 			foreach (DataRow dataRow in dataTable.Rows)
 			{
-				List<string> list = new List<string>();
+				List<string> rowTags = new List<string>();
 				string tags = dataRow[StringTable.Resolve(-1508944898)].ToString();
-				char[] array = new char[1];
-				array[0] = ',';
+				char[] separators = new char[1];
+				separators[0] = ',';
 				// Splitting keeps empty pieces, so "a,,b" counts an empty tag as well.
-				foreach (string text in tags.Split(array))
+				foreach (string piece in tags.Split(separators))
 				{
-					list.Add(text);
+					rowTags.Add(piece);
 				}
-				foreach (string key in list)
+				foreach (string tag in rowTags)
 				{
-					if (dictionary.ContainsKey(key))
+					if (totals.ContainsKey(tag))
 					{
 						// Each tag of a row gets that row's full count, so a row with "a,b" and 5
 						// adds 5 to both a and b.
-						dictionary[key] += (int)dataRow[StringTable.Resolve(-1508958486)];
+						totals[tag] += (int)dataRow[StringTable.Resolve(-1508958486)];
 					}
 					else
 					{
-						dictionary.Add(key, (int)dataRow[StringTable.Resolve(-1508958486)]);
+						totals.Add(tag, (int)dataRow[StringTable.Resolve(-1508958486)]);
 					}
 				}
 			}
 		}
-		List<KeyValuePair<string, int>> list2 = new List<KeyValuePair<string, int>>(dictionary);
+		List<KeyValuePair<string, int>> sortedTotals = new List<KeyValuePair<string, int>>(totals);
 		if (RecordRepository.valueComparison == null)
 		{
 			RecordRepository.valueComparison = new Comparison<KeyValuePair<string, int>>(RecordRepository.CompareByValue);
 		}
 		// Sorts ascending by total; ties keep no defined order, since List.Sort is not stable.
-		list2.Sort(RecordRepository.valueComparison);
+		sortedTotals.Sort(RecordRepository.valueComparison);
 		PacketWriter packet = new PacketWriter(452u);
-		packet.WriteInt(list2.Count);
-		foreach (KeyValuePair<string, int> keyValuePair in list2)
+		packet.WriteInt(sortedTotals.Count);
+		foreach (KeyValuePair<string, int> keyValuePair in sortedTotals)
 		{
 			packet.WriteSeparatedString(keyValuePair.Key);
 			packet.WriteInt(keyValuePair.Value);
@@ -315,22 +315,22 @@ internal sealed class RecordRepository
 				dataTable = dbSession.ReadTable(StringTable.Resolve(-1508958663));
 			}
 		}
-		List<EntityRecord> list = new List<EntityRecord>();
+		List<EntityRecord> entities = new List<EntityRecord>();
 		if (dataTable != null)
 		{
 			foreach (DataRow dataRow in dataTable.Rows)
 			{
 				EntityRecord entity = new EntityRecord();
 				entity.aar(dataRow);
-				list.Add(entity);
+				entities.Add(entity);
 			}
 		}
 		PacketWriter packet = new PacketWriter(451u);
 		packet.WriteInt(1);
 		packet.WriteInt(9);
 		packet.WriteSeparatedString(query);
-		packet.WriteInt(list.Count);
-		foreach (EntityRecord entity2 in list)
+		packet.WriteInt(entities.Count);
+		foreach (EntityRecord entity2 in entities)
 		{
 			entity2.aar(packet, false);
 		}
@@ -375,47 +375,47 @@ internal sealed class RecordRepository
 			{
 			case -5:
 			{
-				List<uint> list = new List<uint>();
-				bool flag = false;
-				List<AccountHandle> accounts = session.GetCharacter().GetReport().avk();
+				List<uint> zoneIds = new List<uint>();
+				bool lockTaken = false;
+				List<AccountHandle> accounts = session.GetCharacter().GetReport().GetAccounts();
 				try
 				{
-                    Monitor.Enter(accounts, ref flag);
-					foreach (AccountHandle account in session.GetCharacter().GetReport().avk())
+                    Monitor.Enter(accounts, ref lockTaken);
+					foreach (AccountHandle account in session.GetCharacter().GetReport().GetAccounts())
 					{
 						Session other = App.GetHost().GetAccounts().FindSessionByCharacterId(account.GetAccountId());
 						// Only reported accounts that are online with a positive ActiveZoneId
 						// contribute a zone.
 						if (other != null && other.GetCharacter() != null && other.GetCharacter().ActiveZoneId > 0u)
 						{
-							list.Add(other.GetCharacter().ActiveZoneId);
+							zoneIds.Add(other.GetCharacter().ActiveZoneId);
 						}
 					}
 				}
 				finally
 				{
-					if (flag)
+					if (lockTaken)
 					{
                         Monitor.Exit(accounts);
 					}
 				}
-				StringBuilder stringBuilder = new StringBuilder(StringTable.Resolve(-1508958225));
-				int num = 0;
-				foreach (uint zoneId in list)
+				StringBuilder zoneQuery = new StringBuilder(StringTable.Resolve(-1508958225));
+				int zoneCount = 0;
+				foreach (uint zoneId in zoneIds)
 				{
 					// A separator goes before every item but the first.
-					if (num > 0)
+					if (zoneCount > 0)
 					{
-						stringBuilder.Append(StringTable.Resolve(-1508958257));
+						zoneQuery.Append(StringTable.Resolve(-1508958257));
 					}
-					stringBuilder.Append(StringTable.Resolve(-1508958271) + zoneId + StringTable.Resolve(-1508942356));
-					num++;
+					zoneQuery.Append(StringTable.Resolve(-1508958271) + zoneId + StringTable.Resolve(-1508942356));
+					zoneCount++;
 				}
-				stringBuilder.Append(StringTable.Resolve(-1508958409));
+				zoneQuery.Append(StringTable.Resolve(-1508958409));
 				// With no zones the query is skipped and the packet gets a count of 0.
-				if (num > 0)
+				if (zoneCount > 0)
 				{
-					dataTable = dbSession.ReadTable(stringBuilder.ToString());
+					dataTable = dbSession.ReadTable(zoneQuery.ToString());
 				}
 				else
 				{
@@ -425,40 +425,40 @@ internal sealed class RecordRepository
 			}
 			case -4:
 			{
-				List<string> list2 = new List<string>();
-				bool flag2 = false;
-				List<AccountHandle> accounts2 = session.GetCharacter().GetReport().avk();
+				List<string> logins = new List<string>();
+				bool lockTaken2 = false;
+				List<AccountHandle> accounts2 = session.GetCharacter().GetReport().GetAccounts();
 				try
 				{
-                    Monitor.Enter(accounts2, ref flag2);
-					foreach (AccountHandle account2 in session.GetCharacter().GetReport().avk())
+                    Monitor.Enter(accounts2, ref lockTaken2);
+					foreach (AccountHandle account2 in session.GetCharacter().GetReport().GetAccounts())
 					{
-						list2.Add(account2.GetLogin());
+						logins.Add(account2.GetLogin());
 					}
 				}
 				finally
 				{
-					if (flag2)
+					if (lockTaken2)
 					{
                         Monitor.Exit(accounts2);
 					}
 				}
-				StringBuilder stringBuilder2 = new StringBuilder(StringTable.Resolve(-1508958225));
-				int num2 = 0;
-				foreach (string text in list2)
+				StringBuilder loginQuery = new StringBuilder(StringTable.Resolve(-1508958225));
+				int loginCount = 0;
+				foreach (string login in logins)
 				{
-					if (num2 > 0)
+					if (loginCount > 0)
 					{
-						stringBuilder2.Append(StringTable.Resolve(-1508958257));
+						loginQuery.Append(StringTable.Resolve(-1508958257));
 					}
 					// Logins are escaped before they are put into the query text.
-					stringBuilder2.Append(StringTable.Resolve(-1508958449) + RecordRepository.EscapeSql(text) + StringTable.Resolve(-1508942356));
-					num2++;
+					loginQuery.Append(StringTable.Resolve(-1508958449) + RecordRepository.EscapeSql(login) + StringTable.Resolve(-1508942356));
+					loginCount++;
 				}
-				stringBuilder2.Append(StringTable.Resolve(-1508958409));
-				if (num2 > 0)
+				loginQuery.Append(StringTable.Resolve(-1508958409));
+				if (loginCount > 0)
 				{
-					dataTable = dbSession.ReadTable(stringBuilder2.ToString());
+					dataTable = dbSession.ReadTable(loginQuery.ToString());
 				}
 				else
 				{

@@ -1,19 +1,19 @@
 using System.Data;
 
 /// <summary>
-/// Buddy entries for one owner. SelectedSlot of -1 means nothing is selected.
+/// Buddy entries for one owner. SelectedEntryId of -1 means nothing is selected.
 /// </summary>
 internal sealed class RosterManager
 {
     private System.Collections.Generic.List<bb> entries;
     private uint ownerId;
-    public int SelectedSlot;
+    public int SelectedEntryId;
 
     public RosterManager(uint pId)
     {
         entries = new System.Collections.Generic.List<bb>();
         ownerId = pId;
-        SelectedSlot = -1;
+        SelectedEntryId = -1;
     }
     
     public int EntryCount()
@@ -53,18 +53,18 @@ internal sealed class RosterManager
     /// Writes the database row first, then memory, then notifies the owner's client with packet
     /// 461.
     /// </summary>
-    public void AddEntry(int pId, int pUserId)
+    public void AddEntry(int pEntryId, int pLength)
     {
         using (DbSession fDb = App.GetDbPoolService().Acquire())
-            fDb.ExecuteQuery(StringTable.Resolve(-1508940416) + ownerId + StringTable.Resolve(-1508945590) + pId + StringTable.Resolve(-1508945590) + pUserId + StringTable.Resolve(-1508940517));
+            fDb.ExecuteQuery(StringTable.Resolve(-1508940416) + ownerId + StringTable.Resolve(-1508945590) + pEntryId + StringTable.Resolve(-1508945590) + pLength + StringTable.Resolve(-1508940517));
 
-        lock (entries) entries.Add(new bb(pId, pUserId, false, 0d));
+        lock (entries) entries.Add(new bb(pEntryId, pLength, false, 0d));
 
         // GetResponse() is reset and filled in place before SendResponse() sends it, so these four
         // calls must stay in this order.
         GetOwnerSession().GetHandler().GetResponse().Reset(461u);
-        GetOwnerSession().GetHandler().GetResponse().WriteInt(pId);
-        GetOwnerSession().GetHandler().GetResponse().WriteInt(pUserId);
+        GetOwnerSession().GetHandler().GetResponse().WriteInt(pEntryId);
+        GetOwnerSession().GetHandler().GetResponse().WriteInt(pLength);
         GetOwnerSession().GetHandler().SendResponse();
     }
 
@@ -72,24 +72,24 @@ internal sealed class RosterManager
     /// Only online entries for which arp() is true are removed. Any other entry returns without a
     /// change.
     /// </summary>
-    public void RemoveEntry(int pUserId)
+    public void RemoveEntry(int pEntryId)
     {
-        bb fBuddy = FindEntry(pUserId, true);
+        bb fBuddy = FindEntry(pEntryId, true);
         if (fBuddy == null || !fBuddy.arp())
             return;
 
         using (DbSession fDb = App.GetDbPoolService().Acquire())
-            fDb.ExecuteQuery(StringTable.Resolve(-1508940721) + ownerId + StringTable.Resolve(-1508940386) + pUserId + StringTable.Resolve(-1508940534));
+            fDb.ExecuteQuery(StringTable.Resolve(-1508940721) + ownerId + StringTable.Resolve(-1508940386) + pEntryId + StringTable.Resolve(-1508940534));
 
         lock (entries) entries.Remove(fBuddy);
 
         GetOwnerSession().GetHandler().GetResponse().Reset(463u);
-        GetOwnerSession().GetHandler().GetResponse().WriteInt(pUserId);
+        GetOwnerSession().GetHandler().GetResponse().WriteInt(pEntryId);
         GetOwnerSession().GetHandler().SendResponse();
 
         // Any active selection is cleared afterwards; SelectEntry(-1) passes HasEntry because -1
         // always returns true.
-        if (SelectedSlot >= 0)
+        if (SelectedEntryId >= 0)
             SelectEntry(-1);
     }
 
@@ -97,39 +97,39 @@ internal sealed class RosterManager
     /// The selection changes only when the entry qualifies, the zone exists and the owner's unit is
     /// in it. Packet 485 then goes to the whole zone.
     /// </summary>
-    public void SelectEntry(int pUserId)
+    public void SelectEntry(int pEntryId)
     {
-        if (!HasEntry(pUserId, true))
+        if (!HasEntry(pEntryId, true))
             return;
 
-        Zone fBuddyList = GetZone();
-        if (fBuddyList == null)
+        Zone fZone = GetZone();
+        if (fZone == null)
             return;
 
-        UnitState fBattleSession = fBuddyList.GetUnit(GetOwnerSession().GetCharacter().ItemId);
-        if (fBattleSession == null)
+        UnitState fUnit = fZone.GetUnit(GetOwnerSession().GetCharacter().ItemId);
+        if (fUnit == null)
             return;
 
-        SelectedSlot = pUserId;
+        SelectedEntryId = pEntryId;
 
-        PacketWriter fBuddy = new PacketWriter(485);
-        fBuddy.WriteInt(fBattleSession.Slot);
-        fBuddy.WriteInt(pUserId);
-        fBuddyList.SendToAll(fBuddy);
+        PacketWriter fPacket = new PacketWriter(485);
+        fPacket.WriteInt(fUnit.Slot);
+        fPacket.WriteInt(pEntryId);
+        fZone.SendToAll(fPacket);
     }
 
     /// <summary>
     /// Skips missing entries, entries for which arp() is true, and entries with vv set. It stamps
     /// the current App.GetTimestamp() value, calls arq() and sends packet 462.
     /// </summary>
-    public void ReleaseEntry(int pUserId)
+    public void ActivateEntry(int pEntryId)
     {
-        bb fBuddy = FindEntry(pUserId, false);
+        bb fBuddy = FindEntry(pEntryId, false);
         if (fBuddy == null || fBuddy.arp() || fBuddy.vv)
             return;
 
         using (DbSession fDb = App.GetDbPoolService().Acquire())
-            fDb.ExecuteQuery(StringTable.Resolve(-1508940445) + App.GetTimestamp() + StringTable.Resolve(-1508934796) + ownerId + StringTable.Resolve(-1508940386) + pUserId + StringTable.Resolve(-1508944519));
+            fDb.ExecuteQuery(StringTable.Resolve(-1508940445) + App.GetTimestamp() + StringTable.Resolve(-1508934796) + ownerId + StringTable.Resolve(-1508940386) + pEntryId + StringTable.Resolve(-1508944519));
 
         fBuddy.arq();
 
@@ -142,9 +142,9 @@ internal sealed class RosterManager
     /// <summary>
     /// -1 always counts as present. With pOnline set, only entries with vv set are considered.
     /// </summary>
-    public bool HasEntry(int pUserId, bool pOnline)
+    public bool HasEntry(int pEntryId, bool pActiveOnly)
     {
-        if (pUserId == -1)
+        if (pEntryId == -1)
             return true;
 
         bool fLock = false;
@@ -154,10 +154,10 @@ internal sealed class RosterManager
             System.Threading.Monitor.Enter(fPending = entries, ref fLock);
             foreach (bb fBuddies in entries)
             {
-                if (pOnline && !fBuddies.vv)
+                if (pActiveOnly && !fBuddies.vv)
                     continue;
 
-                if (!fBuddies.arp() && fBuddies.vt == pUserId)
+                if (!fBuddies.arp() && fBuddies.vt == pEntryId)
                 {
                     return true;
                 }
@@ -175,7 +175,7 @@ internal sealed class RosterManager
     /// Unlike HasEntry, this does not exclude entries for which arp() is true, and -1 gets no
     /// special case.
     /// </summary>
-    public bb FindEntry(int pUserId, bool pOnline)
+    public bb FindEntry(int pEntryId, bool pActiveOnly)
     {
         bool fLock = false;
         System.Collections.Generic.List<bb> fPending = entries;
@@ -184,10 +184,10 @@ internal sealed class RosterManager
             System.Threading.Monitor.Enter(fPending = entries, ref fLock);
             foreach (bb fBuddies in entries)
             {
-                if (pOnline && !fBuddies.vv)
+                if (pActiveOnly && !fBuddies.vv)
                     continue;
 
-                if (fBuddies.vt == pUserId)
+                if (fBuddies.vt == pEntryId)
                 {
                     return fBuddies;
                 }
@@ -232,26 +232,26 @@ internal sealed class RosterManager
     /// IDs are collected first because RemoveEntry changes the list, and changing it during the
     /// foreach would throw.
     /// </summary>
-    public void RemoveActiveEntries()
+    public void RemoveExpiredEntries()
     {
         bool fLock = false;
-        System.Collections.Generic.List<int> fExpireUsers;
+        System.Collections.Generic.List<int> fExpiredIds;
         System.Collections.Generic.List<bb> fPending = entries;
         try
         {
             System.Threading.Monitor.Enter(fPending = entries, ref fLock);
 
-            fExpireUsers = new System.Collections.Generic.List<int>();
+            fExpiredIds = new System.Collections.Generic.List<int>();
             foreach (bb fBuddy in entries)
             {
                 if (fBuddy.arp())
-                    fExpireUsers.Add(fBuddy.vt);
+                    fExpiredIds.Add(fBuddy.vt);
             }
 
             // Monitor locks can be re-entered, so the nested locks in RemoveEntry succeed on this
             // same thread.
-            foreach (int fUserId in fExpireUsers)
-                RemoveEntry(fUserId);
+            foreach (int fEntryId in fExpiredIds)
+                RemoveEntry(fEntryId);
         }
         finally
         {

@@ -1,8 +1,8 @@
 using System.Collections.Generic;
 
 /// <summary>
-/// Security view for citizen sessions: so() lists the user bans in force, and so(session) writes an audit
-/// line for each citizen login, numbered from start-up.
+/// Security view for citizen sessions: BuildUserBanPacket() lists the user bans in force, and
+/// LogCitizenLogin(session) writes an audit line for each citizen login, numbered from start-up.
 /// </summary>
 internal sealed class SecurityManager
 {
@@ -25,15 +25,15 @@ internal sealed class SecurityManager
     /// Packet 15: the count of user bans in force, then the banned name and the reason of each. IP
     /// bans and expired entries are left out.
     /// </summary>
-    public PacketWriter so()
+    public PacketWriter BuildUserBanPacket()
     {
-        List<ae> bans = new List<ae>();
-        List<ae> entries = App.GetHost().GetSessions().Entries;
+        List<BanEntry> bans = new List<BanEntry>();
+        List<BanEntry> entries = App.GetHost().GetSessions().Entries;
         lock (entries)
         {
-            foreach (ae ban in entries)
+            foreach (BanEntry ban in entries)
             {
-                if (ban.rq == aa.aUser && !ban.ru())
+                if (ban.Kind == BanType.User && !ban.IsExpired())
                 {
                     bans.Add(ban);
                 }
@@ -41,15 +41,15 @@ internal sealed class SecurityManager
         }
         PacketWriter packet = new PacketWriter(15u);
         packet.WriteInt(bans.Count);
-        foreach (ae ban in bans)
+        foreach (BanEntry ban in bans)
         {
-            packet.WriteSeparatedString(ban.rr);
-            packet.WriteSeparatedString(ban.rs);
+            packet.WriteSeparatedString(ban.Value);
+            packet.WriteSeparatedString(ban.Reason);
         }
         return packet;
     }
 
-    public void so(Session session)
+    public void LogCitizenLogin(Session session)
     {
         int number;
         lock (this.auditLock)

@@ -90,12 +90,12 @@ internal sealed class ServerState
 
     public void jq()
     {
-        this.session.Send(this.session.GetCharacter().GetEffects().BuildPacket());
+        this.session.Send(this.session.GetCharacter().GetInventory().BuildPacket());
     }
 
     public void kb()
     {
-        this.session.Send(this.session.GetCharacter().GetEvents().BuildSnapshot());
+        this.session.Send(this.session.GetCharacter().GetClusters().BuildSnapshot());
     }
 
     public void gf()

@@ -134,12 +134,12 @@ internal sealed class Session
 			this.GetHandler().GetResponse().WriteSeparatedString(entry);
 		}
 		this.GetHandler().SendResponse();
-		if (this.GetCharacter().HasTag("citizen"))
+		if (this.GetCharacter().HasRight("citizen"))
 		{
-			this.Send(App.GetHost().GetSecurity().so());
-			App.GetHost().GetSecurity().so(this);
+			this.Send(App.GetHost().GetSecurity().BuildUserBanPacket());
+			App.GetHost().GetSecurity().LogCitizenLogin(this);
 		}
-		this.Send(this.GetCharacter().GetEventsRoot().BuildSnapshotPacket());
+		this.Send(this.GetCharacter().GetRoster().BuildSnapshotPacket());
 		this.handler.GetResponse().Reset(290u);
 		this.handler.GetResponse().WriteBool(true);
 		this.handler.GetResponse().WriteBool(false);
@@ -165,17 +165,17 @@ internal sealed class Session
 		}
 		this.handler.SendResponse();
 		App.GetHost().GetJobs().ave(this, 11u, 1);
-		if (this.GetCharacter().HasTag("hall_of_fame") && !this.GetCharacter().GetEffects().Contains("hof_badge"))
+		if (this.GetCharacter().HasRight("hall_of_fame") && !this.GetCharacter().GetInventory().Contains("hof_badge"))
 		{
-			this.GetCharacter().GetEffects().Add("hof_badge", true);
+			this.GetCharacter().GetInventory().Add("hof_badge", true);
 		}
-		else if (!this.GetCharacter().HasTag("hall_of_fame") && this.GetCharacter().GetEffects().Contains("hof_badge"))
+		else if (!this.GetCharacter().HasRight("hall_of_fame") && this.GetCharacter().GetInventory().Contains("hof_badge"))
 		{
-			this.GetCharacter().GetEffects().Remove("hof_badge");
+			this.GetCharacter().GetInventory().Remove("hof_badge");
 		}
-		if (!this.GetCharacter().GetEffects().Contains("UBR"))
+		if (!this.GetCharacter().GetInventory().Contains("UBR"))
 		{
-			this.GetCharacter().GetEffects().Add("UBR", true);
+			this.GetCharacter().GetInventory().Add("UBR", true);
 		}
 		this.handler.jq();
 		this.handler.kb();

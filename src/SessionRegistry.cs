@@ -88,7 +88,7 @@ internal sealed class SessionRegistry
 					// the second alert is sent.
 					if (level < 5000)
 					{
-						session.GetCharacter().ApplyRank(false);
+						session.GetCharacter().ApplyLevel(false);
 						session.SendNotice(string.Concat(new object[]
 						{
 							"onAlert",
@@ -365,7 +365,7 @@ internal sealed class SessionRegistry
 				{
 					// An empty tag sends to every session, including ones with no character. A
 					// send failure skips only that session.
-					if (tag.Length <= 0 || (session.GetCharacter() != null && session.GetCharacter().HasTag(tag)))
+					if (tag.Length <= 0 || (session.GetCharacter() != null && session.GetCharacter().HasRight(tag)))
 					{
 						session.Send(packet);
 					}
@@ -383,9 +383,9 @@ internal sealed class SessionRegistry
 		{
 			foreach (Session session in this.sessions.Values)
 			{
-				if (session.GetCharacter() != null && session.GetCharacter().GetEventsRoot() != null)
+				if (session.GetCharacter() != null && session.GetCharacter().GetRoster() != null)
 				{
-					session.GetCharacter().GetEventsRoot().RemoveActiveEntries();
+					session.GetCharacter().GetRoster().RemoveExpiredEntries();
 				}
 			}
 		}

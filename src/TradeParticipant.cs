@@ -23,12 +23,12 @@ internal sealed class TradeParticipant
 		return this.ready;
 	}
 
-	public void IsReady(bool value)
+	public void SetReady(bool value)
 	{
 		this.ready = value;
 	}
 
-	public UnitState GetObject()
+	public UnitState GetUnit()
 	{
 		Zone zone = App.GetHost().GetNotifications().FindById(this.zoneId);
 		if (zone == null)

@@ -24,10 +24,10 @@ internal sealed class TradeSession
 		this.zoneId = zoneId;
 		foreach (TradeParticipant participant in this.participants)
 		{
-			if (!participant.GetObject().Properties.ContainsKey(StringTable.Resolve(-1508961604)))
+			if (!participant.GetUnit().Properties.ContainsKey(StringTable.Resolve(-1508961604)))
 			{
-				participant.GetObject().SetProperty(StringTable.Resolve(-1508961604), string.Empty);
-				participant.GetObject().NeedsUpdate = true;
+				participant.GetUnit().SetProperty(StringTable.Resolve(-1508961604), string.Empty);
+				participant.GetUnit().NeedsUpdate = true;
 			}
 		}
 		PacketWriter packet = new PacketWriter(104u);
@@ -112,7 +112,7 @@ internal sealed class TradeSession
 		{
 			return;
 		}
-		participant.IsReady(true);
+		participant.SetReady(true);
 		PacketWriter packet = new PacketWriter(109u);
 		packet.WriteUInt(id);
 		packet.WriteBool(true);
@@ -130,7 +130,7 @@ internal sealed class TradeSession
 		TradeParticipant participant = FindParticipant(id);
 		if (participant != null && stage == 1 && !AllReady())
 		{
-			participant.IsReady(false);
+			participant.SetReady(false);
 			PacketWriter packet = new PacketWriter(109u);
 			packet.WriteUInt(id);
 			packet.WriteBool(false);
@@ -145,7 +145,7 @@ internal sealed class TradeSession
 		{
 			return;
 		}
-		participant.IsReady(true);
+		participant.SetReady(true);
 		PacketWriter packet = new PacketWriter(109u);
 		packet.WriteUInt(id);
 		packet.WriteBool(true);
@@ -164,7 +164,7 @@ internal sealed class TradeSession
 		{
 			foreach (TradeParticipant participant in participants)
 			{
-				participant.IsReady(false);
+				participant.SetReady(false);
 			}
 		}
 	}
@@ -205,38 +205,38 @@ internal sealed class TradeSession
 
 	public void ExchangeItems()
 	{
-		List<SpawnedEntity> list = this.FindParticipant(this.firstId).offers;
-		List<SpawnedEntity> list2 = this.FindParticipant(this.secondId).offers;
-		foreach (SpawnedEntity item in list)
+		List<SpawnedEntity> firstOffers = this.FindParticipant(this.firstId).offers;
+		List<SpawnedEntity> secondOffers = this.FindParticipant(this.secondId).offers;
+		foreach (SpawnedEntity item in firstOffers)
 		{
-			if (this.FindParticipant(this.firstId).GetPlayer().GetCharacter().GetEvents().FindUnit(item.InstanceId) == null)
+			if (this.FindParticipant(this.firstId).GetPlayer().GetCharacter().GetClusters().FindUnit(item.InstanceId) == null)
 			{
 				this.FindParticipant(this.firstId).GetPlayer().SendNotice(StringTable.Resolve(-1508961610));
 				this.FindParticipant(this.secondId).GetPlayer().SendNotice(StringTable.Resolve(-1508961610));
 				return;
 			}
 		}
-		foreach (SpawnedEntity item in list2)
+		foreach (SpawnedEntity item in secondOffers)
 		{
-			if (this.FindParticipant(this.secondId).GetPlayer().GetCharacter().GetEvents().FindUnit(item.InstanceId) == null)
+			if (this.FindParticipant(this.secondId).GetPlayer().GetCharacter().GetClusters().FindUnit(item.InstanceId) == null)
 			{
 				this.FindParticipant(this.firstId).GetPlayer().SendNotice(StringTable.Resolve(-1508961610));
 				this.FindParticipant(this.secondId).GetPlayer().SendNotice(StringTable.Resolve(-1508961610));
 				return;
 			}
 		}
-		foreach (SpawnedEntity item in list)
+		foreach (SpawnedEntity item in firstOffers)
 		{
-			this.FindParticipant(this.firstId).GetPlayer().GetCharacter().GetEvents().RemoveUnit(item.InstanceId);
-			this.FindParticipant(this.secondId).GetPlayer().GetCharacter().GetEvents().AddUnit(item.InstanceId, item.TemplateId, item.DisplayName);
+			this.FindParticipant(this.firstId).GetPlayer().GetCharacter().GetClusters().RemoveUnit(item.InstanceId);
+			this.FindParticipant(this.secondId).GetPlayer().GetCharacter().GetClusters().AddUnit(item.InstanceId, item.TemplateId, item.DisplayName);
 		}
-		foreach (SpawnedEntity item in list2)
+		foreach (SpawnedEntity item in secondOffers)
 		{
-			this.FindParticipant(this.secondId).GetPlayer().GetCharacter().GetEvents().RemoveUnit(item.InstanceId);
-			this.FindParticipant(this.firstId).GetPlayer().GetCharacter().GetEvents().AddUnit(item.InstanceId, item.TemplateId, item.DisplayName);
+			this.FindParticipant(this.secondId).GetPlayer().GetCharacter().GetClusters().RemoveUnit(item.InstanceId);
+			this.FindParticipant(this.firstId).GetPlayer().GetCharacter().GetClusters().AddUnit(item.InstanceId, item.TemplateId, item.DisplayName);
 		}
-		this.FindParticipant(this.firstId).GetPlayer().GetCharacter().GetEvents().RefreshUnits(false);
-		this.FindParticipant(this.secondId).GetPlayer().GetCharacter().GetEvents().RefreshUnits(false);
+		this.FindParticipant(this.firstId).GetPlayer().GetCharacter().GetClusters().RefreshUnits(false);
+		this.FindParticipant(this.secondId).GetPlayer().GetCharacter().GetClusters().RefreshUnits(false);
 	}
 
 	public void Close()
@@ -245,10 +245,10 @@ internal sealed class TradeSession
 		{
 			foreach (TradeParticipant participant in participants)
 			{
-				if (participant.GetObject() != null)
+				if (participant.GetUnit() != null)
 				{
-					participant.GetObject().RemoveProperty(StringTable.Resolve(-1508961604));
-					participant.GetObject().NeedsUpdate = true;
+					participant.GetUnit().RemoveProperty(StringTable.Resolve(-1508961604));
+					participant.GetUnit().NeedsUpdate = true;
 				}
 			}
 		}
@@ -262,10 +262,10 @@ internal sealed class TradeSession
 		{
 			foreach (TradeParticipant participant in participants)
 			{
-				if (participant.GetObject() != null)
+				if (participant.GetUnit() != null)
 				{
-					participant.GetObject().RemoveProperty(StringTable.Resolve(-1508961604));
-					participant.GetObject().NeedsUpdate = true;
+					participant.GetUnit().RemoveProperty(StringTable.Resolve(-1508961604));
+					participant.GetUnit().NeedsUpdate = true;
 				}
 			}
 		}

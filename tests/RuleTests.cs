@@ -91,7 +91,7 @@ public class RuleTests
     public void GuildDirectoryCountsMembersPerGuild()
     {
         GuildDirectory directory = new GuildDirectory();
-        directory.Guilds.Add(1u, new ah(1u, "G"));
+        directory.Guilds.Add(1u, new Guild(1u, "G"));
         directory.Members.Add(10u, new NameRecord(10u, "a", "p", 1u));
         directory.Members.Add(11u, new NameRecord(11u, "b", "p", 2u));
         directory.Members.Add(12u, new NameRecord(12u, "c", "p", 1u));

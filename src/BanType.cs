@@ -1,8 +1,8 @@
 /// <summary>
 /// What a ban entry matches: the client's address or the character's name.
 /// </summary>
-internal enum aa
+internal enum BanType
 {
-    aIp,
-    aUser
+    Ip,
+    User
 }

@@ -1,18 +1,18 @@
 /// <summary>
 /// A guild: its id and name.
 /// </summary>
-internal sealed class ah
+internal sealed class Guild
 {
     private uint id;
-    public string sh;
+    public string Name;
 
-    public ah(uint pId, string pName)
+    public Guild(uint pId, string pName)
     {
         id = pId;
-        sh = pName;
+        Name = pName;
     }
 
-    public uint si()
+    public uint GetId()
     {
         return id;
     }

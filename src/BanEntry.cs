@@ -2,22 +2,22 @@
 /// One ban: its kind, the banned address or name, the text shown to the banned client and the
 /// lift date on the App.GetTimestamp() scale.
 /// </summary>
-internal sealed class ae
+internal sealed class BanEntry
 {
-    public aa rq;
-    public string rr;
-    public string rs;
+    public BanType Kind;
+    public string Value;
+    public string Reason;
     private double liftDate;
 
-    public ae(aa pType, string pValue, string pReason, double pLiftDate)
+    public BanEntry(BanType pType, string pValue, string pReason, double pLiftDate)
     {
-        rq = pType;
-        rr = pValue;
-        rs = pReason;
+        Kind = pType;
+        Value = pValue;
+        Reason = pReason;
         liftDate = pLiftDate;
     }
 
-    public bool ru()
+    public bool IsExpired()
     {
         return liftDate <= App.GetTimestamp();
     }

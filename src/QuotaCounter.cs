@@ -1,30 +1,3 @@
-sealed class ServerRef
-{
-    public uint Id;
-
-    public uint Group;
-
-    public uint ServerId;
-
-    public uint Priority;
-
-    public ServerRef(uint t, uint u, uint v, uint w)
-    {
-        this.Id = t;
-        this.Group = u;
-        this.ServerId = v;
-        this.Priority = w;
-    }
-
-    /// <summary>
-    /// Looks up this entry's ServerId in the host's server directory each call; nothing is cached.
-    /// </summary>
-    public ItemTemplate GetServer()
-    {
-        return App.GetHost().GetServers().Find(this.ServerId);
-    }
-}
-
 sealed class QuotaCounter
 {
     public uint Id;
@@ -37,13 +10,13 @@ sealed class QuotaCounter
 
     public int Limit;
 
-    public QuotaCounter(uint r, string s, string t, int u, int v)
+    public QuotaCounter(uint id, string label, string target, int hits, int limit)
     {
-        this.Id = r;
-        this.Label = s;
-        this.Target = t;
-        this.Hits = u;
-        this.Limit = v;
+        this.Id = id;
+        this.Label = label;
+        this.Target = target;
+        this.Hits = hits;
+        this.Limit = limit;
     }
 
     /// <summary>
@@ -60,7 +33,7 @@ sealed class QuotaCounter
         return false;
     }
 
-    public void NotifyLimit()
+    public void RecordHit()
     {
         // The in-memory count rises before the database write, so a failed write leaves the two
         // out of step.

@@ -1,12 +1,3 @@
-using System;
-
-public sealed class AppException : Exception
-{
-    public AppException(string message) : base(message)
-    {
-    }
-}
-
 /// <summary>
 /// Account details read from the live session when the account is online, otherwise from the
 /// database or left empty.
@@ -16,9 +7,9 @@ sealed class AccountHandle
     private uint accountId;
     public bool IsLocked;
 
-    public AccountHandle(uint z)
+    public AccountHandle(uint accountId)
     {
-        this.accountId = z;
+        this.accountId = accountId;
         this.IsLocked = false;
     }
 
@@ -32,11 +23,11 @@ sealed class AccountHandle
     /// </summary>
     public string GetLogin()
     {
-        Session tagLoggedInService = App.GetHost().GetAccounts().FindSessionByCharacterId(this.accountId);
+        Session session = App.GetHost().GetAccounts().FindSessionByCharacterId(this.accountId);
 
-        if (tagLoggedInService != null)
+        if (session != null)
         {
-            return tagLoggedInService.GetCharacter().ItemName;
+            return session.GetCharacter().ItemName;
         }
         else
         {
@@ -47,11 +38,11 @@ sealed class AccountHandle
 
     public string GetEmail()
     {
-        Session tagLoggedInService = App.GetHost().GetAccounts().FindSessionByCharacterId(this.accountId);
+        Session session = App.GetHost().GetAccounts().FindSessionByCharacterId(this.accountId);
 
-        if (tagLoggedInService != null)
+        if (session != null)
         {
-            return tagLoggedInService.GetCharacter().Email;
+            return session.GetCharacter().Email;
         }
         else
         {
@@ -65,11 +56,11 @@ sealed class AccountHandle
     /// </summary>
     public string GetPhone()
     {
-        Session tagLoggedInService = App.GetHost().GetAccounts().FindSessionByCharacterId(this.accountId);
+        Session session = App.GetHost().GetAccounts().FindSessionByCharacterId(this.accountId);
 
-        if (tagLoggedInService != null)
+        if (session != null)
         {
-            return tagLoggedInService.GetCharacter().Phone;
+            return session.GetCharacter().Phone;
         }
         else
         {
@@ -79,11 +70,11 @@ sealed class AccountHandle
 
     public string GetDisplayName()
     {
-        Session tagLoggedInService = App.GetHost().GetAccounts().FindSessionByCharacterId(this.accountId);
+        Session session = App.GetHost().GetAccounts().FindSessionByCharacterId(this.accountId);
 
-        if (tagLoggedInService != null)
+        if (session != null)
         {
-            return tagLoggedInService.GetCharacter().DisplayName;
+            return session.GetCharacter().DisplayName;
         }
         else
         {
@@ -97,9 +88,9 @@ sealed class AccountHandle
     /// </summary>
     public string GetCompany()
     {
-        Session tagLoggedInService = App.GetHost().GetAccounts().FindSessionByCharacterId(this.accountId);
+        Session session = App.GetHost().GetAccounts().FindSessionByCharacterId(this.accountId);
 
-        if (tagLoggedInService == null)
+        if (session == null)
         {
             using (DbSession conn = App.GetDbPoolService().Acquire())
                 return conn.ReadString(StringTable.Resolve(-1508938379) + this.accountId + StringTable.Resolve(-1508944519));
@@ -112,10 +103,10 @@ sealed class AccountHandle
 
     public bool IsActive()
     {
-        Session tagLoggedInService = App.GetHost().GetAccounts().FindSessionByCharacterId(this.accountId);
+        Session session = App.GetHost().GetAccounts().FindSessionByCharacterId(this.accountId);
 
         // A session whose connection has already dropped counts as inactive.
-        if (tagLoggedInService != null && !tagLoggedInService.GetCharacter().GetConnection().IsDisconnected)
+        if (session != null && !session.GetCharacter().GetConnection().IsDisconnected)
         {
             return true;
         }
@@ -128,11 +119,11 @@ sealed class AccountHandle
         if (!IsActive())
             return false;
 
-        Session tagLoggedInService = App.GetHost().GetAccounts().FindSessionByCharacterId(this.accountId);
-        if (tagLoggedInService == null)
+        Session session = App.GetHost().GetAccounts().FindSessionByCharacterId(this.accountId);
+        if (session == null)
             return false;
 
-        if (tagLoggedInService.GetCharacter().HasAdminRights())
+        if (session.GetCharacter().HasAdminRights())
             return true;
 
         return false;
@@ -143,9 +134,9 @@ sealed class AccountHandle
     /// the reader must know which flag was used; an offline account may cost several database
     /// queries per record.
     /// </summary>
-    public void WriteRecord(PacketWriter writer, bool flag)
+    public void WriteRecord(PacketWriter writer, bool forList)
     {
-        if (flag)
+        if (forList)
         {
             writer.WriteUInt(this.accountId);
             writer.WriteSeparatedString(this.GetLogin());
