@@ -23,7 +23,7 @@ sealed class AccountHandle
     /// </summary>
     public string GetLogin()
     {
-        Session session = App.GetHost().GetAccounts().FindSessionByCharacterId(this.accountId);
+        Session session = App.GetHost().GetSessionRegistry().FindSessionByCharacterId(this.accountId);
 
         if (session != null)
         {
@@ -38,7 +38,7 @@ sealed class AccountHandle
 
     public string GetEmail()
     {
-        Session session = App.GetHost().GetAccounts().FindSessionByCharacterId(this.accountId);
+        Session session = App.GetHost().GetSessionRegistry().FindSessionByCharacterId(this.accountId);
 
         if (session != null)
         {
@@ -56,7 +56,7 @@ sealed class AccountHandle
     /// </summary>
     public string GetPhone()
     {
-        Session session = App.GetHost().GetAccounts().FindSessionByCharacterId(this.accountId);
+        Session session = App.GetHost().GetSessionRegistry().FindSessionByCharacterId(this.accountId);
 
         if (session != null)
         {
@@ -70,7 +70,7 @@ sealed class AccountHandle
 
     public string GetDisplayName()
     {
-        Session session = App.GetHost().GetAccounts().FindSessionByCharacterId(this.accountId);
+        Session session = App.GetHost().GetSessionRegistry().FindSessionByCharacterId(this.accountId);
 
         if (session != null)
         {
@@ -88,7 +88,7 @@ sealed class AccountHandle
     /// </summary>
     public string GetCompany()
     {
-        Session session = App.GetHost().GetAccounts().FindSessionByCharacterId(this.accountId);
+        Session session = App.GetHost().GetSessionRegistry().FindSessionByCharacterId(this.accountId);
 
         if (session == null)
         {
@@ -103,7 +103,7 @@ sealed class AccountHandle
 
     public bool IsActive()
     {
-        Session session = App.GetHost().GetAccounts().FindSessionByCharacterId(this.accountId);
+        Session session = App.GetHost().GetSessionRegistry().FindSessionByCharacterId(this.accountId);
 
         // A session whose connection has already dropped counts as inactive.
         if (session != null && !session.GetCharacter().GetConnection().IsDisconnected)
@@ -119,7 +119,7 @@ sealed class AccountHandle
         if (!IsActive())
             return false;
 
-        Session session = App.GetHost().GetAccounts().FindSessionByCharacterId(this.accountId);
+        Session session = App.GetHost().GetSessionRegistry().FindSessionByCharacterId(this.accountId);
         if (session == null)
             return false;
 

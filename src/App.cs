@@ -13,7 +13,7 @@ internal static class App
 
     private static readonly Encoding encoding = Encoding.GetEncoding(28591);
 
-    private static readonly ee connections = new ee();
+    private static readonly ClientSessionManager connections = new ClientSessionManager();
 
     private static SettingsManager settings;
 
@@ -32,7 +32,7 @@ internal static class App
         Application.Run(new MainForm());
     }
 
-    public static void vf()
+    public static void Start()
     {
         settings = new SettingsManager();
         settings.Load(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "settings.ini"));
@@ -43,7 +43,7 @@ internal static class App
         listener.Start();
     }
 
-    public static void vg()
+    public static void Stop()
     {
         if (listener != null)
         {
@@ -83,12 +83,12 @@ internal static class App
         return settings;
     }
 
-    public static ee aqu()
+    public static ClientSessionManager GetClientSessionManager()
     {
         return connections;
     }
 
-    public static Encoding aqw()
+    public static Encoding GetEncoding()
     {
         return encoding;
     }
@@ -104,7 +104,7 @@ internal static class App
     /// <summary>
     /// The game port this server listens on, as configured.
     /// </summary>
-    public static int GetPoint()
+    public static int GetGamePort()
     {
         return int.Parse(settings.Values["game.port"]);
     }
@@ -112,7 +112,7 @@ internal static class App
     /// <summary>
     /// Random number from min to max, both included.
     /// </summary>
-    public static int vf(int min, int max)
+    public static int RandomInt(int min, int max)
     {
         lock (random)
         {
@@ -133,7 +133,7 @@ internal static class App
     /// <summary>
     /// Drops control characters, which include the protocol's separator bytes, from client text.
     /// </summary>
-    public static string arb(string text)
+    public static string RemoveControlChars(string text)
     {
         StringBuilder builder = new StringBuilder(text.Length);
         foreach (char c in text)

@@ -80,14 +80,14 @@ sealed class AppHost
     /// All four statements go through one pooled session, so they run on the same connection in
     /// order.
     /// </summary>
-    public void WriteStartupRecord(int i)
+    public void WriteStartupRecord(int running)
     {
         using (DbSession conn = App.GetDbPoolService().Acquire())
         {
             conn.ExecuteQuery(StringTable.Resolve(-1508953235));
             conn.ExecuteQuery(StringTable.Resolve(-1508950853));
             conn.ExecuteQuery(StringTable.Resolve(-1508963879) + App.GetTimestamp() + StringTable.Resolve(-1508950896));
-            conn.ExecuteQuery(StringTable.Resolve(-1508950798) + i + StringTable.Resolve(-1508950844) + App.GetPoint() + StringTable.Resolve(-1508951036) + App.GetTimestamp() + StringTable.Resolve(-1508944519));
+            conn.ExecuteQuery(StringTable.Resolve(-1508950798) + running + StringTable.Resolve(-1508950844) + App.GetGamePort() + StringTable.Resolve(-1508951036) + App.GetTimestamp() + StringTable.Resolve(-1508944519));
         }
 
         // Logged at Emergency level so every start and stop shows up whatever the configured
@@ -115,13 +115,13 @@ sealed class AppHost
         // The stop record is written while the database pool is still usable.
         this.WriteStartupRecord(0);
 
-        if (this.GetAccounts() != null)
+        if (this.GetSessionRegistry() != null)
         {
-            this.GetAccounts().ClearSessions();
-            this.GetAccounts().StopWorker();
+            this.GetSessionRegistry().ClearSessions();
+            this.GetSessionRegistry().StopWorker();
         }
 
-        if (this.GetScheduler() != null)
+        if (this.GetKeepAliveWorker() != null)
         {
             // Only signals the worker to stop; it is not joined, so it may still be finishing a
             // pass.
@@ -147,12 +147,12 @@ sealed class AppHost
         return this.jobQueue;
     }
 
-    public ItemPool GetLedger()
+    public ItemPool GetItemPool()
     {
         return this.itemPool;
     }
 
-    public BlockList GetSessions()
+    public BlockList GetBlockList()
     {
         return this.blockList;
     }
@@ -167,12 +167,12 @@ sealed class AppHost
         return this.templateStore;
     }
 
-    public SessionRegistry GetAccounts()
+    public SessionRegistry GetSessionRegistry()
     {
         return this.sessionRegistry;
     }
 
-    public GuildDirectory GetRoles()
+    public GuildDirectory GetGuildDirectory()
     {
         return this.guildDirectory;
     }
@@ -187,22 +187,22 @@ sealed class AppHost
         return this.securityManager;
     }
 
-    public RecordRepository GetCategories()
+    public RecordRepository GetRecordRepository()
     {
         return this.recordRepository;
     }
 
-    public KeepAliveWorker GetScheduler()
+    public KeepAliveWorker GetKeepAliveWorker()
     {
         return this.keepAliveWorker;
     }
 
-    public ItemCatalog GetReports()
+    public ItemCatalog GetItemCatalog()
     {
         return this.itemCatalog;
     }
 
-    public EntityCache GetNotifications()
+    public EntityCache GetEntityCache()
     {
         return this.entityCache;
     }

@@ -66,8 +66,8 @@ internal sealed class AutomationBehavior : at
 
     public override void __n838894fd93bbee7ab5098e45(UnitState pBattleSession, string pChatText)
     {
-        // Replies to chat about half the time: vf(0, 10) >= 5.
-        if (App.vf(0, 10) >= 5)
+        // Replies to chat about half the time: RandomInt(0, 10) >= 5.
+        if (App.RandomInt(0, 10) >= 5)
             aqp().Speak(null, StringTable.Resolve(-1508935053), true);
     }
 
@@ -81,7 +81,7 @@ internal sealed class AutomationBehavior : at
                 aqp().Speak(null, fAction.tj, fAction.tk);
             }
             // After firing, the action timer is reset, even when there were no actions to run.
-            actionTimer = App.vf(10, 300);
+            actionTimer = App.RandomInt(10, 300);
         }
         else
             actionTimer--;
@@ -94,22 +94,22 @@ internal sealed class AutomationBehavior : at
             string fMode = aqq().to.ToLower();
             if (fMode == StringTable.Resolve(-1508943169))
             {
-                fX = App.vf(0, ut().aor().td);
-                fY = App.vf(0, ut().aor().te);
+                fX = App.RandomInt(0, ut().aor().td);
+                fY = App.RandomInt(0, ut().aor().te);
 
                 aqp().MoveTo(fX, fY);
             }
             else if (fMode == StringTable.Resolve(-1508935097))
             {
-                fX = App.vf(aqq().tw, aqq().tx);
-                fY = App.vf(aqq().ty, aqq().tz);
+                fX = App.RandomInt(aqq().tw, aqq().tx);
+                fY = App.RandomInt(aqq().ty, aqq().tz);
 
                 aqp().MoveTo(fX, fY);
             }
 
             // The next move comes 1 to 30 ticks later, a shorter minimum than the constructor's
             // 10.
-            moveTimer = App.vf(1, 30);
+            moveTimer = App.RandomInt(1, 30);
         }
         else moveTimer--;
     }

@@ -17,9 +17,9 @@ internal static class BackgroundTasks
             Thread.Sleep(Interval);
             try
             {
-                SessionRegistry sessions = App.GetHost().GetAccounts();
-                sessions.TickSessions();
-                sessions.EnterAllSessions();
+                SessionRegistry sessions = App.GetHost().GetSessionRegistry();
+                sessions.ExpireRosterEntries();
+                sessions.DisconnectBlocked();
             }
             catch (ThreadAbortException)
             {

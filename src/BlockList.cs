@@ -57,7 +57,7 @@ internal sealed class BlockList
 
                 // The IP check runs even when no character is loaded. The name check needs a
                 // character and ignores case.
-                if (fBan.Kind == BanType.Ip && pChar.GetConnection().aoh() == fBan.Value)
+                if (fBan.Kind == BanType.Ip && pChar.GetConnection().GetRemoteAddress() == fBan.Value)
                 {
                     throw new AppException(fBan.Reason);
                 }
@@ -88,7 +88,7 @@ internal sealed class BlockList
         if (pIp)
         {
             fType = BanType.Ip; //IpBan
-            fValue = pChar.GetConnection().aoh();
+            fValue = pChar.GetConnection().GetRemoteAddress();
             fTypeText = StringTable.Resolve(-1508954105);
         }
 

@@ -61,6 +61,6 @@ internal sealed class BotProfile
 
     public an aqo()
     {
-        return ua[App.vf(0, ua.Count - 1)];
+        return ua[App.RandomInt(0, ua.Count - 1)];
     }
 }

@@ -9,7 +9,7 @@ using System.Data;
 /// </summary>
 internal static class CharacterLoader
 {
-    public static ItemRecord vy(string ticket)
+    public static ItemRecord LoadByTicket(string ticket)
     {
         DataRow row;
         using (DbSession db = App.GetDbPoolService().Acquire())

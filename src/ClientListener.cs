@@ -15,23 +15,23 @@ internal sealed class ClientListener
 
 	private AsyncCallback acceptCallback;
 
-	private ee sessionManager;
+	private ClientSessionManager sessionManager;
 
-	private cc sessionFactory;
+	private ClientSessionFactory sessionFactory;
 
-	public ClientListener(string host, int port, ee manager)
+	public ClientListener(string host, int port, ClientSessionManager manager)
 	{
-		IPAddress iPAddress;
+		IPAddress address;
 		// An unparsable host falls back to loopback and logs a warning, so the server still
 		// starts.
-		if (!IPAddress.TryParse(host, out iPAddress))
+		if (!IPAddress.TryParse(host, out address))
 		{
-			iPAddress = IPAddress.Loopback;
+			address = IPAddress.Loopback;
 			App.GetLoggingService().LogEvent(StringTable.Resolve(-1508961706) + host + StringTable.Resolve(-1508961376) + IPAddress.Loopback.ToString() + StringTable.Resolve(-1508961396), LogLevel.Warning);
 		}
-		this.listener = new TcpListener(iPAddress, port);
+		this.listener = new TcpListener(address, port);
 		this.acceptCallback = new AsyncCallback(this.OnAccept);
-		this.sessionFactory = new cc();
+		this.sessionFactory = new ClientSessionFactory();
 		this.sessionManager = manager;
 	}
 
@@ -86,10 +86,10 @@ internal sealed class ClientListener
 		try
 		{
 			Socket socket = this.listener.EndAcceptSocket(result);
-			ClientSession session = this.sessionFactory.aba(socket);
+			ClientSession session = this.sessionFactory.Create(socket);
 			if (session != null)
 			{
-				this.sessionManager.akc(session);
+				this.sessionManager.Add(session);
 			}
 		}
 		catch (Exception ex)

@@ -31,25 +31,25 @@ internal sealed class ClientSession
         return this.id;
     }
 
-    public string aoh()
+    public string GetRemoteAddress()
     {
         return ((IPEndPoint)this.socket.RemoteEndPoint).Address.ToString();
     }
 
-    public void ff(ReceiveHandler handler)
+    public void StartReceiving(ReceiveHandler handler)
     {
         this.receiveHandler = handler;
         this.BeginReceive();
     }
 
-    public void ff(PacketWriter packet)
+    public void SendPacket(PacketWriter packet)
     {
         this.Send(packet.ToBytes());
     }
 
-    public void ff(string text)
+    public void SendText(string text)
     {
-        this.Send(App.aqw().GetBytes(text));
+        this.Send(App.GetEncoding().GetBytes(text));
     }
 
     public void Close()
@@ -108,7 +108,7 @@ internal sealed class ClientSession
     {
         if (!this.IsDisconnected)
         {
-            App.GetHost().GetAccounts().DisconnectSession(this.id);
+            App.GetHost().GetSessionRegistry().DisconnectSession(this.id);
         }
     }
 }

@@ -86,7 +86,7 @@ internal sealed class ClusterRegistry
             {
                 foreach (DataRow row in table.Rows)
                 {
-                    groups.Add(App.GetHost().GetRoles().CreateGroup(row));
+                    groups.Add(App.GetHost().GetGuildDirectory().CreateGroup(row));
                 }
             }
         }
@@ -266,6 +266,6 @@ internal sealed class ClusterRegistry
 
     private Session GetOwner()
     {
-        return App.GetHost().GetAccounts().FindSessionByCharacterId(RegistryId);
+        return App.GetHost().GetSessionRegistry().FindSessionByCharacterId(RegistryId);
     }
 }

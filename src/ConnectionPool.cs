@@ -3,8 +3,8 @@ using System.Data;
 using System.Threading;
 
 /// <summary>
-/// Pool of DbSession objects that grows on demand; InUse[i] true means slot i is free to hand out,
-/// false means it is currently lent.
+/// Pool of DbSession objects that grows on demand; Available[i] true means slot i is free to hand
+/// out, false means it is currently lent.
 /// </summary>
 sealed class ConnectionPool
 {
@@ -14,7 +14,7 @@ sealed class ConnectionPool
 
     public DbSession[] Connections;
 
-    public bool[] InUse;
+    public bool[] Available;
 
     public int MissCount;
 
@@ -25,7 +25,7 @@ sealed class ConnectionPool
         this.Endpoint = endpoint;
         this.Settings = settings;
         this.Connections = new DbSession[0];
-        this.InUse = new bool[0];
+        this.Available = new bool[0];
         this.MissCount = 0;
         // The reaper starts with the pool still empty; it only scans whatever array Connections
         // holds on each pass.
@@ -88,7 +88,7 @@ sealed class ConnectionPool
         this.Endpoint = null;
         this.Settings = null;
         this.Connections = null;
-        this.InUse = null;
+        this.Available = null;
     }
 
     public void StartReaper()
@@ -157,13 +157,13 @@ sealed class ConnectionPool
     {
         lock (this)
         {
-            lock (this.InUse)
+            lock (this.Available)
             {
                 // Takes the first free slot that is or can be made Open; a slot that fails to open
                 // stays free and the scan moves on.
                 for (uint i = 0u; i < this.Connections.Length; i += 1u)
                 {
-                    if (this.InUse[(int)i])
+                    if (this.Available[(int)i])
                     {
                         // Any free slot found resets the miss streak, even if it then fails to
                         // open.
@@ -183,7 +183,7 @@ sealed class ConnectionPool
 
                         if (this.Connections[(int)i].GetState() == ConnectionState.Open)
                         {
-                            this.InUse[(int)i] = false;
+                            this.Available[(int)i] = false;
                             this.Connections[(int)i].MarkUsed();
 
                             return this.Connections[(int)i];
@@ -222,61 +222,61 @@ sealed class ConnectionPool
     /// Resizes the pool to i slots, keeping existing sessions by position; shrinking destroys the
     /// trailing ones, growing adds free sessions numbered from 1.
     /// </summary>
-    public void Grow(uint i)
+    public void Grow(uint size)
     {
         lock (this)
         {
-            lock (this.InUse)
+            lock (this.Available)
             {
-                if (this.Connections.Length == i)
+                if (this.Connections.Length == size)
                 {
                     return;
                 }
-                if (i < this.Connections.Length)
+                if (size < this.Connections.Length)
                 {
-                    for (uint j = i; j < this.Connections.Length; j += 1u)
+                    for (uint j = size; j < this.Connections.Length; j += 1u)
                     {
                         this.Connections[(int)j].Destroy();
                         this.Connections[(int)j] = null;
                     }
                 }
-                DbSession[] array = new DbSession[(int)i];
-                bool[] array2 = new bool[(int)i];
-                for (uint k = 0u; k < i; k += 1u)
+                DbSession[] newConnections = new DbSession[(int)size];
+                bool[] newAvailable = new bool[(int)size];
+                for (uint k = 0u; k < size; k += 1u)
                 {
                     if (k < this.Connections.Length)
                     {
-                        array[(int)k] = this.Connections[(int)k];
-                        array2[(int)k] = this.InUse[(int)k];
+                        newConnections[(int)k] = this.Connections[(int)k];
+                        newAvailable[(int)k] = this.Available[(int)k];
                     }
                     else
                     {
                         // Slot numbers are 1-based (k + 1) so that 0 can mark the unpooled session
                         // made by Acquire.
-                        array[(int)k] = new DbSession(k + 1u, this);
-                        array2[(int)k] = true;
+                        newConnections[(int)k] = new DbSession(k + 1u, this);
+                        newAvailable[(int)k] = true;
                     }
                 }
-                this.Connections = array;
-                this.InUse = array2;
+                this.Connections = newConnections;
+                this.Available = newAvailable;
             }
         }
     }
 
     /// <summary>
-    /// Returns a 1-based slot number to the free state; MarkAvailable(2) frees InUse[1].
+    /// Returns a 1-based slot number to the free state; MarkAvailable(2) frees Available[1].
     /// </summary>
-    public void MarkAvailable(uint i)
+    public void MarkAvailable(uint slot)
     {
         lock (this)
         {
-            lock (this.InUse)
+            lock (this.Available)
             {
                 // With i = 0 the uint subtraction wraps to uint.MaxValue, so the test fails and
                 // nothing is freed.
-                if (this.Connections.Length >= i - 1u)
+                if (this.Connections.Length >= slot - 1u)
                 {
-                    this.InUse[(int)(i - 1u)] = true;
+                    this.Available[(int)(slot - 1u)] = true;
                 }
             }
         }

@@ -9,10 +9,10 @@ sealed class DatabaseSettings
 
     public uint MaxPoolSize;
 
-    public DatabaseSettings(string s, uint v, uint w)
+    public DatabaseSettings(string databaseName, uint minPoolSize, uint maxPoolSize)
     {
-        this.DatabaseName = s;
-        this.MinPoolSize = v;
-        this.MaxPoolSize = w;
+        this.DatabaseName = databaseName;
+        this.MinPoolSize = minPoolSize;
+        this.MaxPoolSize = maxPoolSize;
     }
 }

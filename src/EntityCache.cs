@@ -269,7 +269,7 @@ sealed class EntityCache
 
     public EntityRecord CreateEntity(Session account, string objectName, string objectType)
     {
-        objectName = App.arb(objectName);
+        objectName = App.RemoveControlChars(objectName);
 
         if (!settings.ContainsKey(objectType))
         {
@@ -282,7 +282,7 @@ sealed class EntityCache
             return null;
         }
 
-        // Names shorter than 3 characters after App.arb are refused.
+        // Names shorter than 3 characters after App.RemoveControlChars are refused.
         if (objectName.Length < 3)
         {
             account.SendNotice(StringTable.Resolve(-1508952182));

@@ -8,7 +8,7 @@ public static class IntPacker
     public static byte[] Pack(int pVal)
     {
         byte[] fArray = new byte[6];
-        int fIndex = 0, fByteIndex = 1;
+        int fIndex = 0, fByteCount = 1;
         int fStartIndex = fIndex;
 
         int fSignBit = pVal >= 0 ? 0x0 : 0x4;
@@ -19,17 +19,17 @@ public static class IntPacker
 
         while (pVal != 0)
         {
-            fByteIndex++;
+            fByteCount++;
             fArray[fIndex++] = (byte)(0x40 + (pVal & 0x3F));
             pVal >>= 6;
         }
 
         // The byte count is merged into the first byte only after the loop, because it is not
         // known until every 6-bit group has been written.
-        fArray[fStartIndex] |= (byte)((fByteIndex << 3) | fSignBit);
-        byte[] packedBytes = new byte[fByteIndex];
+        fArray[fStartIndex] |= (byte)((fByteCount << 3) | fSignBit);
+        byte[] packedBytes = new byte[fByteCount];
 
-        for (int i = 0; i < fByteIndex; i++)
+        for (int i = 0; i < fByteCount; i++)
         {
             packedBytes[i] = fArray[i];
         }

@@ -44,7 +44,7 @@ internal sealed class ItemPool
 
         int fVal;
         do
-            fVal = App.vf(0, Items.Count - 1);
+            fVal = App.RandomInt(0, Items.Count - 1);
         while (Items[fVal] == null || Items[fVal].IsLimitReached());
 
         return Items[fVal];

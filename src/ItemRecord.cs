@@ -120,7 +120,7 @@ internal sealed class ItemRecord
         {
             return null;
         }
-        return App.GetHost().GetNotifications().FindById(ActiveZoneId);
+        return App.GetHost().GetEntityCache().FindById(ActiveZoneId);
     }
 
     /// <summary>
@@ -145,14 +145,14 @@ internal sealed class ItemRecord
     /// </summary>
     public bool HasRight(string right)
     {
-        if (App.GetHost().GetReports().IsLevelReached(PermissionLevel, right))
+        if (App.GetHost().GetItemCatalog().IsLevelReached(PermissionLevel, right))
         {
             return true;
         }
 
         foreach (string buffName in GetBuffs().GetBuffNames())
         {
-            if (App.GetHost().GetReports().HasValue(buffName, right))
+            if (App.GetHost().GetItemCatalog().HasValue(buffName, right))
             {
                 return true;
             }
@@ -219,7 +219,7 @@ internal sealed class ItemRecord
         // time the count reaches five.
         if (Tags.Count >= 5)
         {
-            App.GetHost().GetJobs().ave(GetSession(), 7u, 1);
+            App.GetHost().GetJobs().AddProgress(GetSession(), 7u, 1);
         }
     }
 
@@ -263,7 +263,7 @@ internal sealed class ItemRecord
         // The session leaves its zone before the report and buffs are released.
         if (IsActive())
         {
-            App.GetHost().GetNotifications().FindById(ActiveZoneId).RemoveSession(GetSession(), false, false);
+            App.GetHost().GetEntityCache().FindById(ActiveZoneId).RemoveSession(GetSession(), false, false);
         }
         if (report != null)
         {
@@ -417,7 +417,7 @@ internal sealed class ItemRecord
     /// </summary>
     private Session GetSession()
     {
-        return App.GetHost().GetAccounts().FindSessionByCharacterId(ItemId);
+        return App.GetHost().GetSessionRegistry().FindSessionByCharacterId(ItemId);
     }
 
     public ClientSession GetConnection()

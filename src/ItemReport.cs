@@ -106,7 +106,7 @@ internal sealed class ItemReport
     /// </summary>
     public void Refresh(bool force)
     {
-        Session owner = App.GetHost().GetAccounts().FindSessionByCharacterId(this.ownerId);
+        Session owner = App.GetHost().GetSessionRegistry().FindSessionByCharacterId(this.ownerId);
         uint zoneId = 0;
         if (owner != null && owner.GetCharacter() != null)
         {
@@ -125,7 +125,7 @@ internal sealed class ItemReport
         {
             foreach (AccountHandle account in this.accounts)
             {
-                Session other = App.GetHost().GetAccounts().FindSessionByCharacterId(account.GetAccountId());
+                Session other = App.GetHost().GetSessionRegistry().FindSessionByCharacterId(account.GetAccountId());
                 if (other != null)
                 {
                     other.Send(packet);

@@ -15,20 +15,20 @@ internal sealed class JobQueue
     /// Adds amount to the character's progress on job id; a job without progress starts at 0. Every
     /// call adds, so calling it again for the same event counts again.
     /// </summary>
-    public void ave(Session session, uint id, int amount)
+    public void AddProgress(Session session, uint jobId, int amount)
     {
         ItemRecord character = session.GetCharacter();
         lock (this.progressLock)
         {
             int progress;
-            character.Counts.TryGetValue(id, out progress);
+            character.Counts.TryGetValue(jobId, out progress);
             progress += amount;
-            character.Counts[id] = progress;
+            character.Counts[jobId] = progress;
 
             using (DbSession db = App.GetDbPoolService().Acquire())
             {
                 db.AddParameter("@character", character.ItemId);
-                db.AddParameter("@job", id);
+                db.AddParameter("@job", jobId);
                 db.AddParameter("@progress", progress);
                 db.ExecuteQuery("REPLACE INTO character_jobs (character_id, job_id, progress) VALUES (@character, @job, @progress)");
             }

@@ -2,7 +2,7 @@ using System.Threading;
 
 /// <summary>
 /// Rewards characters for staying online: every pass checks each session (through
-/// SessionRegistry.PruneSessions), and a character whose last reward is at least BonusInterval
+/// SessionRegistry.GrantDueBonuses), and a character whose last reward is at least BonusInterval
 /// seconds old gets BonusAmount added to Rank. Rating holds the time of the last reward.
 /// </summary>
 internal sealed class KeepAliveWorker
@@ -32,12 +32,12 @@ internal sealed class KeepAliveWorker
         Thread.Sleep(PassInterval);
         while (this.Running)
         {
-            App.GetHost().GetAccounts().PruneSessions();
+            App.GetHost().GetSessionRegistry().GrantDueBonuses();
             Thread.Sleep(PassInterval);
         }
     }
 
-    public bool mo(Session session)
+    public bool IsBonusDue(Session session)
     {
         return App.GetTimestamp() - session.GetCharacter().Rating >= BonusInterval;
     }
@@ -45,7 +45,7 @@ internal sealed class KeepAliveWorker
     /// <summary>
     /// The new Rank and the reward time are sent and saved together through ApplyBonus.
     /// </summary>
-    public void aoo(Session session)
+    public void GrantBonus(Session session)
     {
         ItemRecord character = session.GetCharacter();
         character.Rank += BonusAmount;

@@ -15,12 +15,12 @@ public sealed class MainForm : System.Windows.Forms.Form
 
     private void button1_Click(object sender, System.EventArgs e)
     {
-        App.vg();
+        App.Stop();
     }
 
     private void button2_Click(object sender, System.EventArgs e)
     {
-        App.vf();
+        App.Start();
     }
 
     /// <summary>

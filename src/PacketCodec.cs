@@ -4,7 +4,7 @@
 /// </summary>
 internal static class PacketCodec
 {
-    public static byte[] aic(uint value, int length)
+    public static byte[] Encode(uint value, int length)
     {
         byte[] bytes = new byte[length];
         for (int i = 0; i < length; i++)
@@ -14,12 +14,12 @@ internal static class PacketCodec
         return bytes;
     }
 
-    public static int aic(byte[] bytes)
+    public static int DecodeInt(byte[] bytes)
     {
-        return (int)PacketCodec.avh(bytes);
+        return (int)PacketCodec.DecodeUInt(bytes);
     }
 
-    public static uint avh(byte[] bytes)
+    public static uint DecodeUInt(byte[] bytes)
     {
         uint value = 0u;
         foreach (byte b in bytes)

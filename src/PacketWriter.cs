@@ -29,7 +29,7 @@ internal sealed class PacketWriter
 
 	public string GetHeaderText()
 	{
-		return App.aqw().GetString(PacketCodec.aic(this.opcode, 2));
+		return App.GetEncoding().GetString(PacketCodec.Encode(this.opcode, 2));
 	}
 
 	public int Length()
@@ -39,12 +39,12 @@ internal sealed class PacketWriter
 
 	public override string ToString()
 	{
-		return this.GetHeaderText() + App.aqw().GetString(this.body.ToArray());
+		return this.GetHeaderText() + App.GetEncoding().GetString(this.body.ToArray());
 	}
 
 	public string GetBodyText()
 	{
-		return App.aqw().GetString(this.body.ToArray());
+		return App.GetEncoding().GetString(this.body.ToArray());
 	}
 
 	public void ClearBody()
@@ -84,7 +84,7 @@ internal sealed class PacketWriter
 
 	public void WriteString(string value)
 	{
-		this.WriteString(value, App.aqw());
+		this.WriteString(value, App.GetEncoding());
 	}
 
 	/// <summary>
@@ -117,7 +117,7 @@ internal sealed class PacketWriter
 		this.WriteInt((int)value);
 	}
 
-	public void WriteUIntAsInt(uint value)
+	public void WriteAsciiUInt(uint value)
 	{
 		this.WriteAsciiInt((int)value);
 	}
@@ -139,16 +139,16 @@ internal sealed class PacketWriter
 	{
 		// Two header bytes, then the body, then one trailing byte of 1; a 5-byte body gives an
 		// 8-byte array.
-		byte[] array = new byte[this.Length() + 3];
-		byte[] header = PacketCodec.aic(this.opcode, 2);
-		array[0] = header[0];
-		array[1] = header[1];
+		byte[] bytes = new byte[this.Length() + 3];
+		byte[] header = PacketCodec.Encode(this.opcode, 2);
+		bytes[0] = header[0];
+		bytes[1] = header[1];
 		for (int i = 0; i < this.Length(); i++)
 		{
-			array[i + 2] = this.body[i];
+			bytes[i + 2] = this.body[i];
 		}
 		
-		array[array.Length - 1] = 1;
-		return array;
+		bytes[bytes.Length - 1] = 1;
+		return bytes;
 	}
 }

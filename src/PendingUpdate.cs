@@ -19,6 +19,6 @@ sealed class PendingUpdate
             return;
         unit.GetOwner().GetCharacter().IsDirty = true;
         unit.GetOwner().GetCharacter().LastSeenId = amount;
-        unit.GetOwner().GetHandler().fm(targetId, string.Empty);
+        unit.GetOwner().GetHandler().EnterZone(targetId, string.Empty);
     }
 }

@@ -45,7 +45,7 @@ internal sealed class RawPacket
         {
             end = this.body.Length;
         }
-        string text = App.aqw().GetString(this.body, this.position, end - this.position);
+        string text = App.GetEncoding().GetString(this.body, this.position, end - this.position);
         this.position = Math.Min(end + 1, this.body.Length);
         return text;
     }

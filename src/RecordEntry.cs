@@ -53,7 +53,7 @@ internal sealed class RecordEntry
 		{
 			return new EntityRecord();
 		}
-		return App.GetHost().GetNotifications().LoadEntity(this.ItemId);
+		return App.GetHost().GetEntityCache().LoadEntity(this.ItemId);
 	}
 
 	public void WriteTo(PacketWriter packet)

@@ -178,7 +178,7 @@ internal sealed class RecordRepository
 			foreach (uint zoneId in session.GetCharacter().ZoneIds)
 			{
 				// LoadEntity's result is used without a null check, so every zone id must resolve.
-				App.GetHost().GetNotifications().LoadEntity(zoneId).aar(packet, false);
+				App.GetHost().GetEntityCache().LoadEntity(zoneId).aar(packet, false);
 			}
 		}
 		finally
@@ -204,7 +204,7 @@ internal sealed class RecordRepository
 		{
 			foreach (DataRow dataRow in dataTable.Rows)
 			{
-				EntityRecord entity = App.GetHost().GetNotifications().LoadEntity((uint)dataRow[StringTable.Resolve(-1508947389)]);
+				EntityRecord entity = App.GetHost().GetEntityCache().LoadEntity((uint)dataRow[StringTable.Resolve(-1508947389)]);
 				// Skips missing entities, those where aar() is true, and repeats of the same zv,
 				// so each zv is sent once.
 				if (entity != null && !entity.aar() && !list2.Contains(entity.zv))
@@ -234,7 +234,7 @@ internal sealed class RecordRepository
 		// with true.
 		packet.WriteInt(12);
 		packet.WriteSeparatedString(string.Empty);
-		List<Zone> zones = App.GetHost().GetNotifications().FindByType(zoneType);
+		List<Zone> zones = App.GetHost().GetEntityCache().FindByType(zoneType);
 		packet.WriteInt(zones.Count);
 		foreach (Zone zone in zones)
 		{
@@ -303,9 +303,9 @@ internal sealed class RecordRepository
 		DataTable dataTable = null;
 		using (DbSession dbSession = App.GetDbPoolService().Acquire())
 		{
-			// The query is lowercased, passed through arb and trimmed; an empty result skips the
-			// query and sends an empty list.
-			query = App.arb(query.ToLower()).Trim();
+			// The query is lowercased, passed through RemoveControlChars and trimmed; an empty result
+			// skips the query and sends an empty list.
+			query = App.RemoveControlChars(query.ToLower()).Trim();
 			if (query.Length > 0)
 			{
 				// The first parameter gets the suffix appended, and the second gets it on both
@@ -383,7 +383,7 @@ internal sealed class RecordRepository
                     Monitor.Enter(accounts, ref lockTaken);
 					foreach (AccountHandle account in session.GetCharacter().GetReport().GetAccounts())
 					{
-						Session other = App.GetHost().GetAccounts().FindSessionByCharacterId(account.GetAccountId());
+						Session other = App.GetHost().GetSessionRegistry().FindSessionByCharacterId(account.GetAccountId());
 						// Only reported accounts that are online with a positive ActiveZoneId
 						// contribute a zone.
 						if (other != null && other.GetCharacter() != null && other.GetCharacter().ActiveZoneId > 0u)
@@ -493,7 +493,7 @@ internal sealed class RecordRepository
 			{
 				// Every returned id must resolve through LoadEntity, since the result is used without a
 				// null check.
-				App.GetHost().GetNotifications().LoadEntity((uint)dataRow[StringTable.Resolve(-1508946189)]).aar(packet, false);
+				App.GetHost().GetEntityCache().LoadEntity((uint)dataRow[StringTable.Resolve(-1508946189)]).aar(packet, false);
 			}
 		}
 		return packet;

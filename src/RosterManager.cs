@@ -262,11 +262,11 @@ internal sealed class RosterManager
 
     private Session GetOwnerSession()
     {
-        return App.GetHost().GetAccounts().FindSessionByCharacterId(ownerId);
+        return App.GetHost().GetSessionRegistry().FindSessionByCharacterId(ownerId);
     }
 
     private Zone GetZone()
     {
-        return App.GetHost().GetNotifications().FindById(GetOwnerSession().GetCharacter().ActiveZoneId);
+        return App.GetHost().GetEntityCache().FindById(GetOwnerSession().GetCharacter().ActiveZoneId);
     }
 }

@@ -28,7 +28,7 @@ internal sealed class SecurityManager
     public PacketWriter BuildUserBanPacket()
     {
         List<BanEntry> bans = new List<BanEntry>();
-        List<BanEntry> entries = App.GetHost().GetSessions().Entries;
+        List<BanEntry> entries = App.GetHost().GetBlockList().Entries;
         lock (entries)
         {
             foreach (BanEntry ban in entries)
@@ -57,6 +57,6 @@ internal sealed class SecurityManager
             this.citizenLogins++;
             number = this.citizenLogins;
         }
-        App.GetLoggingService().LogEvent("Citizen login #" + number + ": " + session.GetCharacter().ItemName + " from " + session.GetConnection().aoh());
+        App.GetLoggingService().LogEvent("Citizen login #" + number + ": " + session.GetCharacter().ItemName + " from " + session.GetConnection().GetRemoteAddress());
     }
 }

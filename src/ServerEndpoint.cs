@@ -11,11 +11,11 @@ sealed class ServerEndpoint
 
     public string Password;
 
-    public ServerEndpoint(string w, uint x, string y, string z)
+    public ServerEndpoint(string host, uint port, string userId, string password)
     {
-        this.Host = w;
-        this.Port = x;
-        this.UserId = y;
-        this.Password = z;
+        this.Host = host;
+        this.Port = port;
+        this.UserId = userId;
+        this.Password = password;
     }
 }

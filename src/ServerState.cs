@@ -23,7 +23,7 @@ internal sealed class ServerState
     /// <summary>
     /// Runs the handler registered for the packet's opcode; other opcodes are ignored.
     /// </summary>
-    public void fm(RawPacket packet)
+    public void HandlePacket(RawPacket packet)
     {
         Action<RawPacket> handler;
         if (this.handlers.TryGetValue(packet.GetOpcode(), out handler))
@@ -32,24 +32,24 @@ internal sealed class ServerState
         }
     }
 
-    public void fn()
+    public void RegisterKeepAliveHandler()
     {
         this.handlers[1u] = this.ReceiveKeepAlive;
     }
 
-    public void lx()
+    public void RegisterTicketHandler()
     {
         this.handlers[2u] = this.ReceiveTicket;
     }
 
-    public void lb()
+    public void RegisterEnterZoneHandler()
     {
         this.handlers[3u] = this.ReceiveEnterZone;
     }
 
     private void ReceiveKeepAlive(RawPacket packet)
     {
-        this.session.isInitializing = true;
+        this.session.IsResponding = true;
     }
 
     private void ReceiveTicket(RawPacket packet)
@@ -59,21 +59,21 @@ internal sealed class ServerState
 
     private void ReceiveEnterZone(RawPacket packet)
     {
-        this.fm((uint)packet.ReadInt(), packet.ReadString());
+        this.EnterZone((uint)packet.ReadInt(), packet.ReadString());
     }
 
     /// <summary>
     /// Enters the zone with this id, loading it first if it is not cached; the character leaves the
     /// zone it is in. Nothing happens when the zone cannot be loaded.
     /// </summary>
-    public void fm(uint zoneId, string text)
+    public void EnterZone(uint zoneId, string text)
     {
         ItemRecord character = this.session.GetCharacter();
         if (character == null)
         {
             return;
         }
-        EntityCache zones = App.GetHost().GetNotifications();
+        EntityCache zones = App.GetHost().GetEntityCache();
         zones.RegisterEntity(zoneId);
         Zone zone = zones.FindById(zoneId);
         if (zone == null)
@@ -88,32 +88,32 @@ internal sealed class ServerState
         character.ActivateZone(zoneId);
     }
 
-    public void jq()
+    public void SendInventory()
     {
         this.session.Send(this.session.GetCharacter().GetInventory().BuildPacket());
     }
 
-    public void kb()
+    public void SendUnitSnapshot()
     {
         this.session.Send(this.session.GetCharacter().GetClusters().BuildSnapshot());
     }
 
-    public void gf()
+    public void SendRank()
     {
         this.session.GetCharacter().ApplyDefaultBonus(false);
     }
 
-    public void lu()
+    public void SendZoneList()
     {
-        this.session.Send(App.GetHost().GetCategories().BuildMembersPacket(this.session));
+        this.session.Send(App.GetHost().GetRecordRepository().BuildMembersPacket(this.session));
     }
 
-    public void jf()
+    public void OpenReport()
     {
         this.session.GetCharacter().OpenReport();
     }
 
-    public void kc()
+    public void Release()
     {
         this.handlers.Clear();
         this.response = null;

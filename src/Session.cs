@@ -9,13 +9,13 @@ internal sealed class Session
 	public Session(uint id)
 	{
 		this.id = id;
-		this.connection = App.aqu().awd(id);
+		this.connection = App.GetClientSessionManager().Find(id);
 		this.handler = new ServerState(this);
 	}
 
 	public void Disconnect()
 	{
-		App.GetHost().GetAccounts().DisconnectSession(this.id);
+		App.GetHost().GetSessionRegistry().DisconnectSession(this.id);
 	}
 
 	public ClientSession GetConnection()
@@ -52,7 +52,7 @@ internal sealed class Session
 						this.Disconnect();
 						return;
 					}
-					int length = PacketCodec.aic(new byte[]
+					int length = PacketCodec.DecodeInt(new byte[]
 					{
 						data[i++],
 						data[i++],
@@ -66,18 +66,18 @@ internal sealed class Session
 						this.Disconnect();
 						return;
 					}
-					uint opcode = PacketCodec.avh(new byte[]
+					uint opcode = PacketCodec.DecodeUInt(new byte[]
 					{
 						data[i++],
 						data[i++]
 					});
-					byte[] array = new byte[length - 2];
-					for (int j = 0; j < array.Length; j++)
+					byte[] body = new byte[length - 2];
+					for (int j = 0; j < body.Length; j++)
 					{
-						array[j] = data[i++];
+						body[j] = data[i++];
 					}
-					RawPacket packet = new RawPacket(opcode, array);
-					this.handler.fm(packet);
+					RawPacket packet = new RawPacket(opcode, body);
+					this.handler.HandlePacket(packet);
 				}
 				catch (EntryPointNotFoundException ex)
 				{
@@ -89,17 +89,17 @@ internal sealed class Session
 			}
 			return;
 		}
-		this.connection.ff(Labels.GetLabel());
+		this.connection.SendText(Labels.GetLabel());
 	}
 
 	public void Login(string ticket)
 	{
 		try
 		{
-			ItemRecord loaded = CharacterLoader.vy(ticket);
+			ItemRecord loaded = CharacterLoader.LoadByTicket(ticket);
 			// Any other session logged in under the same name is dropped before this one takes the
 			// character.
-			App.GetHost().GetAccounts().DisconnectByName(loaded.ItemName);
+			App.GetHost().GetSessionRegistry().DisconnectByName(loaded.ItemName);
 			this.character = loaded;
 			// From here on the character is set, so a failure later in login still leaves it
 			// attached until Disconnect releases it.
@@ -113,7 +113,7 @@ internal sealed class Session
 		}
 		try
 		{
-			App.GetHost().GetSessions().ThrowIfBlocked(this);
+			App.GetHost().GetBlockList().ThrowIfBlocked(this);
 		}
 		catch (AppException ex2)
 		{
@@ -123,13 +123,13 @@ internal sealed class Session
 		}
 		using (DbSession db = App.GetDbPoolService().Acquire())
 		{
-			db.ExecuteQuery(StringTable.Resolve(-1508937920) + this.GetConnection().aoh() + StringTable.Resolve(-1508945216) + this.GetCharacter().ItemId + " LIMIT 1");
+			db.ExecuteQuery(StringTable.Resolve(-1508937920) + this.GetConnection().GetRemoteAddress() + StringTable.Resolve(-1508945216) + this.GetCharacter().ItemId + " LIMIT 1");
 			db.ExecuteQuery(StringTable.Resolve(-1508939523) + App.GetTimestamp() + StringTable.Resolve(-1508934796) + this.GetCharacter().ItemId + " LIMIT 1");
 		}
-		List<string> list = App.GetHost().GetReports().GetNamesFor(this.GetCharacter());
+		List<string> names = App.GetHost().GetItemCatalog().GetNamesFor(this.GetCharacter());
 		this.GetHandler().GetResponse().Reset(2u);
-		this.GetHandler().GetResponse().WriteInt(list.Count);
-		foreach (string entry in list)
+		this.GetHandler().GetResponse().WriteInt(names.Count);
+		foreach (string entry in names)
 		{
 			this.GetHandler().GetResponse().WriteSeparatedString(entry);
 		}
@@ -149,9 +149,9 @@ internal sealed class Session
 		this.handler.GetResponse().Reset(517u);
 		this.handler.GetResponse().WriteBool(true);
 		this.handler.SendResponse();
-		if (App.GetHost().GetScheduler().mo(this))
+		if (App.GetHost().GetKeepAliveWorker().IsBonusDue(this))
 		{
-			App.GetHost().GetScheduler().aoo(this);
+			App.GetHost().GetKeepAliveWorker().GrantBonus(this);
 		}
 		this.handler.GetResponse().Reset(455u);
 		this.handler.GetResponse().WriteUInt(this.GetCharacter().ParentId);
@@ -164,7 +164,7 @@ internal sealed class Session
 			this.handler.GetResponse().WriteUInt(zoneId);
 		}
 		this.handler.SendResponse();
-		App.GetHost().GetJobs().ave(this, 11u, 1);
+		App.GetHost().GetJobs().AddProgress(this, 11u, 1);
 		if (this.GetCharacter().HasRight("hall_of_fame") && !this.GetCharacter().GetInventory().Contains("hof_badge"))
 		{
 			this.GetCharacter().GetInventory().Add("hof_badge", true);
@@ -177,11 +177,11 @@ internal sealed class Session
 		{
 			this.GetCharacter().GetInventory().Add("UBR", true);
 		}
-		this.handler.jq();
-		this.handler.kb();
-		this.handler.gf();
-		this.handler.lu();
-		this.handler.jf();
+		this.handler.SendInventory();
+		this.handler.SendUnitSnapshot();
+		this.handler.SendRank();
+		this.handler.SendZoneList();
+		this.handler.OpenReport();
 	}
 
 	public void SendError(string message)
@@ -189,14 +189,14 @@ internal sealed class Session
 		PacketWriter packet = new PacketWriter(35u);
 		packet.WriteStringAndByte("message", 13);
 		packet.WriteSeparatedString(message);
-		this.GetConnection().ff(packet);
+		this.GetConnection().SendPacket(packet);
 	}
 
 	public void Send(PacketWriter packet)
 	{
 		if (packet != null)
 		{
-			this.GetConnection().ff(packet);
+			this.GetConnection().SendPacket(packet);
 		}
 	}
 
@@ -217,7 +217,7 @@ internal sealed class Session
 			packet.Reset(161u);
 		}
 		packet.WriteSeparatedString(message);
-		this.GetConnection().ff(packet);
+		this.GetConnection().SendPacket(packet);
 	}
 
 	public void SendTwoStrings(string first, string second)
@@ -225,7 +225,7 @@ internal sealed class Session
 		PacketWriter packet = new PacketWriter(161u);
 		packet.WriteSeparatedString(first);
 		packet.WriteSeparatedString(second);
-		this.GetConnection().ff(packet);
+		this.GetConnection().SendPacket(packet);
 	}
 
 	public void Initialize()
@@ -234,12 +234,12 @@ internal sealed class Session
 		{
 			// Starts the session as live for the connection checker, which clears this flag on
 			// each pass.
-			this.isInitializing = true;
-			this.handler.fn();
-			this.handler.lx();
-			this.handler.lb();
+			this.IsResponding = true;
+			this.handler.RegisterKeepAliveHandler();
+			this.handler.RegisterTicketHandler();
+			this.handler.RegisterEnterZoneHandler();
 			// The receive handler is hooked up last, after the handler setup above.
-			this.connection.ff(new ClientSession.ReceiveHandler(this.ReceiveRaw));
+			this.connection.StartReceiving(new ClientSession.ReceiveHandler(this.ReceiveRaw));
 		}
 	}
 
@@ -257,7 +257,7 @@ internal sealed class Session
 		}
 		if (this.GetHandler() != null)
 		{
-			this.handler.kc();
+			this.handler.Release();
 			this.handler = null;
 		}
 	}
@@ -280,5 +280,5 @@ internal sealed class Session
 
 	private ServerState handler;
 
-	public bool isInitializing;
+	public bool IsResponding;
 }

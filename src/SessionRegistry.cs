@@ -18,20 +18,20 @@ internal sealed class SessionRegistry
 		// Ids are gathered under the lock and disconnected afterwards, because Disconnect removes
 		// entries from this dictionary, which would break the foreach. The match is
 		// case-insensitive, so "Bob" also drops "bob".
-		List<uint> list = new List<uint>();
+		List<uint> ids = new List<uint>();
 		lock (this.sessions)
 		{
 			foreach (Session session in this.sessions.Values)
 			{
 				if (session.GetCharacter() != null && session.GetCharacter().ItemName.ToLower() == name.ToLower())
 				{
-					list.Add(session.GetId());
+					ids.Add(session.GetId());
 				}
 			}
 		}
-		for (int i = 0; i < list.Count; i++)
+		for (int i = 0; i < ids.Count; i++)
 		{
-			Session session = this.FindSession(list[i]);
+			Session session = this.FindSession(ids[i]);
 			if (session != null)
 			{
 				session.Disconnect();
@@ -39,9 +39,9 @@ internal sealed class SessionRegistry
 		}
 	}
 
-	public string GetNameById(uint id)
+	public string GetNameById(uint characterId)
 	{
-		Session session = this.FindSessionByCharacterId(id);
+		Session session = this.FindSessionByCharacterId(characterId);
 		string result;
 		if (session != null)
 		{
@@ -52,7 +52,7 @@ internal sealed class SessionRegistry
 			System.Data.DataRow dataRow = null;
 			using (DbSession db = App.GetDbPoolService().Acquire())
 			{
-				dataRow = db.ReadDataRow("SELECT username FROM users WHERE rank_id>0 AND id=" + id + " LIMIT 1");
+				dataRow = db.ReadDataRow("SELECT username FROM users WHERE rank_id>0 AND id=" + characterId + " LIMIT 1");
 			}
 			if (dataRow == null)
 			{
@@ -114,33 +114,33 @@ internal sealed class SessionRegistry
 		}
 	}
 
-	public void EnterAllSessions()
+	public void DisconnectBlocked()
 	{
 		// Failures are collected and handled after the lock is released, because Disconnect
 		// removes sessions from the dictionary being walked.
-		Dictionary<Session, AppException> dictionary = new Dictionary<Session, AppException>();
+		Dictionary<Session, AppException> failures = new Dictionary<Session, AppException>();
 		lock (this.sessions)
 		{
 			foreach (Session session in this.sessions.Values)
 			{
 				try
 				{
-					App.GetHost().GetSessions().ThrowIfBlocked(session);
+					App.GetHost().GetBlockList().ThrowIfBlocked(session);
 				}
 				catch (AppException ex)
 				{
-					dictionary.Add(session, ex);
+					failures.Add(session, ex);
 				}
 			}
 		}
-		foreach (KeyValuePair<Session, AppException> keyValuePair in dictionary)
+		foreach (KeyValuePair<Session, AppException> failure in failures)
 		{
-			keyValuePair.Key.SendError(keyValuePair.Value.Message);
-			keyValuePair.Key.Disconnect();
+			failure.Key.SendError(failure.Value.Message);
+			failure.Key.Disconnect();
 		}
 	}
 
-	public void PruneSessions()
+	public void GrantDueBonuses()
 	{
 		try
 		{
@@ -150,9 +150,9 @@ internal sealed class SessionRegistry
 				{
 					// Sessions without a loaded character are skipped. Any exception ends the
 					// whole pass and is only logged.
-					if (session.GetCharacter() != null && App.GetHost().GetScheduler().mo(session))
+					if (session.GetCharacter() != null && App.GetHost().GetKeepAliveWorker().IsBonusDue(session))
 					{
-						App.GetHost().GetScheduler().aoo(session);
+						App.GetHost().GetKeepAliveWorker().GrantBonus(session);
 					}
 				}
 			}
@@ -223,7 +223,7 @@ internal sealed class SessionRegistry
 		{
 			// Order: the connection is dropped first, then the session's state is released, and
 			// only then is the entry removed.
-			App.aqu().awe(id);
+			App.GetClientSessionManager().Close(id);
 			session.Release();
 			this.RemoveSession(id);
 		}
@@ -270,8 +270,8 @@ internal sealed class SessionRegistry
 			PacketWriter packet = new PacketWriter(50u);
 			try
 			{
-				List<uint> list = new List<uint>();
-				List<Session> list2 = new List<Session>();
+				List<uint> staleIds = new List<uint>();
+				List<Session> liveSessions = new List<Session>();
 				lock (this.sessions)
 				{
 					foreach (Session session in this.sessions.Values)
@@ -280,26 +280,26 @@ internal sealed class SessionRegistry
 						// again on the next pass. A session whose flag was already cleared on the
 						// last pass is disconnected. The flag must therefore be set again between
 						// passes for the session to survive.
-						if (session.isInitializing)
+						if (session.IsResponding)
 						{
-							session.isInitializing = false;
-							list2.Add(session);
+							session.IsResponding = false;
+							liveSessions.Add(session);
 						}
 						else
 						{
-							list.Add(session.GetId());
+							staleIds.Add(session.GetId());
 						}
 					}
 				}
-				foreach (uint id in list)
+				foreach (uint id in staleIds)
 				{
-					App.GetHost().GetAccounts().DisconnectSession(id);
+					App.GetHost().GetSessionRegistry().DisconnectSession(id);
 				}
-				foreach (Session session2 in list2)
+				foreach (Session liveSession in liveSessions)
 				{
 					try
 					{
-						session2.GetConnection().ff(packet);
+						liveSession.GetConnection().SendPacket(packet);
 					}
 					catch (Exception)
 					{
@@ -320,13 +320,13 @@ internal sealed class SessionRegistry
 	/// Looks sessions up by the character's ItemId, not by the session key; returns the first
 	/// match, or null.
 	/// </summary>
-	public Session FindSessionByCharacterId(uint id)
+	public Session FindSessionByCharacterId(uint characterId)
 	{
 		lock (this.sessions)
 		{
 			foreach (Session session in this.sessions.Values)
 			{
-				if (session.GetCharacter() != null && session.GetCharacter().ItemId == id)
+				if (session.GetCharacter() != null && session.GetCharacter().ItemId == characterId)
 				{
 					return session;
 				}
@@ -377,7 +377,7 @@ internal sealed class SessionRegistry
 		}
 	}
 
-	public void TickSessions()
+	public void ExpireRosterEntries()
 	{
 		lock (this.sessions)
 		{

@@ -30,7 +30,7 @@ internal sealed class TradeParticipant
 
 	public UnitState GetUnit()
 	{
-		Zone zone = App.GetHost().GetNotifications().FindById(this.zoneId);
+		Zone zone = App.GetHost().GetEntityCache().FindById(this.zoneId);
 		if (zone == null)
 		{
 			return null;
@@ -40,6 +40,6 @@ internal sealed class TradeParticipant
 
 	public Session GetPlayer()
 	{
-		return App.GetHost().GetAccounts().FindSessionByCharacterId(this.Id);
+		return App.GetHost().GetSessionRegistry().FindSessionByCharacterId(this.Id);
 	}
 }

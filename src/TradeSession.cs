@@ -287,6 +287,6 @@ internal sealed class TradeSession
 
 	private Zone GetZone()
 	{
-		return App.GetHost().GetNotifications().FindById(zoneId);
+		return App.GetHost().GetEntityCache().FindById(zoneId);
 	}
 }

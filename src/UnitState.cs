@@ -460,11 +460,11 @@ internal sealed class UnitState
         {
             return null;
         }
-        return App.GetHost().GetAccounts().FindSessionByCharacterId(UnitId);
+        return App.GetHost().GetSessionRegistry().FindSessionByCharacterId(UnitId);
     }
 
     private Zone GetZone()
     {
-        return App.GetHost().GetNotifications().FindById(ZoneId);
+        return App.GetHost().GetEntityCache().FindById(ZoneId);
     }
 }

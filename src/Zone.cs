@@ -264,7 +264,7 @@ internal sealed class Zone
     public void AddSession(Session session)
     {
         UnitState unit = new UnitState(session.GetCharacter().ItemId, zv, ++lastSlot);
-        SettingDefinition type = App.GetHost().GetNotifications().GetSettings(aag);
+        SettingDefinition type = App.GetHost().GetEntityCache().GetSettings(aag);
         if (type != null)
         {
             unit.SetPosition(type.EntryX, type.EntryY, type.EntryZ);

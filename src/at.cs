@@ -22,7 +22,7 @@ internal abstract class at
 
     public Zone ut()
     {
-        return App.GetHost().GetNotifications().FindById(Unit.ZoneId);
+        return App.GetHost().GetEntityCache().FindById(Unit.ZoneId);
     }
 
     public UnitState aqp()

@@ -30,9 +30,9 @@ public class PacketTests
     [Fact]
     public void PacketCodecEncodesAndDecodesHeaders()
     {
-        Assert.Equal(new byte[] { 72, 71 }, PacketCodec.aic(519u, 2));
-        Assert.Equal(new byte[] { 65, 64, 69 }, PacketCodec.aic(4101u, 3));
-        Assert.Equal(4101, PacketCodec.aic(new byte[] { 65, 64, 69 }));
-        Assert.Equal(519u, PacketCodec.avh(new byte[] { 72, 71 }));
+        Assert.Equal(new byte[] { 72, 71 }, PacketCodec.Encode(519u, 2));
+        Assert.Equal(new byte[] { 65, 64, 69 }, PacketCodec.Encode(4101u, 3));
+        Assert.Equal(4101, PacketCodec.DecodeInt(new byte[] { 65, 64, 69 }));
+        Assert.Equal(519u, PacketCodec.DecodeUInt(new byte[] { 72, 71 }));
     }
 }

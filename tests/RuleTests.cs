@@ -7,7 +7,7 @@ public class RuleTests
     [Fact]
     public void StartReadsTheSettingsBesideTheProgramThenStopsAtStringTable()
     {
-        Assert.Throws<ArgumentNullException>(() => App.vf());
+        Assert.Throws<ArgumentNullException>(() => App.Start());
         Assert.Equal("5000", App.GetSettingsManager().Values["connection.check.interval"]);
         Assert.NotNull(App.GetLoggingService());
         Assert.Null(App.GetDbPoolService());
@@ -20,7 +20,7 @@ public class RuleTests
         SampleRandom random = new DefaultRandom();
         for (int i = 0; i < 2000; i++)
         {
-            int value = App.vf(0, 2);
+            int value = App.RandomInt(0, 2);
             Assert.InRange(value, 0, 2);
             seen.Add(value);
             Assert.InRange(random.Next(0, 2), 0, 1);

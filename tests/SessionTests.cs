@@ -7,25 +7,25 @@ public class SessionTests
     public void ReceiveRawCutsEachFrameAndRunsItsHandler()
     {
         Session session = new Session(40u);
-        session.GetHandler().fn();
+        session.GetHandler().RegisterKeepAliveHandler();
         // An unregistered opcode 99 with a 3-byte body, then the keep-alive reply (opcode 1).
         byte[] data = { 64, 64, 69, 65, 99, (byte)'a', (byte)'b', (byte)'c', 64, 64, 66, 64, 65 };
 
         session.ReceiveRaw(ref data);
 
-        Assert.True(session.isInitializing);
+        Assert.True(session.IsResponding);
     }
 
     [Fact]
     public void ServerStateIgnoresOpcodesWithoutHandler()
     {
         Session session = new Session(41u);
-        session.GetHandler().fn();
+        session.GetHandler().RegisterKeepAliveHandler();
         byte[] data = { 64, 64, 66, 64, 66 };
 
         session.ReceiveRaw(ref data);
 
-        Assert.False(session.isInitializing);
+        Assert.False(session.IsResponding);
     }
 
     [Fact]

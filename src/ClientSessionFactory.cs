@@ -4,11 +4,11 @@ using System.Threading;
 /// <summary>
 /// Makes a ClientSession for each accepted socket, numbering them from 1.
 /// </summary>
-internal sealed class cc
+internal sealed class ClientSessionFactory
 {
     private int lastId;
 
-    public ClientSession aba(Socket socket)
+    public ClientSession Create(Socket socket)
     {
         return new ClientSession((uint)Interlocked.Increment(ref this.lastId), socket);
     }

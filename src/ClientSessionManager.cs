@@ -4,20 +4,20 @@ using System.Collections.Generic;
 /// Keeps the open client connections by id; each new connection gets its Session in the host's
 /// session registry.
 /// </summary>
-internal sealed class ee
+internal sealed class ClientSessionManager
 {
     private readonly Dictionary<uint, ClientSession> connections = new Dictionary<uint, ClientSession>();
 
-    public void akc(ClientSession connection)
+    public void Add(ClientSession connection)
     {
         lock (this.connections)
         {
             this.connections.Add(connection.GetId(), connection);
         }
-        App.GetHost().GetAccounts().AddSession(connection.GetId());
+        App.GetHost().GetSessionRegistry().AddSession(connection.GetId());
     }
 
-    public ClientSession awd(uint id)
+    public ClientSession Find(uint id)
     {
         ClientSession connection;
         lock (this.connections)
@@ -27,7 +27,7 @@ internal sealed class ee
         return connection;
     }
 
-    public void awe(uint id)
+    public void Close(uint id)
     {
         ClientSession connection;
         lock (this.connections)
@@ -50,7 +50,7 @@ internal sealed class ee
         }
         foreach (uint id in ids)
         {
-            this.awe(id);
+            this.Close(id);
         }
     }
 }
