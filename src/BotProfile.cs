@@ -1,8 +1,8 @@
 using System.Collections.Generic;
 
 /// <summary>
-/// What a bot is: its look and name, whether it acts, how it walks (mode to, and for the box mode
-/// the area tw..tx by ty..tz), its answers to keywords and its random lines (ua).
+/// What a bot is: its look and name, whether it acts, how it walks (WalkMode, and for the box mode
+/// the area MinX..MaxX by MinY..MaxY), its answers to keywords and its random lines (RandomLines).
 /// </summary>
 internal sealed class BotProfile
 {
@@ -10,29 +10,29 @@ internal sealed class BotProfile
     public string Figure;
     public string Gender;
     public string Motto;
-    public string to;
-    public int tw;
-    public int tx;
-    public int ty;
-    public int tz;
-    public List<ar> Responses;
-    public List<an> ua;
+    public string WalkMode;
+    public int MinX;
+    public int MaxX;
+    public int MinY;
+    public int MaxY;
+    public List<BotResponse> Responses;
+    public List<BotLine> RandomLines;
     private bool active;
 
-    public BotProfile(string name, string figure, string gender, string motto, bool active, string to, int tw, int tx, int ty, int tz, List<ar> responses, List<an> ua)
+    public BotProfile(string name, string figure, string gender, string motto, bool active, string walkMode, int minX, int maxX, int minY, int maxY, List<BotResponse> responses, List<BotLine> randomLines)
     {
         Name = name;
         Figure = figure;
         Gender = gender;
         Motto = motto;
         this.active = active;
-        this.to = to;
-        this.tw = tw;
-        this.tx = tx;
-        this.ty = ty;
-        this.tz = tz;
+        this.WalkMode = walkMode;
+        this.MinX = minX;
+        this.MaxX = maxX;
+        this.MinY = minY;
+        this.MaxY = maxY;
         Responses = responses;
-        this.ua = ua;
+        this.RandomLines = randomLines;
     }
 
     public bool IsActive()
@@ -43,10 +43,10 @@ internal sealed class BotProfile
     /// <summary>
     /// The first answer listing the keyword, compared without case; null when none does.
     /// </summary>
-    public ar uc(string keyword)
+    public BotResponse FindResponse(string keyword)
     {
         string key = keyword.ToLower();
-        foreach (ar response in Responses)
+        foreach (BotResponse response in Responses)
         {
             foreach (string word in response.Keywords)
             {
@@ -59,8 +59,8 @@ internal sealed class BotProfile
         return null;
     }
 
-    public an aqo()
+    public BotLine GetRandomLine()
     {
-        return ua[App.RandomInt(0, ua.Count - 1)];
+        return RandomLines[App.RandomInt(0, RandomLines.Count - 1)];
     }
 }

@@ -17,7 +17,7 @@ internal sealed class BuffRegistry
 
     public System.Collections.Generic.List<string> GetBuffNames()
     {
-        System.Collections.Generic.List<string> fStrings = new System.Collections.Generic.List<string>();
+        System.Collections.Generic.List<string> fNames = new System.Collections.Generic.List<string>();
 
         System.Collections.Generic.Dictionary<string, TimedBuff>.ValueCollection fCol = buffs.Values;
         bool fLock = false;
@@ -26,9 +26,9 @@ internal sealed class BuffRegistry
             // The lock is taken on the dictionary's value collection. Other locks on it must use
             // the same object to exclude this loop.
             System.Threading.Monitor.Enter(fCol = buffs.Values, ref fLock);
-            foreach (TimedBuff tel in buffs.Values)
+            foreach (TimedBuff fBuff in buffs.Values)
             {
-                fStrings.Add(tel.GetName());
+                fNames.Add(fBuff.GetName());
             }
         }
         finally
@@ -36,7 +36,7 @@ internal sealed class BuffRegistry
             if (fLock)
                 System.Threading.Monitor.Exit(fCol);
         }
-        return fStrings;
+        return fNames;
     }
 
     public void LoadFromDatabase()
@@ -81,34 +81,34 @@ internal sealed class BuffRegistry
     }
 
     /// <summary>
-    /// Extends an existing buff by pDays, or creates one expiring pDays after the current App.GetTimestamp()
-    /// value. Memory and database are updated together.
+    /// Extends an existing buff by pSeconds, or creates one expiring pSeconds after the current
+    /// App.GetTimestamp() value. Memory and database are updated together.
     /// </summary>
-    public void ApplyBuff(string pCode, int pDays)
+    public void ApplyBuff(string pCode, int pSeconds)
     {
         pCode = pCode.ToLower();
         if (buffs.ContainsKey(pCode))
         {
-            TimedBuff fTeleport = buffs[pCode];
-            fTeleport.Extend(pDays);
+            TimedBuff fBuff = buffs[pCode];
+            fBuff.Extend(pSeconds);
 
             using (DbSession fDb = App.GetDbPoolService().Acquire())
             {
-                fDb.ExecuteQuery(StringTable.Resolve(-1508934867) + fTeleport.GetExpiry() + StringTable.Resolve(-1508934796) + ownerId + StringTable.Resolve(-1508934818) + EscapeSql(pCode) + StringTable.Resolve(-1508944519));
+                fDb.ExecuteQuery(StringTable.Resolve(-1508934867) + fBuff.GetExpiry() + StringTable.Resolve(-1508934796) + ownerId + StringTable.Resolve(-1508934818) + EscapeSql(pCode) + StringTable.Resolve(-1508944519));
             }
         }
         else
         {
-            int fGameMapId = (int)App.GetTimestamp();
-            int fExpireDate = (int)App.GetTimestamp() + pDays;
-            TimedBuff fTeleport = new TimedBuff(pCode, fGameMapId, fExpireDate);
+            int fActivatedAt = (int)App.GetTimestamp();
+            int fExpireDate = (int)App.GetTimestamp() + pSeconds;
+            TimedBuff fBuff = new TimedBuff(pCode, fActivatedAt, fExpireDate);
 
             using (DbSession fDb = App.GetDbPoolService().Acquire())
             {
-                fDb.ExecuteQuery(StringTable.Resolve(-1508940610) + ownerId + StringTable.Resolve(-1508945590) + EscapeSql(pCode) + StringTable.Resolve(-1508945590) + fGameMapId + StringTable.Resolve(-1508945590) + fExpireDate + StringTable.Resolve(-1508945239));
+                fDb.ExecuteQuery(StringTable.Resolve(-1508940610) + ownerId + StringTable.Resolve(-1508945590) + EscapeSql(pCode) + StringTable.Resolve(-1508945590) + fActivatedAt + StringTable.Resolve(-1508945590) + fExpireDate + StringTable.Resolve(-1508945239));
             }
             // The key is lowercased so later lookups with lowercase codes match.
-            lock (buffs.Values) buffs.Add(fTeleport.GetName().ToLower(), fTeleport);
+            lock (buffs.Values) buffs.Add(fBuff.GetName().ToLower(), fBuff);
         }
     }
 

@@ -51,14 +51,14 @@ internal sealed class Companion
 		}
 	}
 
-	public void SetSkill(int num, string text, int num2, bool extra)
+	public void SetSkill(int slot, string name, int level, bool visible)
 	{
-		if (!IsValidSkillName(text) || !IsValidLevel(num2))
+		if (!IsValidSkillName(name) || !IsValidLevel(level))
 		{
 			return;
 		}
 		string column;
-		switch (num)
+		switch (slot)
 		{
 		case 1:
 			column = StringTable.Resolve(-1508954959);
@@ -75,41 +75,41 @@ internal sealed class Companion
 		}
 		using (DbSession db = App.GetDbPoolService().Acquire())
 		{
-			db.ExecuteQuery(StringTable.Resolve(-1508954965) + column + StringTable.Resolve(-1508942251) + text + StringTable.Resolve(-1508945256) + num2.ToString() + StringTable.Resolve(-1508945256) + App.FormatBool(extra).ToString() + StringTable.Resolve(-1508954887) + Id.ToString() + StringTable.Resolve(-1508944519));
+			db.ExecuteQuery(StringTable.Resolve(-1508954965) + column + StringTable.Resolve(-1508942251) + name + StringTable.Resolve(-1508945256) + level.ToString() + StringTable.Resolve(-1508945256) + App.FormatBool(visible).ToString() + StringTable.Resolve(-1508954887) + Id.ToString() + StringTable.Resolve(-1508944519));
 		}
-		this.GetSkill(num).Name = text;
-		this.GetSkill(num).Level = num2;
-		this.GetSkill(num).Visible = extra;
+		this.GetSkill(slot).Name = name;
+		this.GetSkill(slot).Level = level;
+		this.GetSkill(slot).Visible = visible;
 	}
 
-	public SkillSlot ParseSkill(string text)
+	public SkillSlot ParseSkill(string data)
 	{
 		char[] separator = new char[1]
 		{
 			','
 		};
-		string[] array = text.Split(separator);
-		if (!this.IsValidSkillName(array[0]))
+		string[] parts = data.Split(separator);
+		if (!this.IsValidSkillName(parts[0]))
 		{
-			array[0] = StringTable.Resolve(-1508954909);
+			parts[0] = StringTable.Resolve(-1508954909);
 		}
-		return new SkillSlot(array[0], int.Parse(array[1]), App.ParseBool(array[2]));
+		return new SkillSlot(parts[0], int.Parse(parts[1]), App.ParseBool(parts[2]));
 	}
 
-	public SkillSlot GetSkill(int num)
+	public SkillSlot GetSkill(int slot)
 	{
-		num--;
-		if (Skills[num] != null)
+		slot--;
+		if (Skills[slot] != null)
 		{
-			return Skills[num];
+			return Skills[slot];
 		}
 		return new SkillSlot(StringTable.Resolve(-1508954909), 255, false);
 	}
 
-	public bool IsValidSkillName(string text)
+	public bool IsValidSkillName(string name)
 	{
-		string text2;
-		if ((text2 = text) != null)
+		string key;
+		if ((key = name) != null)
 		{
 			if (LookupTables.ModeIndexMap == null)
 			{
@@ -123,10 +123,10 @@ internal sealed class Companion
 				dictionary.Add(StringTable.Resolve(-1508955121), 6);
 				LookupTables.ModeIndexMap = dictionary;
 			}
-			int value;
-			if (LookupTables.ModeIndexMap.TryGetValue(text2, out value))
+			int index;
+			if (LookupTables.ModeIndexMap.TryGetValue(key, out index))
 			{
-				switch (value)
+				switch (index)
 				{
 				case 0:
 				case 1:
@@ -142,9 +142,9 @@ internal sealed class Companion
 		return false;
 	}
 
-	public bool IsValidLevel(int num)
+	public bool IsValidLevel(int level)
 	{
-		if (num < 0 || num > 255)
+		if (level < 0 || level > 255)
 		{
 			return false;
 		}

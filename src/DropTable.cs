@@ -13,16 +13,16 @@ internal sealed class DropTable
     /// pGameMode is a comma-separated list of template IDs; uint.Parse throws on empty or
     /// non-numeric parts.
     /// </summary>
-    public DropTable(uint pId, string pPlayMode, string pGameMode, int pPartySize, int pMapSelMode, int pArenaTypeId)
+    public DropTable(uint pId, string pName, string pTemplateIds, int pRank, int pSlots, int pPrice)
     {
         Id = pId;
-        Name = pPlayMode;
+        Name = pName;
         TemplateIds = new System.Collections.Generic.List<uint>();
-        foreach (var info in pGameMode.Split(','))
-            TemplateIds.Add(uint.Parse(info));
-        Rank = pPartySize;
-        Slots = pMapSelMode;
-        Price = pArenaTypeId;
+        foreach (var fTemplateId in pTemplateIds.Split(','))
+            TemplateIds.Add(uint.Parse(fTemplateId));
+        Rank = pRank;
+        Slots = pSlots;
+        Price = pPrice;
     }
 
     public bool HasMultipleTemplates()
@@ -44,21 +44,21 @@ internal sealed class DropTable
         return App.GetHost().GetServers().Find(TemplateIds[0]);
     }
 
-    public void WritePacket(PacketWriter pList)
+    public void WritePacket(PacketWriter pPacket)
     {
         // Only single-template tables can be written; multiple templates throw.
         if (HasMultipleTemplates())
             throw new System.NotImplementedException(StringTable.Resolve(-1508953397) + Id + StringTable.Resolve(-1508953573));
 
-        pList.WriteUInt(Id);
-        pList.WriteSeparatedString(Name);
-        pList.WriteInt(Rank);
-        pList.WriteInt(Slots);
-        pList.WriteInt(1);
-        pList.WriteSeparatedString(GetSingleTemplate().Notes);
-        pList.WriteInt(GetSingleTemplate().Level);
-        pList.WriteSeparatedString(string.Empty);
-        pList.WriteInt(Price);
-        pList.WriteInt(-1);
+        pPacket.WriteUInt(Id);
+        pPacket.WriteSeparatedString(Name);
+        pPacket.WriteInt(Rank);
+        pPacket.WriteInt(Slots);
+        pPacket.WriteInt(1);
+        pPacket.WriteSeparatedString(GetSingleTemplate().Notes);
+        pPacket.WriteInt(GetSingleTemplate().Level);
+        pPacket.WriteSeparatedString(string.Empty);
+        pPacket.WriteInt(Price);
+        pPacket.WriteInt(-1);
     }
 }

@@ -276,7 +276,7 @@ sealed class EntityCache
             account.SendNotice(StringTable.Resolve(-1508952525));
             return null;
         }
-        else if (settings[objectType].tg && !account.GetCharacter().HasRight(StringTable.Resolve(-1508952471)))
+        else if (settings[objectType].Restricted && !account.GetCharacter().HasRight(StringTable.Resolve(-1508952471)))
         {
             account.SendNotice(StringTable.Resolve(-1508952507));
             return null;

@@ -42,11 +42,11 @@ internal sealed class ItemPool
         if (!Items.Exists(fItem => fItem != null && !fItem.IsLimitReached()))
             return null;
 
-        int fVal;
+        int fIndex;
         do
-            fVal = App.RandomInt(0, Items.Count - 1);
-        while (Items[fVal] == null || Items[fVal].IsLimitReached());
+            fIndex = App.RandomInt(0, Items.Count - 1);
+        while (Items[fIndex] == null || Items[fIndex].IsLimitReached());
 
-        return Items[fVal];
+        return Items[fIndex];
     }
 }

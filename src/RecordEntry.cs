@@ -13,7 +13,7 @@ internal sealed class RecordEntry
 
 	public string Text;
 
-	public dh Kind;
+	public TextSlot Kind;
 
 	public uint ItemId;
 
@@ -21,7 +21,7 @@ internal sealed class RecordEntry
 
 	public int GroupId;
 
-	public RecordEntry(int id, int index, string name, string text, dh kind, uint itemId, int count, int groupId)
+	public RecordEntry(int id, int index, string name, string text, TextSlot kind, uint itemId, int count, int groupId)
 	{
 		this.id = id;
 		this.Index = index;
@@ -71,15 +71,15 @@ internal sealed class RecordEntry
 		packet.WriteSeparatedString(this.GetItem().zx);
 		packet.WriteInt(this.Index);
 		packet.WriteSeparatedString(this.Name);
-		// Text goes in this slot only for auw, and in the later slot only for auv, so it is sent
+		// Text goes in this slot only for First, and in the later slot only for Second, so it is sent
 		// once at most.
-		packet.WriteSeparatedString((this.Kind == dh.auw) ? this.Text : string.Empty);
+		packet.WriteSeparatedString((this.Kind == TextSlot.First) ? this.Text : string.Empty);
 		if (!this.HasCount())
 		{
 			packet.WriteUInt(0u);
 			packet.WriteInt(this.GetItem().aad);
 			packet.WriteInt(3);
-			packet.WriteSeparatedString((this.Kind == dh.auv) ? this.Text : string.Empty);
+			packet.WriteSeparatedString((this.Kind == TextSlot.Second) ? this.Text : string.Empty);
 			packet.WriteUInt(1337u);
 			packet.WriteInt(0);
 			packet.WriteSeparatedString(this.GetItem().aag);

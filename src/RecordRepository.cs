@@ -12,7 +12,7 @@ internal sealed class RecordRepository
 {
 	private Dictionary<int, string> names;
 
-	private List<aq> entries;
+	private List<CategoryEntry> entries;
 
 	private Dictionary<int, RecordEntry> records;
 
@@ -30,7 +30,7 @@ internal sealed class RecordRepository
 		// All three collections are replaced rather than cleared, so readers holding the old ones
 		// keep their snapshot.
 		this.names = new Dictionary<int, string>();
-		this.entries = new List<aq>();
+		this.entries = new List<CategoryEntry>();
 		this.records = new Dictionary<int, RecordEntry>();
 		DataTable nameTable = null;
 		DataTable entryTable = null;
@@ -52,7 +52,7 @@ internal sealed class RecordRepository
 		{
 			foreach (DataRow entryRow in entryTable.Rows)
 			{
-				this.entries.Add(new aq((int)entryRow[StringTable.Resolve(-1508946189)], (string)entryRow[StringTable.Resolve(-1508944994)], (int)entryRow[StringTable.Resolve(-1508939321)]));
+				this.entries.Add(new CategoryEntry((int)entryRow[StringTable.Resolve(-1508946189)], (string)entryRow[StringTable.Resolve(-1508944994)], (int)entryRow[StringTable.Resolve(-1508939321)]));
 			}
 		}
 		if (recordTable != null)
@@ -60,8 +60,8 @@ internal sealed class RecordRepository
 			foreach (DataRow recordRow in recordTable.Rows)
 			{
 				// Rows whose kind text, lowercased, differs from the string-table value become
-				// auw, and the rest auv.
-				this.records.Add((int)recordRow[StringTable.Resolve(-1508946189)], new RecordEntry((int)recordRow[StringTable.Resolve(-1508946189)], int.Parse(recordRow[StringTable.Resolve(-1508958830)].ToString()), (string)recordRow[StringTable.Resolve(-1508944994)], (string)recordRow[StringTable.Resolve(-1508958723)], (recordRow[StringTable.Resolve(-1508958735)].ToString().ToLower() != StringTable.Resolve(-1508958752)) ? dh.auw : dh.auv, (uint)recordRow[StringTable.Resolve(-1508947389)], (int)recordRow[StringTable.Resolve(-1508958767)], (int)recordRow[StringTable.Resolve(-1508958781)]));
+				// First, and the rest Second.
+				this.records.Add((int)recordRow[StringTable.Resolve(-1508946189)], new RecordEntry((int)recordRow[StringTable.Resolve(-1508946189)], int.Parse(recordRow[StringTable.Resolve(-1508958830)].ToString()), (string)recordRow[StringTable.Resolve(-1508944994)], (string)recordRow[StringTable.Resolve(-1508958723)], (recordRow[StringTable.Resolve(-1508958735)].ToString().ToLower() != StringTable.Resolve(-1508958752)) ? TextSlot.First : TextSlot.Second, (uint)recordRow[StringTable.Resolve(-1508947389)], (int)recordRow[StringTable.Resolve(-1508958767)], (int)recordRow[StringTable.Resolve(-1508958781)]));
 			}
 		}
 	}
@@ -92,15 +92,15 @@ internal sealed class RecordRepository
 		return count;
 	}
 
-	public aq FindEntry(int id)
+	public CategoryEntry FindEntry(int id)
 	{
 		bool lockTaken = false;
 		try
 		{
             Monitor.Enter(this.entries, ref lockTaken);
-			foreach (aq entry in this.entries)
+			foreach (CategoryEntry entry in this.entries)
 			{
-				if (entry.ug == id)
+				if (entry.Id == id)
 				{
 					return entry;
 				}
@@ -122,14 +122,14 @@ internal sealed class RecordRepository
 		// The count includes every entry, but only entries with a positive id get the leading true
 		// byte, so readers must expect that byte only then.
 		packet.WriteInt(this.entries.Count);
-		foreach (aq entry in this.entries)
+		foreach (CategoryEntry entry in this.entries)
 		{
-			if (entry.ug > 0)
+			if (entry.Id > 0)
 			{
 				packet.WriteBool(true);
 			}
-			packet.WriteInt(entry.ug);
-			packet.WriteSeparatedString(entry.uh);
+			packet.WriteInt(entry.Id);
+			packet.WriteSeparatedString(entry.Name);
 		}
 		// An empty separated string, a lone byte 2, closes the list.
 		packet.WriteSeparatedString(string.Empty);

@@ -20,12 +20,12 @@ internal sealed class ReleaseBehavior : StateBehavior
 		}
 		if (context.TargetUnitId != 0u)
 		{
-			UnitState unit2 = context.GetZone().GetUnit(context.TargetUnitId);
-			if (unit2 != null)
+			UnitState targetUnit = context.GetZone().GetUnit(context.TargetUnitId);
+			if (targetUnit != null)
 			{
-				unit2.ResetMovement(true);
-				unit2.IsFrozen = false;
-				unit2.CanMove = true;
+				targetUnit.ResetMovement(true);
+				targetUnit.IsFrozen = false;
+				targetUnit.CanMove = true;
 			}
 			context.TargetUnitId = 0u;
 		}
@@ -46,10 +46,10 @@ internal sealed class ReleaseBehavior : StateBehavior
 		}
 		if (context.TargetUnitId != 0u)
 		{
-			UnitState unit2 = context.GetZone().GetUnit(context.TargetUnitId);
-			if (unit2 != null)
+			UnitState targetUnit = context.GetZone().GetUnit(context.TargetUnitId);
+			if (targetUnit != null)
 			{
-				unit2.ClearMoveFlags();
+				targetUnit.ClearMoveFlags();
 			}
 			context.TargetUnitId = 0u;
 		}

@@ -5,13 +5,13 @@ using System.Data;
 /// </summary>
 internal sealed class RosterManager
 {
-    private System.Collections.Generic.List<bb> entries;
+    private System.Collections.Generic.List<RosterEntry> entries;
     private uint ownerId;
     public int SelectedEntryId;
 
     public RosterManager(uint pId)
     {
-        entries = new System.Collections.Generic.List<bb>();
+        entries = new System.Collections.Generic.List<RosterEntry>();
         ownerId = pId;
         SelectedEntryId = -1;
     }
@@ -22,8 +22,8 @@ internal sealed class RosterManager
     }
 
     /// <summary>
-    /// Entries for which arp() is true are deleted from the database while loading and never enter
-    /// the list.
+    /// Entries for which HasExpired() is true are deleted from the database while loading and never
+    /// enter the list.
     /// </summary>
     public void Load()
     {
@@ -37,12 +37,12 @@ internal sealed class RosterManager
 
         foreach (DataRow fRow in fTable.Rows)
         {
-            bb fBuddy = new bb((int)fRow[StringTable.Resolve(-1508940775)], (int)fRow[StringTable.Resolve(-1508940791)],
+            RosterEntry fBuddy = new RosterEntry((int)fRow[StringTable.Resolve(-1508940775)], (int)fRow[StringTable.Resolve(-1508940791)],
                 App.ParseBool(fRow[StringTable.Resolve(-1508940684)].ToString()), (double)fRow[StringTable.Resolve(-1508940703)]);
-            if (fBuddy.arp())
+            if (fBuddy.HasExpired())
             {
                 using (DbSession fDb = App.GetDbPoolService().Acquire())
-                    fDb.ExecuteQuery(StringTable.Resolve(-1508940721) + ownerId + StringTable.Resolve(-1508940386) + fBuddy.vt + StringTable.Resolve(-1508944519));
+                    fDb.ExecuteQuery(StringTable.Resolve(-1508940721) + ownerId + StringTable.Resolve(-1508940386) + fBuddy.Id + StringTable.Resolve(-1508944519));
                 continue;
             }
             lock (entries) entries.Add(fBuddy);
@@ -58,7 +58,7 @@ internal sealed class RosterManager
         using (DbSession fDb = App.GetDbPoolService().Acquire())
             fDb.ExecuteQuery(StringTable.Resolve(-1508940416) + ownerId + StringTable.Resolve(-1508945590) + pEntryId + StringTable.Resolve(-1508945590) + pLength + StringTable.Resolve(-1508940517));
 
-        lock (entries) entries.Add(new bb(pEntryId, pLength, false, 0d));
+        lock (entries) entries.Add(new RosterEntry(pEntryId, pLength, false, 0d));
 
         // GetResponse() is reset and filled in place before SendResponse() sends it, so these four
         // calls must stay in this order.
@@ -69,13 +69,13 @@ internal sealed class RosterManager
     }
 
     /// <summary>
-    /// Only online entries for which arp() is true are removed. Any other entry returns without a
-    /// change.
+    /// Only online entries for which HasExpired() is true are removed. Any other entry returns
+    /// without a change.
     /// </summary>
     public void RemoveEntry(int pEntryId)
     {
-        bb fBuddy = FindEntry(pEntryId, true);
-        if (fBuddy == null || !fBuddy.arp())
+        RosterEntry fBuddy = FindEntry(pEntryId, true);
+        if (fBuddy == null || !fBuddy.HasExpired())
             return;
 
         using (DbSession fDb = App.GetDbPoolService().Acquire())
@@ -119,28 +119,28 @@ internal sealed class RosterManager
     }
 
     /// <summary>
-    /// Skips missing entries, entries for which arp() is true, and entries with vv set. It stamps
-    /// the current App.GetTimestamp() value, calls arq() and sends packet 462.
+    /// Skips missing entries, entries for which HasExpired() is true, and entries with Active set.
+    /// It stamps the current App.GetTimestamp() value, calls Activate() and sends packet 462.
     /// </summary>
     public void ActivateEntry(int pEntryId)
     {
-        bb fBuddy = FindEntry(pEntryId, false);
-        if (fBuddy == null || fBuddy.arp() || fBuddy.vv)
+        RosterEntry fBuddy = FindEntry(pEntryId, false);
+        if (fBuddy == null || fBuddy.HasExpired() || fBuddy.Active)
             return;
 
         using (DbSession fDb = App.GetDbPoolService().Acquire())
             fDb.ExecuteQuery(StringTable.Resolve(-1508940445) + App.GetTimestamp() + StringTable.Resolve(-1508934796) + ownerId + StringTable.Resolve(-1508940386) + pEntryId + StringTable.Resolve(-1508944519));
 
-        fBuddy.arq();
+        fBuddy.Activate();
 
         GetOwnerSession().GetHandler().GetResponse().Reset(462u);
-        GetOwnerSession().GetHandler().GetResponse().WriteInt(fBuddy.vt);
-        GetOwnerSession().GetHandler().GetResponse().WriteInt(fBuddy.vu);
+        GetOwnerSession().GetHandler().GetResponse().WriteInt(fBuddy.Id);
+        GetOwnerSession().GetHandler().GetResponse().WriteInt(fBuddy.Duration);
         GetOwnerSession().GetHandler().SendResponse();
     }
 
     /// <summary>
-    /// -1 always counts as present. With pOnline set, only entries with vv set are considered.
+    /// -1 always counts as present. With pActiveOnly set, only entries with Active set are considered.
     /// </summary>
     public bool HasEntry(int pEntryId, bool pActiveOnly)
     {
@@ -148,16 +148,16 @@ internal sealed class RosterManager
             return true;
 
         bool fLock = false;
-        System.Collections.Generic.List<bb> fPending = entries;
+        System.Collections.Generic.List<RosterEntry> fPending = entries;
         try
         {
             System.Threading.Monitor.Enter(fPending = entries, ref fLock);
-            foreach (bb fBuddies in entries)
+            foreach (RosterEntry fBuddies in entries)
             {
-                if (pActiveOnly && !fBuddies.vv)
+                if (pActiveOnly && !fBuddies.Active)
                     continue;
 
-                if (!fBuddies.arp() && fBuddies.vt == pEntryId)
+                if (!fBuddies.HasExpired() && fBuddies.Id == pEntryId)
                 {
                     return true;
                 }
@@ -172,22 +172,22 @@ internal sealed class RosterManager
     }
 
     /// <summary>
-    /// Unlike HasEntry, this does not exclude entries for which arp() is true, and -1 gets no
-    /// special case.
+    /// Unlike HasEntry, this does not exclude entries for which HasExpired() is true, and -1 gets
+    /// no special case.
     /// </summary>
-    public bb FindEntry(int pEntryId, bool pActiveOnly)
+    public RosterEntry FindEntry(int pEntryId, bool pActiveOnly)
     {
         bool fLock = false;
-        System.Collections.Generic.List<bb> fPending = entries;
+        System.Collections.Generic.List<RosterEntry> fPending = entries;
         try
         {
             System.Threading.Monitor.Enter(fPending = entries, ref fLock);
-            foreach (bb fBuddies in entries)
+            foreach (RosterEntry fBuddies in entries)
             {
-                if (pActiveOnly && !fBuddies.vv)
+                if (pActiveOnly && !fBuddies.Active)
                     continue;
 
-                if (fBuddies.vt == pEntryId)
+                if (fBuddies.Id == pEntryId)
                 {
                     return fBuddies;
                 }
@@ -206,18 +206,18 @@ internal sealed class RosterManager
         PacketWriter fBuddyList = new PacketWriter(460);
 
         bool fLock = false;
-        System.Collections.Generic.List<bb> fPending = entries;
+        System.Collections.Generic.List<RosterEntry> fPending = entries;
         try
         {
             System.Threading.Monitor.Enter(fPending = entries, ref fLock);
             fBuddyList.WriteInt(EntryCount());
-            foreach (bb fBuddy in entries)
+            foreach (RosterEntry fBuddy in entries)
             {
-                fBuddyList.WriteInt(fBuddy.vt);
-                fBuddyList.WriteInt(fBuddy.vu);
-                // The wire flag is the inverse of vv.
-                fBuddyList.WriteBool(!fBuddy.vv);
-                fBuddyList.WriteInt(fBuddy.vx());
+                fBuddyList.WriteInt(fBuddy.Id);
+                fBuddyList.WriteInt(fBuddy.Duration);
+                // The wire flag is the inverse of Active.
+                fBuddyList.WriteBool(!fBuddy.Active);
+                fBuddyList.WriteInt(fBuddy.GetTimeLeft());
             }
         }
         finally
@@ -236,16 +236,16 @@ internal sealed class RosterManager
     {
         bool fLock = false;
         System.Collections.Generic.List<int> fExpiredIds;
-        System.Collections.Generic.List<bb> fPending = entries;
+        System.Collections.Generic.List<RosterEntry> fPending = entries;
         try
         {
             System.Threading.Monitor.Enter(fPending = entries, ref fLock);
 
             fExpiredIds = new System.Collections.Generic.List<int>();
-            foreach (bb fBuddy in entries)
+            foreach (RosterEntry fBuddy in entries)
             {
-                if (fBuddy.arp())
-                    fExpiredIds.Add(fBuddy.vt);
+                if (fBuddy.HasExpired())
+                    fExpiredIds.Add(fBuddy.Id);
             }
 
             // Monitor locks can be re-entered, so the nested locks in RemoveEntry succeed on this

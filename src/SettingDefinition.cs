@@ -1,6 +1,6 @@
 /// <summary>
 /// One zone type that players may create, loaded by EntityCache.LoadSettings and keyed by Name.
-/// When tg is set, only characters with the required right may create zones of this type.
+/// When Restricted is set, only characters with the required right may create zones of this type.
 /// </summary>
 internal sealed class SettingDefinition
 {
@@ -11,7 +11,7 @@ internal sealed class SettingDefinition
     public int EntryRotation;
     public string Layout;
     public string Fixtures;
-    public bool tg;
+    public bool Restricted;
 
     public SettingDefinition(string name, int entryX, int entryY, double entryZ, int entryRotation, string layout, string fixtures, bool restricted)
     {
@@ -22,6 +22,6 @@ internal sealed class SettingDefinition
         EntryRotation = entryRotation;
         Layout = layout;
         Fixtures = fixtures;
-        tg = restricted;
+        Restricted = restricted;
     }
 }

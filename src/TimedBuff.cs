@@ -1,16 +1,16 @@
 /// <summary>
-/// Expiry is an int on the same scale as App.GetTimestamp(); Extend adds pDays directly.
+/// Expiry is an int on the same scale as App.GetTimestamp(); Extend adds pSeconds directly.
 /// </summary>
 internal sealed class TimedBuff
 {
     private string name;
-    private int mapId;
+    private int activatedAt;
     private int expiry;
 
-    public TimedBuff(string pCode, int pGameMapId, int pExpireDate)
+    public TimedBuff(string pCode, int pActivatedAt, int pExpireDate)
     {
         name = pCode;
-        mapId = pGameMapId;
+        activatedAt = pActivatedAt;
         expiry = pExpireDate;
     }
 
@@ -33,8 +33,8 @@ internal sealed class TimedBuff
         return true;
     }
 
-    public void Extend(int pDays)
+    public void Extend(int pSeconds)
     {
-        expiry += pDays;
+        expiry += pSeconds;
     }
 }

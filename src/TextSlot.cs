@@ -1,8 +1,8 @@
 /// <summary>
 /// Kind of a catalog record; it decides which slot of the record packet carries its text.
 /// </summary>
-internal enum dh
+internal enum TextSlot
 {
-    auv,
-    auw
+    Second,
+    First
 }

@@ -2,7 +2,7 @@
 /// Base of a bot's behaviour: the hooks for its zone's events and access to the bot's unit
 /// (Unit, set by whoever attaches the behaviour), its zone and its profile.
 /// </summary>
-internal abstract class at
+internal abstract class BotBehavior
 {
     public UnitState Unit;
 
@@ -16,21 +16,21 @@ internal abstract class at
 
     public abstract void OnCommand(UnitState unit, string keyword);
 
-    public abstract void __n838894fd93bbee7ab5098e45(UnitState unit, string chatText);
+    public abstract void OnChat(UnitState unit, string chatText);
 
-    public abstract void __n838894fd93bbee7ab5098e45();
+    public abstract void OnTick();
 
-    public Zone ut()
+    public Zone GetZone()
     {
         return App.GetHost().GetEntityCache().FindById(Unit.ZoneId);
     }
 
-    public UnitState aqp()
+    public UnitState GetUnit()
     {
         return Unit;
     }
 
-    public BotProfile aqq()
+    public BotProfile GetProfile()
     {
         return Unit.Target;
     }
