@@ -1,5 +1,5 @@
 /// <summary>
-/// An item placed in a zone at (X, Y) facing ajh, with its state text and the units it holds;
+/// An item placed in a zone at (X, Y) facing Rotation, with its state text and the units it holds;
 /// the StateBehavior classes act on it. Units walk to the cell in front of the item (GetPosition),
 /// a held unit is parked on the item's own cell (GetHoldPosition), and the item's target is the
 /// cell behind it.
@@ -14,7 +14,7 @@ internal sealed class ActorContext
     public string Status;
     public int X;
     public int Y;
-    public int ajh;
+    public int Rotation;
     public uint HeldUnitId;
     public uint TargetUnitId;
     public int Range;
@@ -31,7 +31,7 @@ internal sealed class ActorContext
         this.zone = zone;
         X = x;
         Y = y;
-        ajh = rotation;
+        Rotation = rotation;
         Status = status;
         HeldUnitId = 0u;
         TargetUnitId = 0u;
@@ -52,7 +52,7 @@ internal sealed class ActorContext
 
     public GridPoint GetPosition()
     {
-        return new GridPoint(X + FacingX[ajh], Y + FacingY[ajh]);
+        return new GridPoint(X + FacingX[Rotation], Y + FacingY[Rotation]);
     }
 
     public GridPoint GetHoldPosition()
@@ -62,7 +62,7 @@ internal sealed class ActorContext
 
     public GridPoint GetTarget()
     {
-        return new GridPoint(X - FacingX[ajh], Y - FacingY[ajh]);
+        return new GridPoint(X - FacingX[Rotation], Y - FacingY[Rotation]);
     }
 
     /// <summary>
@@ -73,7 +73,7 @@ internal sealed class ActorContext
         IsActive = active;
         if (broadcast)
         {
-            avz();
+            BroadcastStatus();
         }
     }
 
@@ -92,13 +92,13 @@ internal sealed class ActorContext
     {
         IsActive = false;
         Timer = 0;
-        avz();
+        BroadcastStatus();
     }
 
     /// <summary>
     /// Sends the item's id and state text to everyone in its zone (packet 488).
     /// </summary>
-    public void avz()
+    public void BroadcastStatus()
     {
         PacketWriter packet = new PacketWriter(488u);
         packet.WriteUInt(Id);

@@ -32,8 +32,8 @@ internal sealed class AutomationBehavior : BotBehavior
 
     public override void OnCommand(UnitState pUnit, string pKeyword)
     {
-        // Ignores units more than 8 apart, by the distance returned from app.
-        if (GetZone().app(GetUnit().PosX, GetUnit().PosY, pUnit.PosX, pUnit.PosY) > 8)
+        // Ignores units more than 8 apart, by the distance returned from GetDistance.
+        if (GetZone().GetDistance(GetUnit().PosX, GetUnit().PosY, pUnit.PosX, pUnit.PosY) > 8)
             return;
 
         BotResponse fResponse = GetProfile().FindResponse(pKeyword);
@@ -60,7 +60,7 @@ internal sealed class AutomationBehavior : BotBehavior
 
         // A follow-up value is only applied when it is at least 1.
         if (fResponse.ServeItemId >= 1)
-            pUnit.ani(fResponse.ServeItemId);
+            pUnit.CarryItem(fResponse.ServeItemId);
     }
 
     public override void OnChat(UnitState pUnit, string pChatText)
@@ -93,8 +93,8 @@ internal sealed class AutomationBehavior : BotBehavior
             string fMode = GetProfile().WalkMode.ToLower();
             if (fMode == StringTable.Resolve(-1508943169))
             {
-                fX = App.RandomInt(0, GetZone().aor().td);
-                fY = App.RandomInt(0, GetZone().aor().te);
+                fX = App.RandomInt(0, GetZone().GetMap().MaxX);
+                fY = App.RandomInt(0, GetZone().GetMap().MaxY);
 
                 GetUnit().MoveTo(fX, fY);
             }

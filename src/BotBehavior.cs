@@ -32,6 +32,6 @@ internal abstract class BotBehavior
 
     public BotProfile GetProfile()
     {
-        return Unit.Target;
+        return Unit.Profile;
     }
 }

@@ -45,28 +45,28 @@ sealed class EntityCache
         }
     }
     /// <summary>
-    /// A type of zero or less returns every object that has nn set; objects whose nn is null are
-    /// never returned.
+    /// A type of zero or less returns every object that has Category set; objects whose Category is
+    /// null are never returned.
     /// </summary>
     public List<Zone> FindByType(int type)
     {
-        List<Zone> List = new List<Zone>();
+        List<Zone> zones = new List<Zone>();
         
         //Search all Worldobjects and return ones with type=ObjectType
         lock (entities)
         {
-            foreach (Zone value in entities.Values)
+            foreach (Zone zone in entities.Values)
             {
-                if (value.nn != null)
+                if (zone.Category != null)
                 {
-                    if (type > 0 && value.nn.pt != type)
+                    if (type > 0 && zone.Category.Id != type)
                         continue;
-                    List.Add(value);
+                    zones.Add(zone);
                 }
             }
         }
 
-        return List;
+        return zones;
     }
     public void RunMaintenanceLoop()
     {
@@ -74,20 +74,20 @@ sealed class EntityCache
         Thread.Sleep(5000);
         while (true)
         {
-            DateTime dateTime = DateTime.Now;
+            DateTime passStart = DateTime.Now;
             try
             {
                 //Tick all objects which should be ticked
                 lock (entities)
                 {
-                    foreach (KeyValuePair<uint, Zone> current in entities)
+                    foreach (KeyValuePair<uint, Zone> entry in entities)
                     {
-                        Zone value = current.Value;
-                        // MarkForRemoval clears nu, so objects waiting in the removal queue stop
-                        // being ticked before they are removed.
-                        if (value.nu)
+                        Zone zone = entry.Value;
+                        // MarkForRemoval clears IsTicking, so objects waiting in the removal queue
+                        // stop being ticked before they are removed.
+                        if (zone.IsTicking)
                         {
-                            value.og();
+                            zone.Tick();
                         }
                     }
                 }
@@ -95,17 +95,17 @@ sealed class EntityCache
                 // and is gone before updates are applied.
                 lock (removalQueue)
                 {
-                    foreach (uint current2 in removalQueue)
+                    foreach (uint zoneId in removalQueue)
                     {
-                        RemoveEntity(current2);
+                        RemoveEntity(zoneId);
                     }
                     removalQueue.Clear();
                 }
                 lock (pendingUpdates)
                 {
-                    foreach (PendingUpdate current3 in pendingUpdates)
+                    foreach (PendingUpdate update in pendingUpdates)
                     {
-                        current3.Apply();
+                        update.Apply();
                     }
                     pendingUpdates.Clear();
                 }
@@ -118,12 +118,12 @@ sealed class EntityCache
             {
                 // Pads each pass to 500 ms: a pass taking 120 ms sleeps 380 ms, one over 500 ms
                 // does not sleep. The upper clamp covers a clock moved backwards.
-                double num = 500.0 - (DateTime.Now - dateTime).TotalMilliseconds;
-                if (num < 0.0)
-                    num = 0.0;
-                if (num > 500.0)
-                    num = 500.0;
-                Thread.Sleep((int)Math.Floor(num));
+                double sleepMs = 500.0 - (DateTime.Now - passStart).TotalMilliseconds;
+                if (sleepMs < 0.0)
+                    sleepMs = 0.0;
+                if (sleepMs > 500.0)
+                    sleepMs = 500.0;
+                Thread.Sleep((int)Math.Floor(sleepMs));
             }
         }
     }
@@ -132,9 +132,9 @@ sealed class EntityCache
         DataTable dataTable = null;
         settings.Clear();
 
-        using (DbSession bT = App.GetDbPoolService().Acquire())
+        using (DbSession dbSession = App.GetDbPoolService().Acquire())
         {
-            dataTable = bT.ReadTable(StringTable.Resolve(-1508952603));
+            dataTable = dbSession.ReadTable(StringTable.Resolve(-1508952603));
         }
 
         if (dataTable == null)
@@ -167,7 +167,7 @@ sealed class EntityCache
             return this.LoadEntity(objectGuid);
 
         EntityRecord gObject = new EntityRecord();
-        gObject.aar(objectGuid);
+        gObject.SetId(objectGuid);
         return gObject;
     }
     /// <summary>
@@ -178,20 +178,20 @@ sealed class EntityCache
         EntityRecord gObject = new EntityRecord();
         if (Contains(objectGuid))
         {
-            gObject.aar(FindById(objectGuid));
+            gObject.CopyFromZone(FindById(objectGuid));
         }
         else
         {
             DataRow dataRow = null;
-            using (DbSession bT = App.GetDbPoolService().Acquire())
+            using (DbSession dbSession = App.GetDbPoolService().Acquire())
             {
-                dataRow = bT.ReadDataRow(StringTable.Resolve(-1508952404) + objectGuid + StringTable.Resolve(-1508944519));
+                dataRow = dbSession.ReadDataRow(StringTable.Resolve(-1508952404) + objectGuid + StringTable.Resolve(-1508944519));
             }
 
             if (dataRow == null)
                 return null;
 
-            gObject.aar(dataRow);
+            gObject.LoadFromRow(dataRow);
         }
         return gObject;
     }
@@ -212,16 +212,16 @@ sealed class EntityCache
         EntityRecord gObject = this.LoadEntity(objectGuid);
         if (gObject == null)
             return;
-        Zone worldObject = new Zone(gObject.zv, gObject.zw, gObject.zx, gObject.zy, gObject.zz, gObject.aac, gObject.aab, gObject.aae, gObject.aaf, gObject.aag, gObject.aah, gObject.aai, gObject.aaj, gObject.aak, gObject.aal, gObject.atq(), gObject.aaa, gObject.aao, gObject.aap, gObject.aaq);
+        Zone worldObject = new Zone(gObject.Id, gObject.Name, gObject.zx, gObject.zy, gObject.CategoryId, gObject.aac, gObject.aab, gObject.MaxUnits, gObject.aaf, gObject.TypeName, gObject.aah, gObject.aai, gObject.aaj, gObject.aak, gObject.aal, gObject.CreateMap(), gObject.aaa, gObject.aao, gObject.aap, gObject.aaq);
         lock (entities)
         {
-            // Keyed by aos(), while Contains and FindById compare aos() too; Add throws if that
+            // Keyed by GetId(), while Contains and FindById compare GetId() too; Add throws if that
             // key is already present.
-            entities.Add(worldObject.aos(), worldObject);
+            entities.Add(worldObject.GetId(), worldObject);
         }
 
-        worldObject.aou();
-        worldObject.aox();
+        worldObject.AssignCategory();
+        worldObject.StartTicking();
         App.GetLoggingService().LogEvent(StringTable.Resolve(-1508952443) + worldObject.GetName() + StringTable.Resolve(-1508952342) + objectGuid + StringTable.Resolve(-1508952360), LogLevel.Info);
     }
     /// <summary>
@@ -233,7 +233,7 @@ sealed class EntityCache
             return;
         lock (removalQueue)
         {
-            this.FindById(objectGuid).nu = false;
+            this.FindById(objectGuid).IsTicking = false;
             removalQueue.Add(objectGuid);
         }
     }
@@ -244,15 +244,15 @@ sealed class EntityCache
             return;
         lock (entities)
         {
-            // oi() runs inside the lock so no tick reaches the object between teardown and
+            // Unload() runs inside the lock so no tick reaches the object between teardown and
             // removal.
-            worldObject.oi();
+            worldObject.Unload();
             entities.Remove(objectGuid);
         }
         App.GetLoggingService().LogEvent(StringTable.Resolve(-1508952368) + worldObject.GetName() + StringTable.Resolve(-1508952342) + objectGuid + StringTable.Resolve(-1508952360), LogLevel.Info);
     }
     /// <summary>
-    /// Linear scan over all objects comparing aos(), not a key lookup.
+    /// Linear scan over all objects comparing GetId(), not a key lookup.
     /// </summary>
     public Zone FindById(uint objectGuid)
     {
@@ -260,7 +260,7 @@ sealed class EntityCache
         {
             foreach (Zone current in entities.Values)
             {
-                if (current.aos() == objectGuid)
+                if (current.GetId() == objectGuid)
                     return current;
             }
         }
@@ -290,23 +290,23 @@ sealed class EntityCache
         }
 
         //save object in the database
-        using (DbSession bT = App.GetDbPoolService().Acquire())
+        using (DbSession dbSession = App.GetDbPoolService().Acquire())
         {
-            bT.AddParameter(StringTable.Resolve(-1508944994), objectName);
-            bT.AddParameter(StringTable.Resolve(-1508952102), objectType);
-            bT.AddParameter(StringTable.Resolve(-1508935871), account.GetCharacter().ItemName);
-            bT.ExecuteQuery(StringTable.Resolve(-1508952114));
+            dbSession.AddParameter(StringTable.Resolve(-1508944994), objectName);
+            dbSession.AddParameter(StringTable.Resolve(-1508952102), objectType);
+            dbSession.AddParameter(StringTable.Resolve(-1508935871), account.GetCharacter().ItemName);
+            dbSession.ExecuteQuery(StringTable.Resolve(-1508952114));
         }
 
         //we have to read out ObjectGuid
-        uint vr = 0;
-        using (DbSession bT = App.GetDbPoolService().Acquire())
+        uint zoneId = 0;
+        using (DbSession dbSession = App.GetDbPoolService().Acquire())
         {
-            bT.AddParameter(StringTable.Resolve(-1508944994), objectName);
-            bT.AddParameter(StringTable.Resolve(-1508935871), account.GetCharacter().ItemName);
-            vr = (uint)bT.ReadDataRow(StringTable.Resolve(-1508952223))[0];
+            dbSession.AddParameter(StringTable.Resolve(-1508944994), objectName);
+            dbSession.AddParameter(StringTable.Resolve(-1508935871), account.GetCharacter().ItemName);
+            zoneId = (uint)dbSession.ReadDataRow(StringTable.Resolve(-1508952223))[0];
         }
 
-        return LoadEntity(vr);
+        return LoadEntity(zoneId);
     }
 }

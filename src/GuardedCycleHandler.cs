@@ -4,7 +4,7 @@ using System.Collections.Generic;
 
 /// <summary>
 /// Like the limited cycle, but returning to state 0 is refused while the object's own cell or any
-/// cell of its footprint fails the ob check.
+/// cell of its footprint fails the IsOccupied check.
 /// </summary>
 internal sealed class GuardedCycleHandler : StateBehavior
 {
@@ -63,11 +63,11 @@ internal sealed class GuardedCycleHandler : StateBehavior
         // Only the move back to 0 is guarded; moving up between states never checks the cells.
         if (next == 0)
         {
-            if (context.GetZone().ob(context.X, context.Y))
+            if (context.GetZone().IsOccupied(context.X, context.Y))
             {
                 return;
             }
-            Dictionary<int, Point3> dictionary = context.GetZone().oa(context.GetDefinition().MaxStack, context.GetDefinition().Rarity, context.X, context.Y, context.ajh);
+            Dictionary<int, Point3> dictionary = context.GetZone().GetFootprintCells(context.GetDefinition().Length, context.GetDefinition().Width, context.X, context.Y, context.Rotation);
             // A null footprint counts as empty, so only the object's own cell is checked.
             if (dictionary == null)
             {
@@ -75,15 +75,15 @@ internal sealed class GuardedCycleHandler : StateBehavior
             }
             foreach (Point3 point in dictionary.Values)
             {
-                if (context.GetZone().ob(point.GetX(), point.GetY()))
+                if (context.GetZone().IsOccupied(point.GetX(), point.GetY()))
                 {
                     return;
                 }
             }
         }
         context.Status = next.ToString();
-        context.avz();
-        // od runs only after a change was accepted and saved.
-        context.GetZone().od();
+        context.BroadcastStatus();
+        // MarkAllForUpdate runs only after a change was accepted and saved.
+        context.GetZone().MarkAllForUpdate();
     }
 }

@@ -93,8 +93,8 @@ internal sealed class ItemCatalog
 	public List<string> GetNamesFor(ItemRecord record)
 	{
 		List<string> list = new List<string>();
-		// Names reached by PermissionLevel are listed first, then names whose value matches any entry from
-		// GetBuffNames; a name can appear in both.
+		// Names reached by PermissionLevel are listed first, then names whose value matches any
+		// entry from GetBuffNames; a name can appear in both.
 		list.AddRange(this.GetNamesUpTo(record.PermissionLevel));
 		foreach (string value in record.GetBuffs().GetBuffNames())
 		{

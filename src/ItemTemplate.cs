@@ -16,9 +16,9 @@ internal sealed class ItemTemplate
 
 	public string Notes;
 
-	public int Rarity;
+	public int Width;
 
-	public int MaxStack;
+	public int Length;
 
 	public double Weight;
 
@@ -44,15 +44,15 @@ internal sealed class ItemTemplate
 
 	public int Cooldown;
 
-	public ItemTemplate(uint id, int level, string title, string code, string notes, int rarity, int maxStack, double weight, bool isEnabled, bool isHidden, bool isFixed, bool canSell, bool canTrade, bool isStackable, bool isQuest, bool isUnique, string tooltip, int cooldown, string requirements)
+	public ItemTemplate(uint id, int level, string title, string code, string notes, int width, int length, double weight, bool isEnabled, bool isHidden, bool isFixed, bool canSell, bool canTrade, bool isStackable, bool isQuest, bool isUnique, string tooltip, int cooldown, string requirements)
 	{
 		this.id = id;
 		this.Level = level;
 		this.Title = title;
 		this.Code = code;
 		this.Notes = notes;
-		this.Rarity = rarity;
-		this.MaxStack = maxStack;
+		this.Width = width;
+		this.Length = length;
 		this.Weight = weight;
 		this.IsEnabled = isEnabled;
 		this.IsHidden = isHidden;

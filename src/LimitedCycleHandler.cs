@@ -60,6 +60,6 @@ internal sealed class LimitedCycleHandler : StateBehavior
             next = current + 1;
         }
         context.Status = next.ToString();
-        context.avz();
+        context.BroadcastStatus();
     }
 }

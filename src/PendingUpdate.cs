@@ -15,7 +15,7 @@ sealed class PendingUpdate
     public void Apply()
     {
         // Skipped when the unit is gone or has no target by the time it is applied.
-        if (unit == null || unit.HasNoTarget())
+        if (unit == null || unit.IsBot())
             return;
         unit.GetOwner().GetCharacter().IsDirty = true;
         unit.GetOwner().GetCharacter().LastSeenId = amount;

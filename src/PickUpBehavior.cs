@@ -45,7 +45,7 @@ internal sealed class PickUpBehavior : StateBehavior
 		{
 			unit.MoveTo(context.GetPosition());
 		}
-		else if (context.GetZone().IsInRange(context.GetTarget().X, context.GetTarget().Y, context.Range, true))
+		else if (context.GetZone().IsClearOfUnits(context.GetTarget().X, context.GetTarget().Y, context.Range, true))
 		{
 			if (context.HeldUnitId == 0u)
 			{

@@ -7,11 +7,11 @@ public sealed class Point3
     private int y;
     private int z;
 
-    public Point3(int pFight, int pLose, int pWin)
+    public Point3(int pX, int pY, int pZ)
     {
-        x = pFight;
-        y = pLose;
-        z = pWin;
+        x = pX;
+        y = pY;
+        z = pZ;
     }
 
     public int GetX()

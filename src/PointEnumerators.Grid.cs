@@ -3,10 +3,10 @@ using System.Drawing;
 
 sealed partial class PointEnumerators
 {
-    private readonly int agu;
-    private readonly int agv;
-    private readonly Point[] agp;
-    private readonly Func<int, int, bool, bool> agw;
+    private readonly int rowCount;
+    private readonly int columnCount;
+    private readonly Point[] neighbourOffsets;
+    private readonly Func<int, int, bool, bool> isWalkable;
 
     /// <summary>
     /// A grid of rows by columns, the neighbour offsets to try, and the test that says whether a
@@ -14,14 +14,14 @@ sealed partial class PointEnumerators
     /// </summary>
     public PointEnumerators(int rows, int columns, Point[] offsets, Func<int, int, bool, bool> walkable)
     {
-        agu = rows;
-        agv = columns;
-        agp = offsets;
-        agw = walkable;
+        rowCount = rows;
+        columnCount = columns;
+        neighbourOffsets = offsets;
+        isWalkable = walkable;
     }
 
-    private bool avd(int x, int y)
+    private bool IsInGrid(int x, int y)
     {
-        return x >= 0 && x < agu && y >= 0 && y < agv;
+        return x >= 0 && x < rowCount && y >= 0 && y < columnCount;
     }
 }

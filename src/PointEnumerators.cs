@@ -5,11 +5,11 @@ sealed partial class PointEnumerators
 {
     private IEnumerable<Point> GetAllPoints()
     {
-        // Walks rows up to agu and columns up to agv; Point.X carries the row and Point.Y the
-        // column.
-        for (int row = 0; row < this.agu; row++)
+        // Walks rows up to rowCount and columns up to columnCount; Point.X carries the row and
+        // Point.Y the column.
+        for (int row = 0; row < this.rowCount; row++)
         {
-            for (int column = 0; column < this.agv; column++)
+            for (int column = 0; column < this.columnCount; column++)
             {
                 yield return new Point(row, column);
             }
@@ -17,16 +17,16 @@ sealed partial class PointEnumerators
     }
 
     /// <summary>
-    /// Yields neighbours from the agp offsets in order, keeping only points that pass both avd and
-    /// agw.
+    /// Yields neighbours from the neighbourOffsets in order, keeping only points that pass both
+    /// IsInGrid and isWalkable.
     /// </summary>
     private IEnumerable<Point> GetOffsetPoints(int x, int y)
     {
-        foreach (Point offset in this.agp)
+        foreach (Point offset in this.neighbourOffsets)
         {
             int pointX = x + offset.X;
             int pointY = y + offset.Y;
-            if (this.avd(pointX, pointY) && this.agw(pointX, pointY, true))
+            if (this.IsInGrid(pointX, pointY) && this.isWalkable(pointX, pointY, true))
             {
                 yield return new Point(pointX, pointY);
             }

@@ -65,25 +65,25 @@ internal sealed class RecordEntry
 		}
 		else
 		{
-			// Without a count, the item's zw is sent where a counted record sends its Name.
-			packet.WriteSeparatedString(this.GetItem().zw);
+			// Without a count, the item's Name is sent where a counted record sends its Name.
+			packet.WriteSeparatedString(this.GetItem().Name);
 		}
 		packet.WriteSeparatedString(this.GetItem().zx);
 		packet.WriteInt(this.Index);
 		packet.WriteSeparatedString(this.Name);
-		// Text goes in this slot only for First, and in the later slot only for Second, so it is sent
-		// once at most.
+		// Text goes in this slot only for First, and in the later slot only for Second, so it is
+		// sent once at most.
 		packet.WriteSeparatedString((this.Kind == TextSlot.First) ? this.Text : string.Empty);
 		if (!this.HasCount())
 		{
 			packet.WriteUInt(0u);
-			packet.WriteInt(this.GetItem().aad);
+			packet.WriteInt(this.GetItem().UnitCount);
 			packet.WriteInt(3);
 			packet.WriteSeparatedString((this.Kind == TextSlot.Second) ? this.Text : string.Empty);
 			packet.WriteUInt(1337u);
 			packet.WriteInt(0);
-			packet.WriteSeparatedString(this.GetItem().aag);
-			packet.WriteInt(this.GetItem().aae);
+			packet.WriteSeparatedString(this.GetItem().TypeName);
+			packet.WriteInt(this.GetItem().MaxUnits);
 			packet.WriteUInt(this.ItemId);
 			return;
 		}

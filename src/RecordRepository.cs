@@ -178,7 +178,7 @@ internal sealed class RecordRepository
 			foreach (uint zoneId in session.GetCharacter().ZoneIds)
 			{
 				// LoadEntity's result is used without a null check, so every zone id must resolve.
-				App.GetHost().GetEntityCache().LoadEntity(zoneId).aar(packet, false);
+				App.GetHost().GetEntityCache().LoadEntity(zoneId).WriteTo(packet, false);
 			}
 		}
 		finally
@@ -205,12 +205,12 @@ internal sealed class RecordRepository
 			foreach (DataRow dataRow in dataTable.Rows)
 			{
 				EntityRecord entity = App.GetHost().GetEntityCache().LoadEntity((uint)dataRow[StringTable.Resolve(-1508947389)]);
-				// Skips missing entities, those where aar() is true, and repeats of the same zv,
-				// so each zv is sent once.
-				if (entity != null && !entity.aar() && !list2.Contains(entity.zv))
+				// Skips missing entities, those where IsFull() is true, and repeats of the same Id,
+				// so each Id is sent once.
+				if (entity != null && !entity.IsFull() && !list2.Contains(entity.Id))
 				{
 					entities.Add(entity);
-					list2.Add(entity.zv);
+					list2.Add(entity.Id);
 				}
 			}
 		}
@@ -221,7 +221,7 @@ internal sealed class RecordRepository
 		packet.WriteInt(entities.Count);
 		foreach (EntityRecord entity2 in entities)
 		{
-			entity2.aar(packet, false);
+			entity2.WriteTo(packet, false);
 		}
 		return packet;
 	}
@@ -239,8 +239,8 @@ internal sealed class RecordRepository
 		foreach (Zone zone in zones)
 		{
 			EntityRecord entity = new EntityRecord();
-			entity.aar(zone);
-			entity.aar(packet, true);
+			entity.CopyFromZone(zone);
+			entity.WriteTo(packet, true);
 		}
 		return packet;
 	}
@@ -303,8 +303,8 @@ internal sealed class RecordRepository
 		DataTable dataTable = null;
 		using (DbSession dbSession = App.GetDbPoolService().Acquire())
 		{
-			// The query is lowercased, passed through RemoveControlChars and trimmed; an empty result
-			// skips the query and sends an empty list.
+			// The query is lowercased, passed through RemoveControlChars and trimmed; an empty
+			// result skips the query and sends an empty list.
 			query = App.RemoveControlChars(query.ToLower()).Trim();
 			if (query.Length > 0)
 			{
@@ -321,7 +321,7 @@ internal sealed class RecordRepository
 			foreach (DataRow dataRow in dataTable.Rows)
 			{
 				EntityRecord entity = new EntityRecord();
-				entity.aar(dataRow);
+				entity.LoadFromRow(dataRow);
 				entities.Add(entity);
 			}
 		}
@@ -332,7 +332,7 @@ internal sealed class RecordRepository
 		packet.WriteInt(entities.Count);
 		foreach (EntityRecord entity2 in entities)
 		{
-			entity2.aar(packet, false);
+			entity2.WriteTo(packet, false);
 		}
 		return packet;
 	}
@@ -491,9 +491,9 @@ internal sealed class RecordRepository
 			packet.WriteInt(dataTable.Rows.Count);
 			foreach (DataRow dataRow in dataTable.Rows)
 			{
-				// Every returned id must resolve through LoadEntity, since the result is used without a
-				// null check.
-				App.GetHost().GetEntityCache().LoadEntity((uint)dataRow[StringTable.Resolve(-1508946189)]).aar(packet, false);
+				// Every returned id must resolve through LoadEntity, since the result is used
+				// without a null check.
+				App.GetHost().GetEntityCache().LoadEntity((uint)dataRow[StringTable.Resolve(-1508946189)]).WriteTo(packet, false);
 			}
 		}
 		return packet;

@@ -7,44 +7,44 @@ internal sealed class SpawnedEntity
     public uint TemplateId;
     public string DisplayName;
 
-    public SpawnedEntity(uint pAvatarId, uint pAvatarHairId, string pAvatarName)
+    public SpawnedEntity(uint pInstanceId, uint pTemplateId, string pDisplayName)
     {
-        InstanceId = pAvatarId;
-        TemplateId = pAvatarHairId;
-        DisplayName = pAvatarName;
+        InstanceId = pInstanceId;
+        TemplateId = pTemplateId;
+        DisplayName = pDisplayName;
     }
 
-    public void WriteSpawnData(PacketWriter pPartyList, bool pFullInfo)
+    public void WriteSpawnData(PacketWriter pPacket, bool pFullInfo)
     {
-        pPartyList.WriteUInt(InstanceId);
-        pPartyList.WriteInt(0);
-        pPartyList.WriteSeparatedString(GetTemplate().Notes.ToUpper());
-        pPartyList.WriteUInt(InstanceId);
-        pPartyList.WriteInt(GetTemplate().Level);
+        pPacket.WriteUInt(InstanceId);
+        pPacket.WriteInt(0);
+        pPacket.WriteSeparatedString(GetTemplate().Notes.ToUpper());
+        pPacket.WriteUInt(InstanceId);
+        pPacket.WriteInt(GetTemplate().Level);
 
         // Category code: 3, 2 or 4 by the first matching substring in Code, otherwise 0. The order
         // of the checks decides overlapping matches.
         if (GetTemplate().Code.Contains(StringTable.Resolve(-1508953824)))
-            pPartyList.WriteInt(3);
+            pPacket.WriteInt(3);
         else if (GetTemplate().Code.Contains(StringTable.Resolve(-1508945500)))
-            pPartyList.WriteInt(2);
+            pPacket.WriteInt(2);
         else if (GetTemplate().Code.Contains(StringTable.Resolve(-1508945528)))
-            pPartyList.WriteInt(4);
-        else pPartyList.WriteInt(0);
+            pPacket.WriteInt(4);
+        else pPacket.WriteInt(0);
 
-        pPartyList.WriteSeparatedString(DisplayName);
-        pPartyList.WriteBool(GetTemplate().CanSell);
-        pPartyList.WriteBool(GetTemplate().CanTrade);
-        pPartyList.WriteBool(GetTemplate().IsUnique);
-        pPartyList.WriteInt(App.GetHost().GetTemplates().atf().mc(this));
-        pPartyList.WriteInt(-1);
+        pPacket.WriteSeparatedString(DisplayName);
+        pPacket.WriteBool(GetTemplate().CanSell);
+        pPacket.WriteBool(GetTemplate().CanTrade);
+        pPacket.WriteBool(GetTemplate().IsUnique);
+        pPacket.WriteInt(App.GetHost().GetTemplates().GetSpawnValues().GetValue(this));
+        pPacket.WriteInt(-1);
 
         // One template kind adds an extra empty string and -1; the client must expect these
         // fields.
         if (GetTemplate().Notes.ToLower() == StringTable.Resolve(-1508946571))
         {
-            pPartyList.WriteSeparatedString(string.Empty);
-            pPartyList.WriteInt(-1);
+            pPacket.WriteSeparatedString(string.Empty);
+            pPacket.WriteInt(-1);
         }
     }
 

@@ -67,6 +67,6 @@ internal sealed class StepHandler : StateBehavior
         // Other request values still rewrite and save the parsed value, which turns unparsable
         // text into "0".
         context.Status = current.ToString();
-        context.avz();
+        context.BroadcastStatus();
     }
 }

@@ -24,7 +24,7 @@ internal sealed class TemplateStore
         this.spawnValues.Load(dataTable);
     }
 
-    public TemplateValues atf()
+    public TemplateValues GetSpawnValues()
     {
         return this.spawnValues;
     }
@@ -55,7 +55,7 @@ internal sealed class TemplateValues
         }
     }
 
-    public int mc(SpawnedEntity entity)
+    public int GetValue(SpawnedEntity entity)
     {
         int value;
         this.values.TryGetValue(entity.TemplateId, out value);

@@ -4,7 +4,7 @@ using MySql.Data.MySqlClient;
 
 /// <summary>
 /// Live state of one unit in a zone: position, facing, path, dance and the properties sent to
-/// clients. Many branches depend on whether Target is set.
+/// clients. Many branches depend on whether Profile is set.
 /// </summary>
 internal sealed class UnitState
 {
@@ -14,7 +14,7 @@ internal sealed class UnitState
     public int IdleTicks;
     public int PosX;
     public int PosY;
-    public double Speed;
+    public double PosZ;
     public int DanceId;
     public int DanceTimer;
     public int HeadRotation;
@@ -27,7 +27,7 @@ internal sealed class UnitState
     public int NextX;
     public int NextY;
     public double NextZ;
-    public BotProfile Target;
+    public BotProfile Profile;
     public BotInstance Instance;
     public GroupEntry Inventory;
     public bool IsWalking;
@@ -51,7 +51,7 @@ internal sealed class UnitState
         IdleTicks = 0;
         PosX = 0;
         PosY = 0;
-        Speed = 0.0;
+        PosZ = 0.0;
         HeadRotation = 0;
         BodyRotation = 0;
         NeedsUpdate = true;
@@ -72,7 +72,7 @@ internal sealed class UnitState
 
     public bool CanAct()
     {
-        return HasNoTarget() && Target.IsActive();
+        return IsBot() && Profile.IsActive();
     }
 
     public bool HasStage()
@@ -85,12 +85,12 @@ internal sealed class UnitState
     }
 
     /// <summary>
-    /// Returns false whenever Target is set. Otherwise the unit counts as idle at 1800 or more
+    /// Returns false whenever Profile is set. Otherwise the unit counts as idle at 1800 or more
     /// ticks.
     /// </summary>
     public bool IsIdle()
     {
-        if (HasNoTarget())
+        if (IsBot())
         {
             return false;
         }
@@ -103,7 +103,7 @@ internal sealed class UnitState
 
     public bool HasFlag()
     {
-        if (HasNoTarget())
+        if (IsBot())
         {
             return false;
         }
@@ -115,12 +115,12 @@ internal sealed class UnitState
     }
 
     /// <summary>
-    /// Returns true when Target is non-null. Every `!HasNoTarget()` branch in this class therefore
-    /// means "no Target".
+    /// Returns true when Profile is non-null. Every `!IsBot()` branch in this class therefore
+    /// means "no Profile".
     /// </summary>
-    public bool HasNoTarget()
+    public bool IsBot()
     {
-        if (Target != null)
+        if (Profile != null)
         {
             return true;
         }
@@ -147,7 +147,7 @@ internal sealed class UnitState
         // Order: wake the unit, refuse if the owner is paused, try a chat command, broadcast, hand
         // the line to the zone, then log it.
         ResetIdle();
-        if (!HasNoTarget() && GetOwner().GetCharacter().IsPaused)
+        if (!IsBot() && GetOwner().GetCharacter().IsPaused)
         {
             GetOwner().SendNotice(StringTable.Resolve(-1508945421));
             return;
@@ -171,11 +171,11 @@ internal sealed class UnitState
         // Nearby units are notified before the chat packet goes out to the zone.
         GetZone().NotifyNearby(PosX, PosY, UnitId);
         GetZone().SendToAll(packet);
-        if (!HasNoTarget())
+        if (!IsBot())
         {
             GetZone().HandleSpeech(this, message, shout);
         }
-        if (!HasNoTarget())
+        if (!IsBot())
         {
             using (DbSession dbSession = App.GetDbPoolService().Acquire())
             {
@@ -275,9 +275,9 @@ internal sealed class UnitState
     {
         PosX = x;
         PosY = y;
-        // The third coordinate is stored in Speed, and that is the value written as height in the
+        // The third coordinate is stored in PosZ, and that is the value written as height in the
         // packets.
-        Speed = z;
+        PosZ = z;
     }
 
     public void Dance(int danceId)
@@ -302,9 +302,9 @@ internal sealed class UnitState
     /// <summary>
     /// The unit is handed item n to carry.
     /// </summary>
-    public void ani(int n)
+    public void CarryItem(int itemId)
     {
-        CarryItemId = n;
+        CarryItemId = itemId;
         NeedsUpdate = true;
     }
 
@@ -388,7 +388,7 @@ internal sealed class UnitState
         {
             return;
         }
-        if (!HasNoTarget())
+        if (!IsBot())
         {
             packet.WriteUInt(GetOwner().GetCharacter().ItemId);
             packet.WriteSeparatedString(GetOwner().GetCharacter().ItemName);
@@ -398,7 +398,7 @@ internal sealed class UnitState
             packet.WriteInt(PosX);
             packet.WriteInt(PosY);
             // The value is written with '.' as the decimal mark, whatever the server culture uses.
-            packet.WriteSeparatedString(Speed.ToString().Replace(',', '.'));
+            packet.WriteSeparatedString(PosZ.ToString().Replace(',', '.'));
             packet.WriteInt(2);
             packet.WriteInt(1);
             packet.WriteSeparatedString(GetOwner().GetCharacter().CategoryKey.ToLower());
@@ -409,18 +409,18 @@ internal sealed class UnitState
             return;
         }
         packet.WriteInt(Instance.Id);
-        packet.WriteSeparatedString(Target.Figure);
-        packet.WriteSeparatedString(Target.Gender);
-        packet.WriteSeparatedString(Target.Motto);
+        packet.WriteSeparatedString(Profile.Figure);
+        packet.WriteSeparatedString(Profile.Gender);
+        packet.WriteSeparatedString(Profile.Motto);
         packet.WriteInt(Slot);
         packet.WriteInt(PosX);
         packet.WriteInt(PosY);
-        packet.WriteSeparatedString(Speed.ToString().Replace(',', '.'));
+        packet.WriteSeparatedString(PosZ.ToString().Replace(',', '.'));
         packet.WriteInt(4);
         // The second integer and the extra trailing 0 both depend on the same lowercase name
         // match.
-        packet.WriteInt(Target.Name.ToLower() == StringTable.Resolve(-1508943547) ? 2 : 3);
-        if (Target.Name.ToLower() == StringTable.Resolve(-1508943547))
+        packet.WriteInt(Profile.Name.ToLower() == StringTable.Resolve(-1508943547) ? 2 : 3);
+        if (Profile.Name.ToLower() == StringTable.Resolve(-1508943547))
         {
             packet.WriteInt(0);
         }
@@ -435,7 +435,7 @@ internal sealed class UnitState
         packet.WriteInt(Slot);
         packet.WriteInt(PosX);
         packet.WriteInt(PosY);
-        packet.WriteSeparatedString(Speed.ToString().Replace(',', '.'));
+        packet.WriteSeparatedString(PosZ.ToString().Replace(',', '.'));
         packet.WriteInt(HeadRotation);
         packet.WriteInt(BodyRotation);
         // The format is the separator, then key, '=' marker, value and separator for each
@@ -452,11 +452,11 @@ internal sealed class UnitState
     }
 
     /// <summary>
-    /// Returns null when Target is set. Otherwise the session is looked up by UnitId.
+    /// Returns null when Profile is set. Otherwise the session is looked up by UnitId.
     /// </summary>
     public Session GetOwner()
     {
-        if (HasNoTarget())
+        if (IsBot())
         {
             return null;
         }

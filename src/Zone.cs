@@ -3,25 +3,25 @@ using System.Collections.Generic;
 
 /// <summary>
 /// A loaded zone: the values of its EntityRecord, the units in it keyed by UnitId and its open
-/// trades. EntityCache ticks it while nu is set; each tick moves, idles and stops the dances of
-/// its units and then sends the status of every unit marked NeedsUpdate.
+/// trades. EntityCache ticks it while IsTicking is set; each tick moves, idles and stops the dances
+/// of its units and then sends the status of every unit marked NeedsUpdate.
 /// </summary>
 internal sealed class Zone
 {
     // Chat goes to the whole zone; this only limits which units turn toward a speaker.
     private const int HearingRange = 8;
 
-    public uint zv;
-    public string zw;
+    public uint Id;
+    public string Name;
     public string zx;
     public string zy;
-    public int zz;
+    public int CategoryId;
     public int aaa;
     public int aab;
     public string aac;
-    public int aae;
+    public int MaxUnits;
     public bool aaf;
-    public string aag;
+    public string TypeName;
     public bool aah;
     public bool aai;
     public int aaj;
@@ -31,26 +31,26 @@ internal sealed class Zone
     public bool aap;
     public bool aaq;
 
-    public ZoneCategory nn;
-    public bool nu;
+    public ZoneCategory Category;
+    public bool IsTicking;
     public Dictionary<uint, UnitState> Units;
     public List<TradeSession> Trades;
 
     private ZoneMap map;
     private int lastSlot;
 
-    public Zone(uint zv, string zw, string zx, string zy, int zz, string aac, int aab, int aae, bool aaf, string aag, bool aah, bool aai, int aaj, int aak, string aal, ZoneMap map, int aaa, bool aao, bool aap, bool aaq)
+    public Zone(uint id, string name, string zx, string zy, int categoryId, string aac, int aab, int maxUnits, bool aaf, string typeName, bool aah, bool aai, int aaj, int aak, string aal, ZoneMap map, int aaa, bool aao, bool aap, bool aaq)
     {
-        this.zv = zv;
-        this.zw = zw;
+        this.Id = id;
+        this.Name = name;
         this.zx = zx;
         this.zy = zy;
-        this.zz = zz;
+        this.CategoryId = categoryId;
         this.aac = aac;
         this.aab = aab;
-        this.aae = aae;
+        this.MaxUnits = maxUnits;
         this.aaf = aaf;
-        this.aag = aag;
+        this.TypeName = typeName;
         this.aah = aah;
         this.aai = aai;
         this.aaj = aaj;
@@ -61,53 +61,53 @@ internal sealed class Zone
         this.aao = aao;
         this.aap = aap;
         this.aaq = aaq;
-        nn = null;
-        nu = false;
+        Category = null;
+        IsTicking = false;
         Units = new Dictionary<uint, UnitState>();
         Trades = new List<TradeSession>();
         lastSlot = 0;
     }
 
-    public uint aos()
+    public uint GetId()
     {
-        return zv;
+        return Id;
     }
 
     public string GetName()
     {
-        return zw;
+        return Name;
     }
 
-    public ZoneMap aor()
+    public ZoneMap GetMap()
     {
         return map;
     }
 
     /// <summary>
-    /// First step after the zone enters the cache: a positive zz puts it in that category, so
-    /// FindByType lists it.
+    /// First step after the zone enters the cache: a positive CategoryId puts it in that category,
+    /// so FindByType lists it.
     /// </summary>
-    public void aou()
+    public void AssignCategory()
     {
-        if (zz > 0)
+        if (CategoryId > 0)
         {
-            nn = new ZoneCategory(zz);
+            Category = new ZoneCategory(CategoryId);
         }
     }
 
     /// <summary>
     /// Last step after the zone enters the cache: from now on the maintenance thread ticks it.
     /// </summary>
-    public void aox()
+    public void StartTicking()
     {
-        nu = true;
+        IsTicking = true;
     }
 
     /// <summary>
     /// Teardown before the zone leaves the cache: every player is sent out of it and all units and
     /// trades are dropped.
     /// </summary>
-    public void oi()
+    public void Unload()
     {
         foreach (UnitState unit in GetUnits())
         {
@@ -127,7 +127,7 @@ internal sealed class Zone
         }
     }
 
-    public void og()
+    public void Tick()
     {
         foreach (UnitState unit in GetUnits())
         {
@@ -182,7 +182,7 @@ internal sealed class Zone
         }
         int nextX = unit.PosX + Math.Sign(unit.GoalX - unit.PosX);
         int nextY = unit.PosY + Math.Sign(unit.GoalY - unit.PosY);
-        if (ob(nextX, nextY))
+        if (IsOccupied(nextX, nextY))
         {
             unit.ResetMovement(true);
             return;
@@ -220,7 +220,7 @@ internal sealed class Zone
     /// <summary>
     /// After an item changed, every unit is marked so its status goes out with the next tick.
     /// </summary>
-    public void od()
+    public void MarkAllForUpdate()
     {
         foreach (UnitState unit in GetUnits())
         {
@@ -258,13 +258,13 @@ internal sealed class Zone
 
     /// <summary>
     /// Puts a unit for the session's character into the next slot, on the entry cell of the zone
-    /// type named by aag when that type is known. The newcomer gets the user data of every unit
-    /// and the others get the newcomer's (packet 489).
+    /// type named by TypeName when that type is known. The newcomer gets the user data of every
+    /// unit and the others get the newcomer's (packet 489).
     /// </summary>
     public void AddSession(Session session)
     {
-        UnitState unit = new UnitState(session.GetCharacter().ItemId, zv, ++lastSlot);
-        SettingDefinition type = App.GetHost().GetEntityCache().GetSettings(aag);
+        UnitState unit = new UnitState(session.GetCharacter().ItemId, Id, ++lastSlot);
+        SettingDefinition type = App.GetHost().GetEntityCache().GetSettings(TypeName);
         if (type != null)
         {
             unit.SetPosition(type.EntryX, type.EntryY, type.EntryZ);
@@ -321,7 +321,7 @@ internal sealed class Zone
     {
         foreach (UnitState unit in GetUnits())
         {
-            if (unit.UnitId != unitId && !unit.HasNoTarget() && app(unit.PosX, unit.PosY, x, y) <= HearingRange)
+            if (unit.UnitId != unitId && !unit.IsBot() && GetDistance(unit.PosX, unit.PosY, x, y) <= HearingRange)
             {
                 unit.SetRotation(DirectionHelper.GetDirection(unit.PosX, unit.PosY, x, y), true);
             }
@@ -336,7 +336,7 @@ internal sealed class Zone
     {
         foreach (UnitState bot in GetUnits())
         {
-            if (bot.CanAct() && (shout || app(bot.PosX, bot.PosY, unit.PosX, unit.PosY) <= HearingRange))
+            if (bot.CanAct() && (shout || GetDistance(bot.PosX, bot.PosY, unit.PosX, unit.PosY) <= HearingRange))
             {
                 bot.SetRotation(DirectionHelper.GetDirection(bot.PosX, bot.PosY, unit.PosX, unit.PosY));
             }
@@ -346,7 +346,7 @@ internal sealed class Zone
     /// <summary>
     /// Steps between two cells when diagonal steps count as one.
     /// </summary>
-    public int app(int x1, int y1, int x2, int y2)
+    public int GetDistance(int x1, int y1, int x2, int y2)
     {
         return Math.Max(Math.Abs(x1 - x2), Math.Abs(y1 - y2));
     }
@@ -356,18 +356,18 @@ internal sealed class Zone
     /// </summary>
     public bool IsInRange(int x1, int y1, int x2, int y2)
     {
-        return app(x1, y1, x2, y2) <= 1;
+        return GetDistance(x1, y1, x2, y2) <= 1;
     }
 
     /// <summary>
     /// True when no unit stands within range steps of (x, y); with diagonal a diagonal step counts
     /// as one, otherwise as two.
     /// </summary>
-    public bool IsInRange(int x, int y, int range, bool diagonal)
+    public bool IsClearOfUnits(int x, int y, int range, bool diagonal)
     {
         foreach (UnitState unit in GetUnits())
         {
-            int distance = diagonal ? app(x, y, unit.PosX, unit.PosY) : Math.Abs(x - unit.PosX) + Math.Abs(y - unit.PosY);
+            int distance = diagonal ? GetDistance(x, y, unit.PosX, unit.PosY) : Math.Abs(x - unit.PosX) + Math.Abs(y - unit.PosY);
             if (distance <= range)
             {
                 return false;
@@ -379,7 +379,7 @@ internal sealed class Zone
     /// <summary>
     /// True when a unit stands on (x, y).
     /// </summary>
-    public bool ob(int x, int y)
+    public bool IsOccupied(int x, int y)
     {
         foreach (UnitState unit in GetUnits())
         {
@@ -395,7 +395,7 @@ internal sealed class Zone
     /// The cells an item of length by width at (x, y) covers besides (x, y) itself, numbered from
     /// 0. Facing 2 or 6 lays the length along Y, any other facing along X.
     /// </summary>
-    public Dictionary<int, Point3> oa(int length, int width, int x, int y, int rotation)
+    public Dictionary<int, Point3> GetFootprintCells(int length, int width, int x, int y, int rotation)
     {
         int sizeX = length;
         int sizeY = width;
@@ -428,29 +428,29 @@ internal sealed class Zone
 }
 
 /// <summary>
-/// The category a zone is listed under; pt is its id.
+/// The category a zone is listed under; Id is the category's id.
 /// </summary>
 internal sealed class ZoneCategory
 {
-    public int pt;
+    public int Id;
 
-    public ZoneCategory(int pt)
+    public ZoneCategory(int id)
     {
-        this.pt = pt;
+        this.Id = id;
     }
 }
 
 /// <summary>
-/// The extent of a zone's grid: cells run from 0 to td along X and from 0 to te along Y.
+/// The extent of a zone's grid: cells run from 0 to MaxX along X and from 0 to MaxY along Y.
 /// </summary>
 internal sealed class ZoneMap
 {
-    public int td;
-    public int te;
+    public int MaxX;
+    public int MaxY;
 
-    public ZoneMap(int td, int te)
+    public ZoneMap(int maxX, int maxY)
     {
-        this.td = td;
-        this.te = te;
+        this.MaxX = maxX;
+        this.MaxY = maxY;
     }
 }

@@ -15,8 +15,8 @@ public class BehaviorTests
 
     private static UnitState AddBot(Zone zone, uint id, int x, int y)
     {
-        UnitState bot = new UnitState(id, zone.zv, (int)id);
-        bot.Target = new BotProfile("bot", "", "", "", false, "", 0, 0, 0, 0, null, null);
+        UnitState bot = new UnitState(id, zone.Id, (int)id);
+        bot.Profile = new BotProfile("bot", "", "", "", false, "", 0, 0, 0, 0, null, null);
         bot.PosX = x;
         bot.PosY = y;
         zone.Units.Add(id, bot);
