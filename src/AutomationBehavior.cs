@@ -32,8 +32,8 @@ internal sealed class AutomationBehavior : BotBehavior
 
     public override void OnCommand(UnitState pUnit, string pKeyword)
     {
-        // Ignores units more than 8 apart, by the distance returned from GetDistance.
-        if (GetZone().GetDistance(GetUnit().PosX, GetUnit().PosY, pUnit.PosX, pUnit.PosY) > 8)
+        // Ignores units farther than HearingRange, by the distance returned from GetDistance.
+        if (GetZone().GetDistance(GetUnit().PosX, GetUnit().PosY, pUnit.PosX, pUnit.PosY) > Zone.HearingRange)
             return;
 
         BotResponse fResponse = GetProfile().FindResponse(pKeyword);

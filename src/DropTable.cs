@@ -10,7 +10,7 @@ internal sealed class DropTable
     public int Price;
 
     /// <summary>
-    /// pGameMode is a comma-separated list of template IDs; uint.Parse throws on empty or
+    /// pTemplateIds is a comma-separated list of template IDs; uint.Parse throws on empty or
     /// non-numeric parts.
     /// </summary>
     public DropTable(uint pId, string pName, string pTemplateIds, int pRank, int pSlots, int pPrice)

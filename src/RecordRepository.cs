@@ -230,7 +230,7 @@ internal sealed class RecordRepository
 	{
 		PacketWriter packet = new PacketWriter(451u);
 		packet.WriteInt(zoneType);
-		// Header is the zone id and 12, and each zone is wrapped in a fresh EntityRecord written
+		// Header is the zone type and 12, and each zone is wrapped in a fresh EntityRecord written
 		// with true.
 		packet.WriteInt(12);
 		packet.WriteSeparatedString(string.Empty);

@@ -8,8 +8,9 @@ using System.Collections.Generic;
 /// </summary>
 internal sealed class Zone
 {
-    // Chat goes to the whole zone; this only limits which units turn toward a speaker.
-    private const int HearingRange = 8;
+    // Chat goes to the whole zone; this only limits which units turn toward a speaker and which
+    // units a bot answers.
+    public const int HearingRange = 8;
 
     public uint Id;
     public string Name;
