@@ -1,7 +1,6 @@
 /// <summary>
 /// Roster entry: Duration is its length in seconds, counted from the stamp taken when Active is set
-/// by Activate.
-/// Entries that are not yet active never expire.
+/// by Activate. Entries that are not yet active never expire.
 /// </summary>
 internal sealed class RosterEntry
 {
@@ -10,10 +9,10 @@ internal sealed class RosterEntry
     public bool Active;
     private double stamp;
 
-    public RosterEntry(int pId, int pLength, bool pActive, double pStamp)
+    public RosterEntry(int pId, int pDuration, bool pActive, double pStamp)
     {
         Id = pId;
-        Duration = pLength;
+        Duration = pDuration;
         Active = pActive;
         stamp = pStamp;
     }

@@ -53,18 +53,18 @@ internal sealed class RosterManager
     /// Writes the database row first, then memory, then notifies the owner's client with packet
     /// 461.
     /// </summary>
-    public void AddEntry(int pEntryId, int pLength)
+    public void AddEntry(int pEntryId, int pDuration)
     {
         using (DbSession fDb = App.GetDbPoolService().Acquire())
-            fDb.ExecuteQuery(StringTable.Resolve(-1508940416) + ownerId + StringTable.Resolve(-1508945590) + pEntryId + StringTable.Resolve(-1508945590) + pLength + StringTable.Resolve(-1508940517));
+            fDb.ExecuteQuery(StringTable.Resolve(-1508940416) + ownerId + StringTable.Resolve(-1508945590) + pEntryId + StringTable.Resolve(-1508945590) + pDuration + StringTable.Resolve(-1508940517));
 
-        lock (entries) entries.Add(new RosterEntry(pEntryId, pLength, false, 0d));
+        lock (entries) entries.Add(new RosterEntry(pEntryId, pDuration, false, 0d));
 
         // GetResponse() is reset and filled in place before SendResponse() sends it, so these four
         // calls must stay in this order.
         GetOwnerSession().GetHandler().GetResponse().Reset(461u);
         GetOwnerSession().GetHandler().GetResponse().WriteInt(pEntryId);
-        GetOwnerSession().GetHandler().GetResponse().WriteInt(pLength);
+        GetOwnerSession().GetHandler().GetResponse().WriteInt(pDuration);
         GetOwnerSession().GetHandler().SendResponse();
     }
 
